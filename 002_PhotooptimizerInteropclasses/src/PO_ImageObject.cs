@@ -1,6 +1,5 @@
 using Common.Logging.Classes;
 using Common.Logging.Interfaces;
-using Common.Util;
 using Peru;
 using System;
 using System.Runtime.InteropServices;

@@ -2,7 +2,6 @@ using System;
 using System.Runtime.InteropServices;
 using Common.Logging.Interfaces;
 using Common.Logging.Classes;
-using Peru.Interop;
 
 namespace Photooptimizer.Interop.classes
 {

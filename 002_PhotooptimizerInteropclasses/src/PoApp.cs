@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Media.Imaging;
 using Peru;
-using Peru.Runtime.Classes;
 using Uri = Peru.Uri;
 
 namespace Photooptimizer.Interop.classes
