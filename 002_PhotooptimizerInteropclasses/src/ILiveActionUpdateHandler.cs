@@ -13,7 +13,7 @@ namespace Photooptimizer.Interop.classes
         /// </summary>
         int UpdateLiveAction_2i_1b(int nParamCount, int nValue1, int nValue2, bool bValue1);
 
-        int UpdateLiveAction_5i(int nValue1, int nValue2, int nValue3, int nValue4, int nValue5);
+        int UpdateLiveAction_5i(int nParamCount, int nValue1, int nValue2, int nValue3, int nValue4, int nValue5);
 
         int UpdateLiveAction_1i_1s(int nValue1, string sValue1);
     }

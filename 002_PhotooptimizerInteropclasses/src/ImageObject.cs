@@ -15,9 +15,9 @@ namespace Photooptimizer.Interop.classes
         [DllImport("photooptimizer_shared.dll", ExactSpelling = true, CallingConvention = CallingConvention.StdCall)]
         protected static extern IntPtr POS_ImageObject_GetBuffer(IntPtr pImageObject);
         [DllImport("photooptimizer_shared.dll", ExactSpelling = true, CallingConvention = CallingConvention.StdCall)]
-        protected static extern double POS_ImageObject_GetWidthPixel(IntPtr pImageObject);
+        protected static extern int POS_ImageObject_GetWidthPixel(IntPtr pImageObject);
         [DllImport("photooptimizer_shared.dll", ExactSpelling = true, CallingConvention = CallingConvention.StdCall)]
-        protected static extern double POS_ImageObject_GetHeightPixel(IntPtr pImageObject);
+        protected static extern int POS_ImageObject_GetHeightPixel(IntPtr pImageObject);
 
         public ImageObject(IntPtr _Instance)
             : base(_Instance)

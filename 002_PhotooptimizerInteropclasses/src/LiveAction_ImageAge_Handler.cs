@@ -4,6 +4,14 @@ using Common.Logging.Interfaces;
 namespace Photooptimizer.Interop.classes
 {
     /// <summary>
+    /// The two mode buttons of the image age tool, used as indexes into their value arrays.
+    /// </summary>
+    public enum Enum_PO_ImageAge_ButtonModes
+    {
+        BUTTON_COLOR = 0, BUTTON_EFFECT
+    }
+
+    /// <summary>
     /// Image ageing update; the three leading flags choose which parts of the editor refresh.
     /// </summary>
     public interface ILiveImageAgeActionHandler

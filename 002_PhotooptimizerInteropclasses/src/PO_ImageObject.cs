@@ -24,6 +24,10 @@ namespace Photooptimizer.Interop.classes
         protected static extern int POS_ImageObject_GetHeightPixel(
            IntPtr pImageObject);
 
+        [DllImport("photooptimizer_shared.dll", EntryPoint = "POS_ImageObject_GetBuffer", CallingConvention = CallingConvention.StdCall)]
+        protected static extern IntPtr POS_ImageObject_GetBuffer(
+           IntPtr pImageObject);
+
         /// <summary>
         /// No access modifier is given, so this import is private and reached only through
         /// PutImageInBuffer.
@@ -63,6 +67,14 @@ namespace Photooptimizer.Interop.classes
         public int GetHeight()
         {
             return POS_ImageObject_GetHeightPixel(instance);
+        }
+
+        /// <summary>
+        /// The image's own pixels, top-down BGRA rows of 4 * width bytes; valid while the object lives.
+        /// </summary>
+        public IntPtr GetBuffer()
+        {
+            return POS_ImageObject_GetBuffer(instance);
         }
       
         /// <summary>

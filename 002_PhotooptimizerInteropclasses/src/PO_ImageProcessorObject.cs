@@ -342,6 +342,14 @@ namespace Photooptimizer.Interop.classes
         }
 
         /// <summary>
+        /// nParamCount states how many of the five values are meaningful to the command.
+        /// </summary>
+        public int DoCommand_5i(ulong nCommand, int nParamCount, int nValue1, int nValue2, int nValue3, int nValue4, int nValue5)
+        {
+            return POS_ImageProcessorObject_DoCommand_5i(instance, nCommand, nParamCount, nValue1, nValue2, nValue3, nValue4, nValue5);
+        }
+
+        /// <summary>
         /// nParamCount states how many of the six values are meaningful to the command.
         /// </summary>
         public int DoCommand_6i(ulong nCommand, int nParamCount, int nValue1, int nValue2, int nValue3, int nValue4, int nValue5,int nValue6)
@@ -514,6 +522,11 @@ namespace Photooptimizer.Interop.classes
         public int InitLiveAction(ulong nCommand, uint nProcessId, int nParam)
         {
             return POS_ImageProcessorObject_InitLiveAction(instance, nCommand, nProcessId, nParam);
+        }
+
+        public int UpdateLiveAction_5i(int nParamCount, int nValue1, int nValue2, int nValue3, int nValue4, int nValue5)
+        {
+            return POS_ImageProcessorObject_UpdateLiveAction_5i(instance, nParamCount, nValue1, nValue2, nValue3, nValue4, nValue5);
         }
 
         public int UpdateLiveAction_6i(int nParamCount, int nValue1, int nValue2, int nValue3, int nValue4, int nValue5, int nValue6)

@@ -343,7 +343,7 @@ namespace Photooptimizer.Interop.classes
         /// Returns null for a null uri, a zero native pointer or an invalid wrapper. Otherwise the
         /// wrapper over the native processor goes to the caller.
         /// </summary>
-        public PO_ImageProcessorObject? POSAPP_LoadEditImagePreview(Uri? uri, int nMaxSize)
+        public PO_ImageProcessorObject? POSAPP_LoadEditImagePreview(Uri? uri, int nMaxSize, bool bAllowUndo = false)
         {
             if(uri == null)
             {
@@ -351,11 +351,12 @@ namespace Photooptimizer.Interop.classes
             }
 
             // A negative nMaxSize selects processor type 0 and any other value selects 2. For
-            // example, -1 gives 0, and 0 or 800 give 2. nMaxSize is forwarded unchanged either
-            // way.
+            // example, -1 gives 0, and 0 or 800 give 2. bAllowUndo asks for type 0 as well: the
+            // processor of a full load, whose steps can be undone. nMaxSize is forwarded unchanged
+            // either way.
             int nMode = 0;
 
-            if (nMaxSize >= 0)
+            if (nMaxSize >= 0 && !bAllowUndo)
             {
                 nMode = 2;
             }
@@ -375,6 +376,32 @@ namespace Photooptimizer.Interop.classes
         }
 
 
+
+        /// <summary>
+        /// A tree icon comes through the thumbnail loader at 16 pixels, the size of a tree row.
+        /// Returns null for a null uri, a zero native pointer or an invalid image object.
+        /// </summary>
+        public PO_ImageObject? LoadIcon(Uri? iconUri)
+        {
+            if (iconUri == null)
+            {
+                return null;
+            }
+
+            int nErrorCode = 0;
+            IntPtr pImageObject = POS_LoadThumbnail(iconUri.ToString(), 16, ref nErrorCode);
+            if (pImageObject == IntPtr.Zero)
+            {
+                return null;
+            }
+
+            PO_ImageObject imageobject = new(pImageObject);
+            if (imageobject == null || !imageobject.IsValid())
+            {
+                return null;
+            }
+            return imageobject;
+        }
 
         public PO_ImageProcessorObject? POSAPP_LoadEditImageForLutEffects(Uri uri, int nMaxSize)
         {
@@ -616,6 +643,15 @@ namespace Photooptimizer.Interop.classes
             public bool bLockNon2022Commands;
             public bool bEnableLutFiles;
             public bool bExtendedExportDialog;
+
+            // The tool menu and the toolbar editor read their gates as int flags: the tools stay
+            // locked wherever the edition locks the commands beyond the free set.
+            public int bEnableFaceEffects { get { return bLockNon2022Commands ? 0 : 1; } }
+            public int bEnableEffectOverlays { get { return bLockNon2022Commands ? 0 : 1; } }
+            public int bEnableColorEffects { get { return bLockNon2022Commands ? 0 : 1; } }
+            public int bEnableAshWebUpload { get { return bLockNon2022Commands ? 0 : 1; } }
+            // Folders of the user's own .cube files come with the LUT files.
+            public bool bUserCubeFolders { get { return bEnableLutFiles; } }
         }
 
 
