@@ -322,7 +322,7 @@ namespace Photooptimizer
             /// </summary>
             public void doWork()
             {                          
-                using (PO_ImageProcessorObject obj = PoApp.Instance.POS_LoadEditImagePreview(m_pictureURI, 160, true))
+                using (PO_ImageProcessorObject obj = PoApp.Instance.POSAPP_LoadEditImagePreview(m_pictureURI, 160, true))
                 {
                     for (int r = m_aButtonMinValues[0]; r <= m_aButtonMaxValues[0]; r++)
                     {    

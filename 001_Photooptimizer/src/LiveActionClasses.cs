@@ -248,7 +248,7 @@ namespace Photooptimizer
 
 			public void doWork()
 			{
-                using (PO_ImageProcessorObject imageProcessor = PoApp.Instance.POS_LoadEditImagePreview(m_pictureURI, 160, true))
+                using (PO_ImageProcessorObject imageProcessor = PoApp.Instance.POSAPP_LoadEditImagePreview(m_pictureURI, 160, true))
                 {
                     // Copy image, just to be safe
                     BitmapSource resultImagePreview = classes.utils.common.copyImage(new classes.ImageProcessorBitmapSource(imageProcessor, 0, imageProcessor.GetWidth(), imageProcessor.GetHeight()));
@@ -483,7 +483,7 @@ namespace Photooptimizer
 
             public void doWork()
             {
-                using (PO_ImageProcessorObject imageProcessor = PoApp.Instance.POS_LoadEditImagePreview(m_pictureURI, 160, true))
+                using (PO_ImageProcessorObject imageProcessor = PoApp.Instance.POSAPP_LoadEditImagePreview(m_pictureURI, 160, true))
                 {
                     // Copy image, just to be safe
                     BitmapSource resultImagePreview = classes.utils.common.copyImage(new classes.ImageProcessorBitmapSource(imageProcessor, 0, imageProcessor.GetWidth(), imageProcessor.GetHeight()));

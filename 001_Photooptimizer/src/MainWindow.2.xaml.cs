@@ -702,6 +702,12 @@ namespace Photooptimizer
             return m_ActualImageProcessor.UpdateLiveAction_1i_1s(nValue1, sValue1);
         }
 
+        public int UpdateLiveAction_5i(int nParamCount, int nValue1, int nValue2, int nValue3, int nValue4, int nValue5)
+        {
+            if (m_ActualImageProcessor == null) return -1;
+            return m_ActualImageProcessor.UpdateLiveAction_5i(nParamCount, nValue1, nValue2, nValue3, nValue4, nValue5);
+        }
+
         public int UpdateLiveAction_6i(int nParamCount, int nValue1, int nValue2, int nValue3, int nValue4, int nValue5, int nValue6)
         {
             if (m_ActualImageProcessor == null) return -1;

@@ -161,7 +161,7 @@ namespace Photooptimizer
             HandleGCCollect();
 
             // The processor gets the command and this process id.
-            m_ActualImageProcessor.InitLiveAction((UInt64)command, (UInt32)Process.GetCurrentProcess().Id);
+            m_ActualImageProcessor.InitLiveAction((UInt64)command, (UInt32)Process.GetCurrentProcess().Id, 0);
 
             if (m_SingleImageEffectsEditor == null)
                 m_SingleImageEffectsEditor = new CSingleImageEffectsEditor(mainView, mainView);
@@ -557,7 +557,7 @@ namespace Photooptimizer
 
             HandleGCCollect();
             
-            m_ActualImageProcessor.InitLiveAction((UInt64)command, (UInt32)Process.GetCurrentProcess().Id );
+            m_ActualImageProcessor.InitLiveAction((UInt64)command, (UInt32)Process.GetCurrentProcess().Id, 0);
 
             if (m_ImageAgeEditor == null)
                 m_ImageAgeEditor = new CImageAgeEditor( mainView, mainView );
@@ -738,7 +738,7 @@ namespace Photooptimizer
             HandleGCCollect();
             
             //activate the action in the image processor
-            if (m_ActualImageProcessor.InitLiveAction((UInt64)command, (UInt32)Process.GetCurrentProcess().Id) >= 0)
+            if (m_ActualImageProcessor.InitLiveAction((UInt64)command, (UInt32)Process.GetCurrentProcess().Id, 0) >= 0)
             {
                 if (m_ResizableImageEditor == null)
                     m_ResizableImageEditor = new CResizableImageEditor( mainView, mainView, Globals.HelpIDSwirl, 2, viemodedarkenrect );
@@ -770,7 +770,7 @@ namespace Photooptimizer
             HandleGCCollect();
             
             //activate the action in the image processor
-            if (m_ActualImageProcessor.InitLiveAction((UInt64)command, (UInt32)Process.GetCurrentProcess().Id) >= 0)
+            if (m_ActualImageProcessor.InitLiveAction((UInt64)command, (UInt32)Process.GetCurrentProcess().Id, 0) >= 0)
             {
                 if (m_ResizableImageEditor == null)
                     m_ResizableImageEditor = new CResizableImageEditor( mainView, mainView, Globals.HelpIDImplode, 2, viemodedarkenrect );
@@ -803,7 +803,7 @@ namespace Photooptimizer
             HandleGCCollect();
             
             //activate the action in the image processor
-            m_ActualImageProcessor.InitLiveAction((UInt64)command, (UInt32)Process.GetCurrentProcess().Id);
+            m_ActualImageProcessor.InitLiveAction((UInt64)command, (UInt32)Process.GetCurrentProcess().Id, 0);
 
             // One resizable editor instance is shared by swirl, implode, wave and shear. Its help
             // ID is fixed when it is created, and an existing instance is reused.
@@ -837,7 +837,7 @@ namespace Photooptimizer
             HandleGCCollect();
             
             //activate the action in the image processor
-            m_ActualImageProcessor.InitLiveAction((UInt64)command, (UInt32)Process.GetCurrentProcess().Id);
+            m_ActualImageProcessor.InitLiveAction((UInt64)command, (UInt32)Process.GetCurrentProcess().Id, 0);
 
             if (m_ResizableImageEditor == null)
                 m_ResizableImageEditor = new CResizableImageEditor( mainView, mainView, Globals.HelpIDShear, 2, viemodedarkenrect );
@@ -870,7 +870,7 @@ namespace Photooptimizer
 
             HandleGCCollect();
             //activate the action in the image processor
-            if (m_ActualImageProcessor.InitLiveAction((UInt64)command, (UInt32)Process.GetCurrentProcess().Id) >= 0)
+            if (m_ActualImageProcessor.InitLiveAction((UInt64)command, (UInt32)Process.GetCurrentProcess().Id, 0) >= 0)
             {
                 using( PO_CommandParamInfoObject param = m_ActualImageProcessor.getLiveActionParamInfos((UInt64)command) )
                    mainToolMenu.getItem(command).startPanelHandler(command, param);
@@ -891,7 +891,7 @@ namespace Photooptimizer
 
 
             HandleGCCollect();
-            if (m_ActualImageProcessor.InitLiveAction((UInt64)command, (UInt32)Process.GetCurrentProcess().Id) >= 0)
+            if (m_ActualImageProcessor.InitLiveAction((UInt64)command, (UInt32)Process.GetCurrentProcess().Id, 0) >= 0)
             {
                 using (PO_CommandParamInfoObject param = m_ActualImageProcessor.getLiveActionParamInfos((UInt64)command))
                     mainToolMenu.getItem(command).startPanelHandler_LightCurves(command, param);

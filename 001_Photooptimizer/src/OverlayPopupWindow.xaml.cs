@@ -129,7 +129,7 @@ namespace Photooptimizer {
             m_LiveOverlayActionHandler = liveOverlayActionHandler;
             m_bEndActionSent = false;
 
-            m_nState = (Interop.classes.watermarkMode)MainWindow.Instance.LoadInt(Globals.REG_WATERMARK_STATE, (int)Interop.classes.watermarkMode.watermarkText);
+            m_nState = (Interop.classes.watermarkMode)MainWindow.Instance.LoadInt(Globals.REG_WATERMARK_STATE, (int)Interop.classes.watermarkMode.wm_text);
             m_data.UserText = MainWindow.Instance.LoadString(Globals.REG_WATERMARK_TEXT, getDefaultText());
             string sUserUriPath = MainWindow.Instance.LoadString(Globals.REG_WATERMARK_URI, "");
             if (sUserUriPath != null && sUserUriPath.Length > 0) {
@@ -141,7 +141,7 @@ namespace Photooptimizer {
             if (!Peru.System.FileExists(m_data.UserUri)) {
                 m_data.UserUri = null;
                 if (m_data.UserText.Length == 0) m_data.UserText = getDefaultText();
-                m_nState = Interop.classes.watermarkMode.watermarkText;
+                m_nState = Interop.classes.watermarkMode.wm_text;
             }
             string sSelectedFontFamily = MainWindow.Instance.LoadString(Globals.REG_WATERMARK_FONTNAME, "");
             if (!sSelectedFontFamily.Equals("")) {
@@ -263,7 +263,7 @@ namespace Photooptimizer {
         /// </summary>
         /// <returns></returns>
         private bool CheckValues() {
-            if (m_nState == Interop.classes.watermarkMode.watermarkImage) {
+            if (m_nState == Interop.classes.watermarkMode.wm_image) {
                 if (m_data.UserUri == null) {
                     string sImgPath = Ash_Lang2.Interop.Lang._("Photooptimizer.Mainwindow.WatermarkNoImage.Message", "Please select an image to continue.");
                     string sCaption = Ash_Lang2.Interop.Lang._("Photooptimizer.Mainwindow.WatermarkNoImage.Caption", "Error");
@@ -310,7 +310,7 @@ namespace Photooptimizer {
         /// </summary>
         private void InitEnable() {
             textBoxImage.IsEnabled = false;
-            if (m_nState == Interop.classes.watermarkMode.watermarkImage) {
+            if (m_nState == Interop.classes.watermarkMode.wm_image) {
                 radioButtonImage.IsChecked = true;
             }
             else {
@@ -322,16 +322,16 @@ namespace Photooptimizer {
         /// Updates the value of enabled and disable based on the selection.
         /// </summary>
         private void UpdateEnable() {
-            textBoxText.IsEnabled = m_nState != Interop.classes.watermarkMode.watermarkImage;
-            fontFamilyListBox.IsEnabled = m_nState != Interop.classes.watermarkMode.watermarkImage;
-            colorPicker.IsEnabled = m_nState != Interop.classes.watermarkMode.watermarkImage;
-            checkBoxBold.IsEnabled = m_nState != Interop.classes.watermarkMode.watermarkImage;
-            checkBoxItalic.IsEnabled = m_nState != Interop.classes.watermarkMode.watermarkImage;
-            checkBoxUnderline.IsEnabled = m_nState != Interop.classes.watermarkMode.watermarkImage;
+            textBoxText.IsEnabled = m_nState != Interop.classes.watermarkMode.wm_image;
+            fontFamilyListBox.IsEnabled = m_nState != Interop.classes.watermarkMode.wm_image;
+            colorPicker.IsEnabled = m_nState != Interop.classes.watermarkMode.wm_image;
+            checkBoxBold.IsEnabled = m_nState != Interop.classes.watermarkMode.wm_image;
+            checkBoxItalic.IsEnabled = m_nState != Interop.classes.watermarkMode.wm_image;
+            checkBoxUnderline.IsEnabled = m_nState != Interop.classes.watermarkMode.wm_image;
 
-            textBoxImage.IsEnabled = m_nState == Interop.classes.watermarkMode.watermarkImage;
-            checkBoxAspectRatio.IsEnabled = m_nState == Interop.classes.watermarkMode.watermarkImage;
-            buttonBrowse.IsEnabled = m_nState == Interop.classes.watermarkMode.watermarkImage;
+            textBoxImage.IsEnabled = m_nState == Interop.classes.watermarkMode.wm_image;
+            checkBoxAspectRatio.IsEnabled = m_nState == Interop.classes.watermarkMode.wm_image;
+            buttonBrowse.IsEnabled = m_nState == Interop.classes.watermarkMode.wm_image;
         }
         /// <summary>
         /// Updates the event handler checkbox for aspect ratio.
@@ -433,7 +433,7 @@ namespace Photooptimizer {
         private void radioButton_Click(object sender, RoutedEventArgs e) {
             // Mode comes from the radio button state; the enabled controls are switched before the
             // preview is refreshed in the new mode.
-            m_nState = radioButtonImage.IsChecked == true ? Interop.classes.watermarkMode.watermarkImage : Interop.classes.watermarkMode.watermarkText;
+            m_nState = radioButtonImage.IsChecked == true ? Interop.classes.watermarkMode.wm_image : Interop.classes.watermarkMode.wm_text;
             UpdateEnable();
             handleUpdateImage(false);
         }

@@ -75,7 +75,7 @@ namespace Photooptimizer
             if (!DesignerProperties.GetIsInDesignMode(this))
             {
 
-                PoApp.FeaturesStruct curFeatures = PoApp.Instance.Features;
+                PoApp.AppFeatures curFeatures = PoApp.Instance.Features;
 
                 // Face
                 menu_teethbrighten.Visibility = curFeatures.bEnableFaceEffects != 0 ? Visibility.Visible : Visibility.Collapsed;
@@ -142,7 +142,7 @@ namespace Photooptimizer
         {
             if (!DesignerProperties.GetIsInDesignMode(this))
             {
-                PoApp.FeaturesStruct curFeatures = PoApp.Instance.Features;
+                PoApp.AppFeatures curFeatures = PoApp.Instance.Features;
 
                 m_fFaceMenuHeight = (curFeatures.bEnableFaceEffects != 0 ? 132 : 33);
                 m_fEffectsMenuHeight = (curFeatures.bEnableEffectOverlays != 0 ? 198 : 33);

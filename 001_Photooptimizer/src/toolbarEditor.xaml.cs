@@ -91,7 +91,7 @@ namespace Photooptimizer {
         /// Maps each feature-gated command to the licence flag that enables it. A flag value of 0
         /// means the feature is off.
         /// </summary>
-        private bool isCommandAllowed(MainCommands command, PoApp.FeaturesStruct features) {
+        private bool isCommandAllowed(MainCommands command, PoApp.AppFeatures features) {
             switch (command) {
                 case MainCommands.image_overlay:
                     return features.bEnableEffectOverlays != 0;
@@ -162,7 +162,7 @@ namespace Photooptimizer {
         }
 
         private void FillList() { // must call after language.init();
-            PoApp.FeaturesStruct features = PoApp.Instance.Features;
+            PoApp.AppFeatures features = PoApp.Instance.Features;
             Itemlist.Items.Clear();
             var values = Enum.GetValues(typeof(MainCommands));
             List<MainCommands> sorted = new List<MainCommands>();

@@ -93,7 +93,7 @@ namespace Photooptimizer.ToolMenuPanels
 
             // load data
             m_LiveOverlayActionHandler = liveOverlayActionHandler;
-            m_nState = (watermarkMode)(MainWindow.Instance.LoadInt(Globals.REG_WATERMARK_STATE, (int)watermarkMode.text));
+            m_nState = (watermarkMode)(MainWindow.Instance.LoadInt(Globals.REG_WATERMARK_STATE, (int)watermarkMode.wm_text));
             m_data.UserText = MainWindow.Instance.LoadString(Globals.REG_WATERMARK_TEXT, getDefaultText());
             String sLoadedUri = MainWindow.Instance.LoadString(Globals.REG_WATERMARK_URI, "");
             if (sLoadedUri != null &&
@@ -111,7 +111,7 @@ namespace Photooptimizer.ToolMenuPanels
                 {
                     m_data.UserText = getDefaultText();
                 }
-                m_nState = watermarkMode.text;
+                m_nState = watermarkMode.wm_text;
             }
 
             String sFontName = MainWindow.Instance.LoadString(Globals.REG_WATERMARK_FONTNAME, "");
@@ -223,7 +223,7 @@ namespace Photooptimizer.ToolMenuPanels
         #region gui interaction
         private bool CheckValues()
         {
-            if (m_nState == watermarkMode.image)
+            if (m_nState == watermarkMode.wm_image)
             {
                 if (m_data.UserUri == null)
                 {
@@ -261,7 +261,7 @@ namespace Photooptimizer.ToolMenuPanels
         {
             textBoxImage.IsEnabled = false;
             
-            if (m_nState == watermarkMode.image)
+            if (m_nState == watermarkMode.wm_image)
             {
                 this.radioButtonImage.IsChecked = true;
             }
@@ -274,15 +274,15 @@ namespace Photooptimizer.ToolMenuPanels
 
         private void UpdateEnable()
         {
-            this.textBoxText.IsEnabled = (m_nState != watermarkMode.image);
-            this.fontFamilyListBox.IsEnabled = (m_nState != watermarkMode.image);
-            this.colorPicker.IsEnabled = (m_nState != watermarkMode.image);
-            this.checkBoxBold.IsEnabled = (m_nState != watermarkMode.image);
-            this.checkBoxItalic.IsEnabled = (m_nState != watermarkMode.image);
-            this.checkBoxUnderline.IsEnabled = (m_nState != watermarkMode.image);
-            textBoxImage.IsEnabled = (m_nState == watermarkMode.image);
-            checkBoxAspectRatio.IsEnabled = (m_nState == watermarkMode.image);
-            buttonBrowse.IsEnabled = (m_nState == watermarkMode.image);
+            this.textBoxText.IsEnabled = (m_nState != watermarkMode.wm_image);
+            this.fontFamilyListBox.IsEnabled = (m_nState != watermarkMode.wm_image);
+            this.colorPicker.IsEnabled = (m_nState != watermarkMode.wm_image);
+            this.checkBoxBold.IsEnabled = (m_nState != watermarkMode.wm_image);
+            this.checkBoxItalic.IsEnabled = (m_nState != watermarkMode.wm_image);
+            this.checkBoxUnderline.IsEnabled = (m_nState != watermarkMode.wm_image);
+            textBoxImage.IsEnabled = (m_nState == watermarkMode.wm_image);
+            checkBoxAspectRatio.IsEnabled = (m_nState == watermarkMode.wm_image);
+            buttonBrowse.IsEnabled = (m_nState == watermarkMode.wm_image);
         }
 
         private void checkBoxAspectRatio_Checked(object sender, RoutedEventArgs e)
@@ -378,7 +378,7 @@ namespace Photooptimizer.ToolMenuPanels
         private void radioButton_Click(object sender, RoutedEventArgs e)
         {
             // Mode follows the image button; any other state counts as text.
-            m_nState = (radioButtonImage.IsChecked == true) ? watermarkMode.image : watermarkMode.text;
+            m_nState = (radioButtonImage.IsChecked == true) ? watermarkMode.wm_image : watermarkMode.wm_text;
             UpdateEnable();
             handleUpdateImage(false);
         }

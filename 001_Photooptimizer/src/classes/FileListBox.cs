@@ -2,7 +2,7 @@ using Common.Logging.Classes;
 using Common.UI.Controls;
 using Photooptimizer.classes.utils;
 using Photooptimizer.Dialogs;
-using Photooptimizer.Interfaces;
+using Photooptimizer.Interop.classes;
 using Peru;
 using System;
 using System.Collections.Generic;

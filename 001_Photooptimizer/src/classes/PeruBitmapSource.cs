@@ -130,9 +130,8 @@ namespace Photooptimizer.classes
             int nIterationSize = sourceRect.Width * 4;
             for (int i = 0; i < sourceRect.Height; i++)
             {
-                // Pointer math uses ToInt32, so the buffer address must fit in 32 bits; pixels
-                // must be a byte array.
-                Marshal.Copy(new IntPtr(ptr.ToInt32() + nOffset), (byte[])pixels, nBase, nIterationSize);
+                // pixels must be a byte array.
+                Marshal.Copy(IntPtr.Add(ptr, nOffset), (byte[])pixels, nBase, nIterationSize);
                 // Advances one full source row, 4 bytes per pixel, while the destination advances
                 // by the caller's stride.
                 nOffset += m_ImageWidth * (32 / 8);

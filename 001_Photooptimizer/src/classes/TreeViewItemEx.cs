@@ -526,7 +526,7 @@ namespace Photooptimizer.classes
                 // thread.
                 if (_icon == null)
                 {
-                    ImageObject tmp = PoApp.Instance.LoadIcon(iconUri);
+                    PO_ImageObject tmp = PoApp.Instance.LoadIcon(iconUri);
                     if (tmp != null)
                     {
                         _icon = new PeruBitmapSource(tmp);
