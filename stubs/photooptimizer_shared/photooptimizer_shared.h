@@ -77,6 +77,7 @@ struct PO_ImageProcessor {
     char* path;     /* UTF-8 file path behind uri, or NULL */
     int32_t w, h;   /* pixel size (display size is the same) */
     int changed, unsaved, markers, ncircles;
+    uint64_t live;  /* command of the open live action, 0: none */
     double circles[16][3];
 };
 struct PO_ImageObject { Obj o; int32_t w, h; uint8_t* buf; };

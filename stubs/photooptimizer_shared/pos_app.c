@@ -238,7 +238,7 @@ static PO_ImageProcessor* open_proc(const po_char16* uri, int32_t nMaxSize)
 API(PO_ImageProcessor*) POS_StartEditImage(const po_char16* sUri) { return open_proc(sUri, 0); }
 API(PO_ImageProcessor*) POS_LoadEditImagePreview(const po_char16* sUri, int32_t nImageprocessorType, int32_t nMaxSize)
 {
-    return open_proc(sUri, nMaxSize);
+    return open_proc(sUri, nImageprocessorType == 0 ? 0 : nMaxSize); /* type 0 (full, undoable) loads whole */
 }
 API(PO_ImageProcessor*) POS_LoadEditImageLutEffects(const po_char16* sUri, int32_t nMaxSize) { return open_proc(sUri, nMaxSize); }
 

@@ -136,16 +136,20 @@ API(PO_CommandParamInfo*) POS_ImageProcessorObject_GetLiveActionParamInfos(PO_Im
     return pi;
 }
 
-/* live actions: accepted, no visible effect; ending with "add" counts as a change */
-API(int32_t) POS_ImageProcessorObject_InitLiveAction(PO_ImageProcessor* p, uint64_t nCommand, uint32_t nProcessId, int32_t nParam) { return 0; }
-API(int32_t) POS_ImageProcessorObject_UpdateLiveAction_5i(PO_ImageProcessor* p, int32_t n, int32_t v1, int32_t v2, int32_t v3, int32_t v4, int32_t v5) { return 0; }
+/* live actions: the 5i update applies the command given at InitLiveAction; ending with "add" counts as a change */
+API(int32_t) POS_ImageProcessorObject_InitLiveAction(PO_ImageProcessor* p, uint64_t nCommand, uint32_t nProcessId, int32_t nParam) { WITH_PROC(int32_t, 0, ip->live = nCommand) }
+API(int32_t) POS_ImageProcessorObject_UpdateLiveAction_5i(PO_ImageProcessor* p, int32_t n, int32_t v1, int32_t v2, int32_t v3, int32_t v4, int32_t v5)
+{
+    int32_t v[5] = {v1, v2, v3, v4, v5}; /* the live command with these values, as DoCommand_5i */
+    WITH_PROC(int32_t, 0, r = apply(ip, ip->live, n > 5 ? 5 : n, v))
+}
 API(int32_t) POS_ImageProcessorObject_UpdateLiveAction_6i(PO_ImageProcessor* p, int32_t n, int32_t v1, int32_t v2, int32_t v3, int32_t v4, int32_t v5, int32_t v6) { return 0; }
 API(int32_t) POS_ImageProcessorObject_UpdateLiveAction_8i(PO_ImageProcessor* p, int32_t n, int32_t v1, int32_t v2, int32_t v3, int32_t v4, int32_t v5, int32_t v6, int32_t v7, int32_t v8) { return 0; }
 API(int32_t) POS_ImageProcessorObject_UpdateLiveAction_3f(PO_ImageProcessor* p, int32_t n, double f1, double f2, double f3) { return 0; }
 API(int32_t) POS_ImageProcessorObject_UpdateLiveAction_2i_1b(PO_ImageProcessor* p, int32_t n, int32_t v1, int32_t v2, BOOL32 b1) { return 0; }
 API(int32_t) POS_ImageProcessorObject_UpdateLiveAction_3i_1b(PO_ImageProcessor* p, int32_t n, int32_t v1, int32_t v2, int32_t v3, BOOL32 b1) { return 0; }
 API(int32_t) POS_ImageProcessorObject_UpdateLiveAction_1i_1s(PO_ImageProcessor* p, int32_t v1, const po_char16* s) { return 0; }
-API(int32_t) POS_ImageProcessorObject_EndLiveAction(PO_ImageProcessor* p, BOOL32 bAdd) { WITH_PROC(int32_t, 0, if (bAdd) touch(ip)) }
+API(int32_t) POS_ImageProcessorObject_EndLiveAction(PO_ImageProcessor* p, BOOL32 bAdd) { WITH_PROC(int32_t, 0, ip->live = 0; if (bAdd) touch(ip)) }
 
 /* red eye: the scan finds nothing; circles added by hand are kept until EndInit */
 API(int32_t) POS_ImageProcessorObject_RedEye_Init(PO_ImageProcessor* p) { WITH_PROC(int32_t, 0, ip->ncircles = 0) }
