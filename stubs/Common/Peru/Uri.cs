@@ -13,14 +13,14 @@ namespace Peru
             m_sUri = s ?? string.Empty;
         }
 
-        /// <summary>The last segment of the URI: the file or folder name.</summary>
+        /// <summary>The last segment of the URI, unescaped: the file or folder name.</summary>
         public string Filename
         {
             get
             {
                 string s = m_sUri.TrimEnd('/', '\\');
                 int nPos = s.LastIndexOfAny(new[] { '/', '\\' });
-                return nPos < 0 ? s : s.Substring(nPos + 1);
+                return global::System.Uri.UnescapeDataString(nPos < 0 ? s : s.Substring(nPos + 1));
             }
         }
 
@@ -40,11 +40,12 @@ namespace Peru
             }
         }
 
-        public bool IsBaseOf(global::System.Uri other)
+        /// <summary>True if other lies in this folder or below it (a folder URI ends in "/").</summary>
+        public bool IsBaseOf(Uri other)
         {
             if (other == null)
                 return false;
-            return new global::System.Uri(m_sUri).IsBaseOf(other);
+            return new global::System.Uri(m_sUri).IsBaseOf(new global::System.Uri(other.m_sUri));
         }
 
         public override string ToString()
@@ -59,7 +60,7 @@ namespace Peru
 
         public override int GetHashCode()
         {
-            return StringComparer.OrdinalIgnoreCase.GetHashCode(m_sUri);
+            return global::System.StringComparer.OrdinalIgnoreCase.GetHashCode(m_sUri);
         }
     }
 }
