@@ -8,14 +8,9 @@ using System.Windows.Media.Imaging;
 using Photooptimizer.Dialogs;
 using Photooptimizer.Interop.classes;
 using Photooptimizer.classes;
-using Polaris.Interop.LibraryManager;
 using System.Windows.Threading;
-using AD.ETW;
-using DorbeLix.Interop;
-using AxPortalLib;
-using LangID2.Interop;
+using Ash_Lang2.Interop;
 using Peru;
-using PortalLib;
 using Uri = Peru.Uri;
 
 namespace Photooptimizer

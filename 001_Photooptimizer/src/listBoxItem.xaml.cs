@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using Photooptimizer.classes;
 using System.Windows.Media.Imaging;
 using System.Windows.Media.Effects;
-using Interopt = Interop.Peru;
 using Common.Logging.Interfaces;
 using Common.Logging.Classes;
 using Photooptimizer.classes.translation;

@@ -1,5 +1,4 @@
 using Common.Logging.Classes;
-using Common.UI.Controls;
 using Photooptimizer.classes.utils;
 using Photooptimizer.Dialogs;
 using Photooptimizer.Interfaces;
@@ -18,7 +17,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using Ash_Lang2.Interop;
-using Xceed.Wpf.Toolkit.Zoombox;
 
 namespace Photooptimizer.classes
 {

@@ -5,7 +5,6 @@ using System.Xml.Serialization;
 using Photooptimizer.Dialogs.Upload;
 using Photooptimizer.Interop.classes;
 using System.Windows;
-using Portal.Flickr;
 using Portal;
 using Portal.Picasa;
 using Portal.Facebook;
