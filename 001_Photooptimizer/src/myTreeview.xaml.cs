@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Photooptimizer.classes;
 using Photooptimizer.classes.utils;
+using Uri = Peru.Uri;
 using System.Windows.Markup;
 using System.Windows.Threading;
 using System.Collections.Generic;

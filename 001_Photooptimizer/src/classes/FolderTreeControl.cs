@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using Common.Logging.Interfaces;
 using Common.Logging.Classes;
 using Peru;
+using Uri = Peru.Uri;
 
 using Photooptimizer.Interop.classes;
 using Photooptimizer.classes.utils;

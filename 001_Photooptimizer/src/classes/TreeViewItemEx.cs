@@ -13,6 +13,7 @@ using Common.Logging.Interfaces;
 using Common.Logging.Classes;
 using System.Threading;
 using Peru;
+using Uri = Peru.Uri;
 
 namespace Photooptimizer.classes
 {
