@@ -541,6 +541,53 @@ namespace Photooptimizer
             propertyChanged("UserToolCtrlActualWidth");
         }
 
+        #region Settings
+
+        /// <summary>
+        /// The main window; the constructor sets it.
+        /// </summary>
+        public static MainWindow Instance { get; private set; }
+
+        public int LoadInt(string sName, int nDefault)
+        {
+            return PoApp.Instance.LoadInt(sName, nDefault);
+        }
+
+        public void StoreInt(string sName, int nValue)
+        {
+            PoApp.Instance.StoreInt(sName, nValue);
+        }
+
+        public long LoadInt64(string sName, long nDefault)
+        {
+            return PoApp.Instance.LoadInt64(sName, nDefault);
+        }
+
+        public void StoreInt64(string sName, long nValue)
+        {
+            PoApp.Instance.StoreInt64(sName, nValue);
+        }
+
+        public string LoadString(string sName, string sDefault)
+        {
+            return PoApp.Instance.LoadString(sName, sDefault);
+        }
+
+        public void StoreString(string sName, string sValue)
+        {
+            PoApp.Instance.StoreString(sName, sValue);
+        }
+
+        /// <summary>
+        /// Stored as 1 or 0 and read back with LoadInt(...) != 0; an unset checkbox stores 0.
+        /// </summary>
+        public void StoreBool(string sName, bool? bValue)
+        {
+            StoreInt(sName, bValue == true ? 1 : 0);
+        }
+
+        #endregion
+
         
         
         #region Language & Help
