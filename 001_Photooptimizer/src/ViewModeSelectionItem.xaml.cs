@@ -54,7 +54,7 @@ namespace Photooptimizer
 
         private void InitIcon()
         {
-            if (m_MainCommand != MainCommands.nothing)
+            if (m_MainCommand != MainCommands.none)
             {
                 //Set overlay images
                 var swe = Assembly.GetExecutingAssembly().FullName;
@@ -77,7 +77,7 @@ namespace Photooptimizer
             }
             else
             {
-                // For "nothing" only the icon is cleared. The label keeps whatever text it had
+                // For "none" only the icon is cleared. The label keeps whatever text it had
                 // before.
                 icon.Source = null;
             }

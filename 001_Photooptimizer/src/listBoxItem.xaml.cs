@@ -38,7 +38,7 @@ namespace Photooptimizer
         /// </summary>
         private void InitIcon()
         {
-            if (m_MainCommand != MainCommands.nothing)
+            if (m_MainCommand != MainCommands.none)
             {
                 // A failure while loading the image or the translation is logged, and the item is
                 // left blank instead of the exception escaping the MainCommand setter.

@@ -59,7 +59,7 @@ namespace Photooptimizer
         /// </summary>
         private void InitIcon()
         {
-            if (m_MainCommand != MainCommands.nothing)
+            if (m_MainCommand != MainCommands.none)
             {
                 try
                 {

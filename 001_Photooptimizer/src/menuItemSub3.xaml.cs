@@ -9,7 +9,7 @@ namespace Photooptimizer
     public partial class menuItemSub3 : System.Windows.Controls.UserControl
     {
         /// <summary>
-        /// Defaults to the first enum member until set; InitIcon treats MC_NONE as "no icon".
+        /// Defaults to the first enum member until set; InitIcon treats none as "no icon".
         /// </summary>
         private Photooptimizer.classes.MainCommands m_MainCommand;
 
@@ -73,7 +73,7 @@ namespace Photooptimizer
         /// </summary>
         private void InitIcon()
         {
-            if (m_MainCommand != classes.MainCommands.MC_NONE)
+            if (m_MainCommand != classes.MainCommands.none)
             {
                 String slink = "Resources/menu_" + m_MainCommand.ToString() + ".png";
                 icon.Source = new BitmapImage(new Uri(@slink, UriKind.Relative));
@@ -99,7 +99,7 @@ namespace Photooptimizer
 
         private void userControl_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            // Fires even when the command is MC_NONE; MainWindow decides what that means.
+            // Fires even when the command is none; MainWindow decides what that means.
             MainWindow.Instance.HandleMainCommands(m_MainCommand);
         }
 

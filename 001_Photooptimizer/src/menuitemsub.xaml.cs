@@ -73,7 +73,7 @@ namespace Photooptimizer
         /// </summary>
         private void InitIcon()
         {            
-            if (!(MainCommands.undefined).Equals(m_MainCommand))
+            if (!(MainCommands.none).Equals(m_MainCommand))
             {
                 String resourceUri = common.getResourceUriDpiDepencent("menu_" + m_MainCommand.ToString() + ".png", this);
                 icon.Source = new BitmapImage(new Uri(resourceUri, UriKind.Relative));

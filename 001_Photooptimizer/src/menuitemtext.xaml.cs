@@ -24,7 +24,7 @@ namespace Photooptimizer
         
         /// <summary>
         /// Yellow picks the highlighted style, with a special one for autooptimize; otherwise
-        /// selectall and unselect get the small dark grey style.
+        /// selectall and unselectall get the small dark grey style.
         /// </summary>
         private void InitIcon()
         {
@@ -44,7 +44,7 @@ namespace Photooptimizer
                 switch (MainCommand)
                 {
                     case MainCommands.selectall:
-                    case MainCommands.unselect:
+                    case MainCommands.unselectall:
                         button.Style = this.FindResource("DarkGreyButtonStyleSmall") as Style;
                         break;
                     default:
@@ -80,7 +80,7 @@ namespace Photooptimizer
             {
                 m_MainCommand = value;
                 // An undefined command leaves the button blank and unbound.
-                if (!(MainCommands.undefined).Equals(m_MainCommand))
+                if (!(MainCommands.none).Equals(m_MainCommand))
                 {
                     try
                     {

@@ -48,7 +48,7 @@ namespace Photooptimizer.classes
 			m_ListBox = listBox;
 			m_ListBox.PreviewMouseWheel += new MouseWheelEventHandler(m_ListBox_PreviewMouseWheel);
 			m_ListBox.ItemsSource = listBoxItems;
-			m_nSortDirection = MainWindow.Instance.LoadInt(Globals.REG_SORTDIRECTION, 1);
+			m_nSortDirection = MainWindow.Instance.LoadInt(Globals.REG_FILELIST_SORTMETHOD, 1);
 			listBoxItems.CollectionChanged += new NotifyCollectionChangedEventHandler(listBoxItems_CollectionChanged);
 			m_ListBox.AddHandler(ListBoxItem.SelectedEvent, new RoutedEventHandler(ListBoxItemSelected), true);
 			m_ListBox.AddHandler(ListBoxItem.UnselectedEvent, new RoutedEventHandler(ListBoxItemUnSelected), true);
