@@ -6,7 +6,6 @@ using System.Windows.Media.Imaging;
 using System.Windows.Media.Effects;
 using Common.Logging.Interfaces;
 using Common.Logging.Classes;
-using Photooptimizer.classes.translation;
 
 namespace Photooptimizer
 {

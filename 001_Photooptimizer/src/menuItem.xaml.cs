@@ -8,7 +8,6 @@ using System.Windows.Controls;
 using Common.Logging.Interfaces;
 using Common.Logging.Classes;
 using System.ComponentModel;
-using Photooptimizer.classes.translation;
 
 namespace Photooptimizer
 {

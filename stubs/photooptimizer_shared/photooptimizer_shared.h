@@ -44,16 +44,14 @@ typedef struct {
 #pragma pack(pop)
 _Static_assert(sizeof(InteropFeaturesStruct) == 9, "must match Marshal.SizeOf = 9");
 
-/* Command values the stand-in acts on (DoCommand*); every other command changes nothing (0).
- * Only POS_CMD_RESIZE is known from the app (MainWindow_Action.cs, DoCommand_6i with 1 param =
- * max size); the others are this stand-in's choice, to be matched by the managed MainCommands. */
+/* Command values the stand-in acts on (DoCommand*), as Photooptimizer.classes.MainCommands gives
+ * them; every other command changes nothing (0). */
 #define POS_CMD_RESIZE     0x1000000000000810ULL /* 1 param: longest side; 2 params: width, height */
-#define POS_CMD_ROTATE_L   0x1000000000000801ULL /* 90 deg left: sides swap */
-#define POS_CMD_ROTATE_R   0x1000000000000802ULL /* 90 deg right: sides swap */
-#define POS_CMD_ROTATE_180 0x1000000000000803ULL
-#define POS_CMD_MIRROR_H   0x1000000000000804ULL
-#define POS_CMD_MIRROR_V   0x1000000000000805ULL
-#define POS_CMD_ROTATE     0x1000000000000806ULL /* 1 param: degrees; 90/270 swap the sides */
+#define POS_CMD_ROTATE_L   0x1000000000000901ULL /* 90 deg left: sides swap */
+#define POS_CMD_ROTATE_R   0x1000000000000902ULL /* 90 deg right: sides swap */
+#define POS_CMD_MIRROR_H   0x1000000000000903ULL
+#define POS_CMD_MIRROR_V   0x1000000000000904ULL
+#define POS_CMD_ROTATE     0x1000000000000808ULL /* 1 param: degrees; 90/270 swap the sides */
 
 /* The exports are defined with API(ret) in pos_*.c (139 DllImport names + POS_ReleaseObject);
  * only those called across files are declared here. POS_ReleaseObject is the extra export (not

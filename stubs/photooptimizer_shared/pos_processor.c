@@ -22,7 +22,7 @@ static int32_t apply(PO_ImageProcessor* ip, uint64_t cmd, int32_t n, const int32
 {
     int32_t w = ip->w, h = ip->h, r = 0;
     if (cmd == POS_CMD_ROTATE_L || cmd == POS_CMD_ROTATE_R) w = ip->h, h = ip->w, r = 1;
-    else if (cmd == POS_CMD_ROTATE_180 || cmd == POS_CMD_MIRROR_H || cmd == POS_CMD_MIRROR_V) r = 1;
+    else if (cmd == POS_CMD_MIRROR_H || cmd == POS_CMD_MIRROR_V) r = 1;
     else if (cmd == POS_CMD_ROTATE && n >= 1 && v[0] % 360) {
         r = 1;
         if ((v[0] % 180 + 180) % 180 == 90) w = ip->h, h = ip->w;
