@@ -529,7 +529,7 @@ namespace Photooptimizer.classes
                     ImageObject tmp = PoApp.Instance.LoadIcon(iconUri);
                     if (tmp != null)
                     {
-                        _icon = new PeruBitmapSource(tmp);
+                        _icon = new ImageProcessorBitmapSource(tmp);
                     }
                     else
                     {

@@ -9,18 +9,20 @@ using System.Runtime.InteropServices;
 namespace Photooptimizer.classes
 {
     /// <summary>
-    /// Exposes a native image buffer to WPF as 32-bit BGRA at 96 DPI without copying it up front.
+    /// Exposes a native image buffer to WPF as 32-bit BGRA at 96 DPI without copying it up front,
+    /// or a copy of an image processor's picture taken at creation.
     /// </summary>
-    class PeruBitmapSource : BitmapSource
+    class ImageProcessorBitmapSource : BitmapSource
     {
-        private Photooptimizer.Interop.classes.PO_ImageObject m_peruImage = null;
+        private Photooptimizer.Interop.classes.ImageObject m_peruImage = null;
+        private byte[] m_Pixels = null;
         private int m_ImageWidth = 0;
         private int m_ImageHeight = 0;
 
         /// <summary>
         /// A null image yields a 0x0 source whose CopyPixels does nothing.
         /// </summary>
-        public PeruBitmapSource(Photooptimizer.Interop.classes.PO_ImageObject image)
+        public ImageProcessorBitmapSource(Photooptimizer.Interop.classes.ImageObject image)
         {
             if (image == null)
             {
@@ -40,7 +42,28 @@ namespace Photooptimizer.classes
             this.Freeze();
         }
 
-        ~PeruBitmapSource()
+        /// <summary>
+        /// The processor fills a buffer of this source with the image of nImageType scaled to
+        /// nWidth x nHeight; later changes of the processor do not reach it.
+        /// </summary>
+        public ImageProcessorBitmapSource(Photooptimizer.Interop.classes.PO_ImageProcessorObject imageProcessor, int nImageType, int nWidth, int nHeight)
+        {
+            m_ImageWidth = nWidth;
+            m_ImageHeight = nHeight;
+            m_Pixels = new byte[nWidth * nHeight * 4];
+            GCHandle handle = GCHandle.Alloc(m_Pixels, GCHandleType.Pinned);
+            try
+            {
+                imageProcessor.PutImageInBuffer(nImageType, handle.AddrOfPinnedObject(), m_Pixels.Length, nWidth, nHeight);
+            }
+            finally
+            {
+                handle.Free();
+            }
+            this.Freeze();
+        }
+
+        ~ImageProcessorBitmapSource()
         {
 
         }
@@ -51,6 +74,7 @@ namespace Photooptimizer.classes
         /// </summary>
         public void DisposeImage()
         {
+            m_Pixels = null;
             if (m_peruImage == null)
             {
                 return;
@@ -78,7 +102,7 @@ namespace Photooptimizer.classes
         {
             // Clones share the same native image, so disposing one leaves the others reading freed
             // memory.
-            return new PeruBitmapSource(m_peruImage);
+            return new ImageProcessorBitmapSource(m_peruImage);
         }
 
         public override System.Windows.Media.PixelFormat Format
@@ -117,22 +141,24 @@ namespace Photooptimizer.classes
 
         public override void CopyPixels(System.Windows.Int32Rect sourceRect, System.Array pixels, int stride, int offset)
         {
-            if (m_peruImage == null)
+            if (m_peruImage == null && m_Pixels == null)
             {
                 return;
             }
 
-            IntPtr ptr = m_peruImage.GetBuffer();
+            IntPtr ptr = (m_peruImage != null) ? m_peruImage.GetBuffer() : IntPtr.Zero;
             // Start byte of the rect at four bytes per pixel, e.g. X=2, Y=1, width 100 gives
             // 1*100*4+2*4 = 408.
-            int nOffset = sourceRect.Y * (int)m_peruImage.GetWidth() * 4 + sourceRect.X * 4;
+            int nOffset = sourceRect.Y * m_ImageWidth * 4 + sourceRect.X * 4;
             int nBase = offset;
             int nIterationSize = sourceRect.Width * 4;
             for (int i = 0; i < sourceRect.Height; i++)
             {
-                // Pointer math uses ToInt32, so the buffer address must fit in 32 bits; pixels
-                // must be a byte array.
-                Marshal.Copy(new IntPtr(ptr.ToInt32() + nOffset), (byte[])pixels, nBase, nIterationSize);
+                // Offsets are in bytes; for the native buffer pixels must be a byte array.
+                if (m_Pixels != null)
+                    Buffer.BlockCopy(m_Pixels, nOffset, pixels, nBase, nIterationSize);
+                else
+                    Marshal.Copy(IntPtr.Add(ptr, nOffset), (byte[])pixels, nBase, nIterationSize);
                 // Advances one full source row, 4 bytes per pixel, while the destination advances
                 // by the caller's stride.
                 nOffset += m_ImageWidth * (32 / 8);
@@ -142,6 +168,7 @@ namespace Photooptimizer.classes
 
         public override void CopyPixels(Array pixels, int stride, int offset)
         {
+            CopyPixels(new System.Windows.Int32Rect(0, 0, m_ImageWidth, m_ImageHeight), pixels, stride, offset);
         }
 
         public override void CopyPixels(System.Windows.Int32Rect sourceRect, System.IntPtr buffer, int bufferSize, int stride)
