@@ -247,6 +247,45 @@ namespace Photooptimizer
             }
         }
 
+        /// <summary>
+        /// Back to the plain view of the edited image, so the result of a direct command is seen
+        /// whole.
+        /// </summary>
+        private void handleResetViewMode()
+        {
+            mainView.SetViewMode(MainCommands.viewmode_single);
+            viewModeSelectorCtrl.SetViewMode(MainCommands.viewmode_single);
+        }
+
+        private WindowState m_NormalWindowState = WindowState.Normal;
+        private WindowStyle m_NormalWindowStyle = WindowStyle.SingleBorderWindow;
+
+        /// <summary>
+        /// Full screen is a maximized window without border; normalscreenbutton is shown to leave
+        /// it again.
+        /// </summary>
+        private void fullscreenbutton_Click(object sender, RoutedEventArgs e)
+        {
+            m_NormalWindowState = WindowState;
+            m_NormalWindowStyle = WindowStyle;
+            // Normal first, so the maximized window without border also covers the task bar.
+            WindowState = WindowState.Normal;
+            WindowStyle = WindowStyle.None;
+            WindowState = WindowState.Maximized;
+            fullscreenbutton.Visibility = Visibility.Collapsed;
+            normalscreenbutton.Visibility = Visibility.Visible;
+            HandleUpdateEnable();
+        }
+
+        private void normalscreenbutton_Click(object sender, RoutedEventArgs e)
+        {
+            WindowStyle = m_NormalWindowStyle;
+            WindowState = m_NormalWindowState;
+            normalscreenbutton.Visibility = Visibility.Collapsed;
+            fullscreenbutton.Visibility = Visibility.Visible;
+            HandleUpdateEnable();
+        }
+
         private void doMainCommand(MainCommands command)
         {
             handleDoMainCommand(command);

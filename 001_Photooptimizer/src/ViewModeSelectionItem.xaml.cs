@@ -57,8 +57,8 @@ namespace Photooptimizer
             if (m_MainCommand != MainCommands.nothing)
             {
                 //Set overlay images
-                var swe = Assembly.GetExecutingAssembly().FullName;
-                // The pack URI carries the executing assembly's full name, so the overlay images
+                var swe = Assembly.GetExecutingAssembly().GetName().Name;
+                // The pack URI carries the executing assembly's short name, so the overlay images
                 // come from this assembly's resources.
                 hoveroverlay.ImageSource = new BitmapImage(new Uri("pack://application:,,,/" + swe + ";component/Resources/view_modes_hover.png"));
                 clickoverlay.ImageSource = new BitmapImage(new Uri("pack://application:,,,/" + swe + ";component/Resources/view_modes_click.png"));
