@@ -281,6 +281,17 @@ namespace Photooptimizer
             zoomControl.Init(mainView);
 
         }
+
+        /// <summary>
+        /// Darkens the view while a tool's result is applied or dropped. Switched on, it is drawn
+        /// before the work that follows on this thread starts.
+        /// </summary>
+        private void HandleDarkenEffect(bool bOn)
+        {
+            viemodedarkenrect.Visibility = (bOn ? Visibility.Visible : Visibility.Hidden);
+            if (bOn)
+                Dispatcher.Invoke(DispatcherPriority.Render, new Action(() => { }));
+        }
         
         /// <summary>
         /// m_bBlockSelectionChange suppresses the per-item SelectionChanged handling while
