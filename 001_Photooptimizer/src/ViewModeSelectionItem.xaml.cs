@@ -8,7 +8,6 @@ using System.Windows.Media.Effects;
 using System.Windows.Media.Animation;
 using System.Reflection;
 using System.Windows.Media;
-using Photooptimizer.classes.translation;
 
 namespace Photooptimizer
 {
