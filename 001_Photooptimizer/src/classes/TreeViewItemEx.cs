@@ -530,7 +530,7 @@ namespace Photooptimizer.classes
                     PO_ImageObject tmp = PoApp.Instance.LoadIcon(iconUri);
                     if (tmp != null)
                     {
-                        _icon = new PeruBitmapSource(tmp);
+                        _icon = new ImageProcessorBitmapSource(tmp);
                     }
                     else
                     {
