@@ -110,6 +110,9 @@ namespace Photooptimizer.classes
         fullscreen = 0x400000000000004F,
         normalscreen = 0x4000000000000050,
         refresh = 0x4000000000000051,
+        viewmode_single = 0x4000000000000459,
+        viewmode_sidebyside = 0x400000000000045A,
+        viewmode_topbottom = 0x400000000000045B,
 
         // program and help
         settings = 0x5000000000000052,
