@@ -41,15 +41,14 @@ namespace Photooptimizer.Tests.App
             Assert.True(Has(sendReport, Globals.ainetprefix));
             Assert.False(Has(sendReport, Globals.directCommandprefix));
             Assert.False(Has(sendReport, Globals.viewModePrefix));
-            MainCommands viewMode = (MainCommands)(Globals.viewModePrefix + 1);
+            MainCommands viewMode = MainCommands.viewmode_sidebyside;
             Assert.True(Has(viewMode, Globals.viewModePrefix));
             Assert.False(Has(viewMode, Globals.ainetprefix));
             Assert.False(Has(viewMode, Globals.directCommandprefix));
-            // no named command is taken for an internet item or a view mode
+            // no named command is taken for an internet item
             foreach (MainCommands command in Enum.GetValues(typeof(MainCommands)))
             {
                 Assert.False(Has(command, Globals.ainetprefix), command.ToString());
-                Assert.False(Has(command, Globals.viewModePrefix), command.ToString());
             }
         }
 
