@@ -322,6 +322,44 @@ namespace Photooptimizer
         }
 
         /// <summary>
+        /// Releases the shown image and the multi-picture view's pictures.
+        /// </summary>
+        private void clearImages()
+        {
+            deleteActualImageObject(true);
+            multiPictureViewer.ClearAll();
+        }
+
+        /// <summary>
+        /// Before the shown image is left: when it has unsaved changes the user is asked whether to
+        /// save them. Yes saves them; No discards them with the image. Returns false only when the
+        /// save fails, so the caller stays on the image.
+        /// </summary>
+        private bool ensureChangesSaved()
+        {
+            if (!HasUnsavedChanges())
+            {
+                return true;
+            }
+            string caption = Lang._("Photooptimizer.Mainwindow.SaveChanges.Caption", "Save changes");
+            string msg = Lang._("Photooptimizer.Mainwindow.SaveChanges.Message", "The image has been changed. Do you want to save the changes?");
+            if (!new POMessagebox(caption, msg, POMessagebox.MessageImage.Information, POMessagebox.MessageButton.YesNo, "").HandleShowModal())
+            {
+                deleteActualImageObject(true);
+                return true;
+            }
+            int nResult = 0;
+            m_ActualImageProcessor.saveChanges(ref nResult);
+            if (nResult != 0)
+            {
+                string errtxt = Lang._("Photooptimizer.Mainwindow.SaveChanges.Error", "The changes could not be saved.");
+                new POMessagebox(caption, errtxt, POMessagebox.MessageImage.Information, POMessagebox.MessageButton.OK, "").HandleShowModal();
+                return false;
+            }
+            return true;
+        }
+
+        /// <summary>
         /// Switches between the single-image view and the multi-picture viewer. Returns without
         /// changes when the file list is missing or ensureChangesSaved declines.
         /// </summary>
@@ -408,6 +446,81 @@ namespace Photooptimizer
             FileListStateControl.SelectButtonsIsEnabeld(m_fileListBox.GetItemCount() > 0);
         }
 
+        /// <summary>
+        /// The list's items or selection changed, so the commands' enabled states follow them.
+        /// </summary>
+        private void m_fileListBox_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
+        {
+            UpdateUsability();
+            HandleUpdateEnable();
+        }
+
+        private FolderTreeControl m_FolderTreeControl;
+        private CBreadCrumbManager m_BreadCrumbManager;
+
+        /// <summary>
+        /// A folder was picked in the tree or in the breadcrumb. A breadcrumb pick is selected in the
+        /// tree first, which reports it here again. The breadcrumb then shows the folder's path and
+        /// the list is filled with the folder's images.
+        /// </summary>
+        public void onTreenodeSelected(TreeViewItemEx item)
+        {
+            if (item == null || item.uri == null || m_fileListBox == null) { return; }
+            if (!item.uri.Equals(m_FolderTreeControl.GetSelectedFolder()) && m_FolderTreeControl.SelectTreeNode(item))
+            {
+                return;
+            }
+            m_BreadCrumbManager.SetCurrentFolderUri(item);
+            PoApp.Instance.SetCurrentFolderUri(item.uri);
+            m_fileListBox.BreakLoading();
+            ((IFileListBox)m_fileListBox).ClearFileList();
+            m_fileListBox.AddFolder(Pathes.UriToNativePath(item.uri), m_bAllowedAddSubfolder);
+        }
+
+        /// <summary>
+        /// Makes the folder of uri (a file's folder for a file) the current one: the tree selects
+        /// it, which fills the list.
+        /// </summary>
+        private void setCurrentFolderUri(Uri uri)
+        {
+            m_FolderTreeControl.SelectFolder(uri);
+        }
+
+        public void onStartFileListBoxProgressIndicator()
+        {
+            ShowMainProgress(true, ProgressBarMode.none, true);
+        }
+
+        public void onFileListViewFillCompleted(int nFileCount)
+        {
+            ShowMainProgress(false, ProgressBarMode.none, true);
+            UpdateUsability();
+            HandleUpdateEnable();
+        }
+
+        public bool GuessCanHandleFile(Uri uri)
+        {
+            return PoApp.Instance.GuessCanHandleFile(uri);
+        }
+
+        public BitmapSource LoadThumbnail(Uri uri, int nMaxSize, ref int nError)
+        {
+            return PoApp.Instance.LoadThumbnail(uri, nMaxSize, ref nError);
+        }
+
+        public string GetSupportedFileExtensionsLoad()
+        {
+            return PoApp.Instance.GetSupportedFileExtensionsLoad();
+        }
+
+        /// <summary>
+        /// Null when no resource has the key.
+        /// </summary>
+        public object loadResource(string sKey)
+        {
+            return TryFindResource(sKey);
+        }
+
         private void HandleUpdload(UploadWizardRunner.UploadType uploadType)
 		{
 			if (m_fileListBox == null) { return; }
@@ -464,6 +577,17 @@ namespace Photooptimizer
                 }
             }
 		}
+
+        /// <summary>
+        /// Empties the list and stops its watchers; the emptied selection releases the shown image.
+        /// </summary>
+        private void HandleClearImageList()
+        {
+            if (m_fileListBox == null) { return; }
+            ((IFileListBox)m_fileListBox).ClearFileList();
+            UpdateSelectionChange();
+            UpdateUsability();
+        }
 
         private void handleOpenEffectsFolderDialog()
         {
@@ -615,7 +739,7 @@ namespace Photooptimizer
             Uri createdUri = null;
 
 			// File watchers are paused so writing the copy is not picked up as an outside change.
-			// They are re-enabled for the new file only when a file was created.
+			// They are re-enabled on every path; only a created file is added to the list.
 			DisableFileWatchers();
 			if(saveDlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 			{
@@ -623,6 +747,7 @@ namespace Photooptimizer
                 // dropped.
                 if (m_ActualImageProcessor == null)
                 {
+                    EnableFileWatchersByCreatedUri(null);
                     return;
                 }
                 createdUri = Pathes.NativePathToUri(saveDlg.FileName);
@@ -656,15 +781,89 @@ namespace Photooptimizer
                     string errtxt = Lang._("Photooptimizer.Mainwindow.SaveAsReadOnly.text", "The file '%NAME%' cannot be saved because it is on a read-only medium. \n\nPlease save to another location.");
                     errtxt = errtxt.Replace("%NAME%", createdUri.Filename);
                     string caption = Lang._("Photooptimizer.Mainwindow.SaveAsReadOnly.title", "Cannot save");
-                    // Clearing createdUri keeps the file watchers from being enabled for a file
-                    // that was not written.
+                    // Clearing createdUri keeps a file that was not written out of the list.
                     createdUri = null;
                     new POMessagebox(caption, errtxt, POMessagebox.MessageImage.Information, POMessagebox.MessageButton.OK, "").HandleShowModal();
                 }
 			}
-			if (createdUri != null)
+			EnableFileWatchersByCreatedUri(createdUri);
+		}
+
+		/// <summary>
+		/// Stops the list's file watchers while the program itself writes a file.
+		/// </summary>
+		private void DisableFileWatchers()
+		{
+			if (m_fileListBox != null)
 			{
-				EnableFileWatchersByCreatedUri(createdUri);
+				m_fileListBox.DisableWatchers();
+			}
+		}
+
+		/// <summary>
+		/// Starts the watchers again and adds the file written meanwhile to the list when it lies in
+		/// a listed folder. A null uri only starts the watchers.
+		/// </summary>
+		private void EnableFileWatchersByCreatedUri(Uri createdUri)
+		{
+			if (m_fileListBox != null)
+			{
+				m_fileListBox.EnableWatchers();
+				m_fileListBox.HandleFileCreated(createdUri);
+			}
+		}
+
+		/// <summary>
+		/// Starts the watchers again and reloads the thumbnail of the file changed meanwhile.
+		/// </summary>
+		private void EnableFileWatchersByChangedUri(Uri changedUri)
+		{
+			if (m_fileListBox != null)
+			{
+				m_fileListBox.EnableWatchers();
+				m_fileListBox.HandleFileChanged(changedUri);
+			}
+		}
+
+		private void HandleBrowseActiveFolder()
+		{
+			System.Windows.Forms.FolderBrowserDialog folderDlg = new System.Windows.Forms.FolderBrowserDialog();
+			Uri folder = m_FolderTreeControl.GetSelectedFolder();
+			if (folder != null)
+			{
+				folderDlg.SelectedPath = Pathes.UriToNativePath(folder);
+			}
+			if (folderDlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+			{
+				// Selecting the folder in the tree fills the list through onTreenodeSelected.
+				m_FolderTreeControl.SelectFolder(Pathes.NativePathToUri(folderDlg.SelectedPath));
+			}
+		}
+
+		/// <summary>
+		/// The list then holds just the opened files; the first one is selected and loaded.
+		/// </summary>
+		private void HandleBrowseFile()
+		{
+			if (m_fileListBox == null) { return; }
+			System.Windows.Forms.OpenFileDialog openDlg = new System.Windows.Forms.OpenFileDialog();
+			openDlg.Filter = GetSupportedFileExtensionsLoad();
+			openDlg.Multiselect = true;
+			Uri folder = m_FolderTreeControl.GetSelectedFolder();
+			if (folder != null)
+			{
+				openDlg.InitialDirectory = Pathes.UriToNativePath(folder);
+			}
+			if (openDlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+			{
+				List<Uri> files = new List<Uri>();
+				foreach (string sFile in openDlg.FileNames)
+				{
+					files.Add(Pathes.NativePathToUri(sFile));
+				}
+				m_fileListBox.BreakLoading();
+				((IFileListBox)m_fileListBox).ClearFileList();
+				m_fileListBox.AddFiles(files);
 			}
 		}
 

@@ -698,5 +698,19 @@ namespace Photooptimizer
 
             m_fileListBox.SelectItem(index, true);
         }
+
+        /// <summary>
+        /// Redraws the image and the list's thumbnails and updates the commands' states. The folder
+        /// is not read again: the file watchers keep the list in step with the disk.
+        /// </summary>
+        private void HandleForceRefresh()
+        {
+            if (m_fileListBox != null)
+            {
+                m_fileListBox.HandleUpdateItemSizes();
+            }
+            mainView.InvalidateVisual();
+            HandleUpdateEnable();
+        }
     }
 }

@@ -4,10 +4,8 @@ using System.Windows.Controls;
 using Photooptimizer.classes;
 using System.Windows.Media.Imaging;
 using System.Windows.Media.Effects;
-using Interopt = Interop.Peru;
 using Common.Logging.Interfaces;
 using Common.Logging.Classes;
-using Photooptimizer.classes.translation;
 
 namespace Photooptimizer
 {
@@ -38,7 +36,7 @@ namespace Photooptimizer
         /// </summary>
         private void InitIcon()
         {
-            if (m_MainCommand != MainCommands.nothing)
+            if (m_MainCommand != MainCommands.none)
             {
                 // A failure while loading the image or the translation is logged, and the item is
                 // left blank instead of the exception escaping the MainCommand setter.

@@ -7,6 +7,7 @@ using System.Windows.Markup;
 using System.Windows.Threading;
 using System.Collections.Generic;
 using System.Collections;
+using Uri = Peru.Uri;
 
 namespace Photooptimizer
 {

@@ -1,8 +1,7 @@
 using Common.Logging.Classes;
-using Common.UI.Controls;
 using Photooptimizer.classes.utils;
 using Photooptimizer.Dialogs;
-using Photooptimizer.Interfaces;
+using Photooptimizer.Interop.classes;
 using Peru;
 using System;
 using System.Collections.Generic;
@@ -18,7 +17,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using Ash_Lang2.Interop;
-using Xceed.Wpf.Toolkit.Zoombox;
 
 namespace Photooptimizer.classes
 {
@@ -371,6 +369,7 @@ namespace Photooptimizer.classes
 				lock (m_WatcherLock)
 				{
 					DisableWatchers();
+					m_aWatchedDirectories.Clear();
 				}
 				lock (m_ListLock)
 				{
@@ -628,6 +627,9 @@ namespace Photooptimizer.classes
                         this.m_ListBox.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(
                             delegate ()
                             {
+                                // The duplicate guard follows the new name.
+                                fileListDictionary.Remove(item.uri);
+                                fileListDictionary[newUri] = item.Index;
                                 item.uri = newUri;
                                 bFound = true;
                             }
@@ -771,12 +773,13 @@ namespace Photooptimizer.classes
 			{
 				return -1;
 			}
-			// When the first item is selected, the first unselected item is the best fit;
-			// otherwise it is the item just before the first selected one, or -1 when none is
-			// selected.
+			// When the first item is selected, the first unselected item is the best fit; every item
+			// before it is selected, so once the selected items are removed it is at index 0.
+			// Otherwise it is the item just before the first selected one, which keeps its index,
+			// or -1 when none is selected.
 			if (((PreviewItem)m_ListBox.Items[0]).Selected == true)
 			{
-				return GetFirstUnselectedItemId();
+				return (GetFirstUnselectedItemId() < 0) ? -1 : 0;
 			}
 			for (int i = 1; i < m_ListBox.Items.Count; i++)
 			{

@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using Common.Logging.Interfaces;
 using Common.Logging.Classes;
 using Peru;
+using Uri = Peru.Uri;
 
 using Photooptimizer.Interop.classes;
 using Photooptimizer.classes.utils;
@@ -98,7 +99,7 @@ namespace Photooptimizer.classes {
             if (ItemEx == null)  //not found? return
                 return;
 
-            ((IMainWindow)MainWindow.Instance).onTreeViewItemSelected(ItemEx); //inform the main what was selected.
+            MainWindow.Instance.onTreenodeSelected(ItemEx); //inform the main what was selected.
 
  		}
 
@@ -191,7 +192,7 @@ namespace Photooptimizer.classes {
             m_TreeView.FindItemWithUri(uri, out TreeItem);  //search the tree item, is done with helper method that recurses thourgh the tree
             if (TreeItem != null) //if found:
             {
-                TreeItem.IsSelected = true;  //select the tree folder, this will trigger the onTreeViewItemSelected() method of the main window.
+                TreeItem.IsSelected = true;  //select the tree folder, this will trigger the onTreenodeSelected() method of the main window.
                 m_TreeView.TreeView.UpdateLayout();
                 TreeItem.BringIntoView();  //and bring it into view! (the treeview might scroll in that case). 
             }

@@ -1,5 +1,3 @@
-using Common.FilesystemTreeview;
-
 namespace Photooptimizer.classes
 {
     /// <summary>

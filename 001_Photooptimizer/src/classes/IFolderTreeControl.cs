@@ -1,5 +1,6 @@
 using System;
 using Peru;
+using Uri = Peru.Uri;
 using Common.Logging.Interfaces;
 using Common.Logging.Classes;
 using Photooptimizer.Interop.classes;

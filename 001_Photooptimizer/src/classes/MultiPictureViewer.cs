@@ -85,6 +85,42 @@ namespace Photooptimizer.classes
             this.InvalidateVisual();
         }
 
+        /// <summary>
+        /// Shows a new selection with a new scatter.
+        /// </summary>
+        public void setMultipictureBitmaps(List<BitmapSource> images, List<Peru.Uri> uris)
+        {
+            InitNewSeed(Environment.TickCount);
+            refreshMultipictureBitmaps(images, uris);
+        }
+
+        /// <summary>
+        /// Shows the list's thumbnails again in the same scatter. A file without a thumbnail is
+        /// left out.
+        /// </summary>
+        public void refreshMultipictureBitmaps(List<BitmapSource> images, List<Peru.Uri> uris)
+        {
+            SetImageSources(images);
+        }
+
+        public void ClearAll()
+        {
+            Clear();
+            this.InvalidateVisual();
+        }
+
+        public int Count()
+        {
+            return m_Images.Count;
+        }
+
+        /// <summary>
+        /// The thumbnails are loaded on the calling thread, so no loading thread is left to stop.
+        /// </summary>
+        public void CancelThreads()
+        {
+        }
+
         protected override void OnRender(DrawingContext dc)
         {
             base.OnRender(dc);

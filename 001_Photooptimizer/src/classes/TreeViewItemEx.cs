@@ -13,6 +13,7 @@ using Common.Logging.Interfaces;
 using Common.Logging.Classes;
 using System.Threading;
 using Peru;
+using Uri = Peru.Uri;
 
 namespace Photooptimizer.classes
 {
@@ -526,10 +527,12 @@ namespace Photooptimizer.classes
                 // thread.
                 if (_icon == null)
                 {
-                    ImageObject tmp = PoApp.Instance.LoadIcon(iconUri);
+                    // The icon file is loaded like a thumbnail, at the tree's icon size.
+                    int nError = 0;
+                    ImageSource tmp = PoApp.Instance.LoadThumbnail(iconUri, 16, ref nError);
                     if (tmp != null)
                     {
-                        _icon = new PeruBitmapSource(tmp);
+                        _icon = tmp;
                     }
                     else
                     {
