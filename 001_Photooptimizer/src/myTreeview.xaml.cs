@@ -8,7 +8,6 @@ using System.Windows.Markup;
 using System.Windows.Threading;
 using System.Collections.Generic;
 using System.Collections;
-using Uri = Peru.Uri;
 
 namespace Photooptimizer
 {

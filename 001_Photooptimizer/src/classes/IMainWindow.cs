@@ -14,7 +14,5 @@ namespace Photooptimizer.Interop.classes
         /// nFileCount is the number of files the list holds once filled.
         /// </summary>
         void onFileListViewFillCompleted(int nFileCount);
-
-        void onTreeViewItemSelected(TreeViewItemEx item);
     }
 }
