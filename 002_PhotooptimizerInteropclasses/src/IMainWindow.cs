@@ -1,10 +1,7 @@
-using Photooptimizer.classes;
-
 namespace Photooptimizer.Interop.classes
 {
     /// <summary>
-    /// What the file list and the folder tree report to the main window. It names the program's
-    /// tree item, so it lives with the program rather than in the interop library.
+    /// What the file list reports to the main window while it fills.
     /// </summary>
     public interface IMainWindow
     {
