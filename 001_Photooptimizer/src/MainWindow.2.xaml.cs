@@ -465,6 +465,20 @@ namespace Photooptimizer
             }
 		}
 
+        /// <summary>
+        /// After a Yes, the native side deletes every backup of the image database, so no edited
+        /// image can be restored to its original any more.
+        /// </summary>
+        private void HandleDeleteAllBackups()
+        {
+            string msg = Lang._("Photooptimizer.Mainwindow.DeleteAllBackups.Message", "Permanently delete all backups? Edited images can then no longer be restored to their originals.");
+            if (new POMessagebox(Lang._("Photooptimizer.Mainwindow.DeleteAllBackups.Caption", "Delete all backups"), msg, POMessagebox.MessageImage.Delete, POMessagebox.MessageButton.YesNo, "").HandleShowModal())
+            {
+                PoApp.Instance.ForceDeleteAllBackups(m_ActualImageProcessor);
+                HandleUpdateEnable();
+            }
+        }
+
         private void handleOpenEffectsFolderDialog()
         {
             if (PoApp.Instance.Features.bUserCubeFolders)
@@ -560,6 +574,64 @@ namespace Photooptimizer
             InitMainMenu();
 			UpdateContextMenu();
 		 } // OnChangeLanguage
+
+        /// <summary>
+        /// Builds the main menu in the current language: each entry runs its command through
+        /// HandleMainCommands and is enabled like the other menu items of that command.
+        /// </summary>
+        private void InitMainMenu()
+        {
+            mainMenu.Items.Clear();
+            mainMenu.Items.Add(CreateMainMenu(Lang._("Photooptimizer.MainMenu.File", "File"), MainCommands.openfolder, MainCommands.openfile, MainCommands.store, MainCommands.saveas, MainCommands.print, MainCommands.clear_list, MainCommands.deleteallbackups, MainCommands.exitprogram));
+            mainMenu.Items.Add(CreateMainMenu(Lang._("Photooptimizer.MainMenu.Extras", "Extras"), MainCommands.settings, MainCommands.usertoolsedit, MainCommands.effectsfolder, MainCommands.language));
+            System.Windows.Controls.MenuItem help = CreateMainMenu(Lang._("Photooptimizer.MainMenu.Help", "Help"), MainCommands.helpcontents, MainCommands.about);
+            // Item 17 of the internet module sends a report (see handleDoMainCommand).
+            help.Items.Insert(1, CreateMainMenuItem(Lang._("Photooptimizer.MainMenu.SendReport", "Send report..."), (MainCommands)(17ul + Globals.ainetprefix)));
+            mainMenu.Items.Add(help);
+        }
+
+        private System.Windows.Controls.MenuItem CreateMainMenu(string sHeader, params MainCommands[] commands)
+        {
+            System.Windows.Controls.MenuItem menu = new System.Windows.Controls.MenuItem();
+            menu.Header = sHeader;
+            foreach (MainCommands command in commands)
+            {
+                menu.Items.Add(CreateMainMenuItem(Globals.GetCommandTranslation(command), command));
+            }
+            return menu;
+        }
+
+        private System.Windows.Controls.MenuItem CreateMainMenuItem(string sHeader, MainCommands command)
+        {
+            System.Windows.Controls.MenuItem item = new System.Windows.Controls.MenuItem();
+            item.Header = sHeader;
+            item.SetBinding(System.Windows.Controls.MenuItem.IsEnabledProperty, getBindingFromCommand(command));
+            item.Click += (s, e) => HandleMainCommands(command);
+            return item;
+        }
+
+        /// <summary>
+        /// Writes the Explorer context menu entry in the current language.
+        /// </summary>
+        private void UpdateContextMenu()
+        {
+            PoApp.Instance.UpdateContextMenuEntries(Lang._("Photooptimizer.ContextMenu.Caption", "Edit with Photooptimizer"));
+        }
+
+        /// <summary>
+        /// Opens the help topic in the current language.
+        /// </summary>
+        public void ShowHelp(string sHelpId)
+        {
+            PoApp.Instance.ShowHelp(AshLangManager.CurrentLanguage.FullID, sHelpId);
+        }
+
+        private void HandleShowAboutDialog()
+        {
+            System.Reflection.AssemblyName name = System.Reflection.Assembly.GetExecutingAssembly().GetName();
+            string txt = Lang._("Photooptimizer.About.Message", "%NAME%\nVersion %VERSION%").Replace("%NAME%", name.Name).Replace("%VERSION%", name.Version.ToString());
+            new POMessagebox(Lang._("Photooptimizer.About.Caption", "About"), txt, POMessagebox.MessageImage.Information, POMessagebox.MessageButton.OK, "").HandleShowModal();
+        }
         
         #endregion
         
@@ -667,6 +739,45 @@ namespace Photooptimizer
 				EnableFileWatchersByCreatedUri(createdUri);
 			}
 		}
+
+        /// <summary>
+        /// Saves the edited image over its own file. Returns false when no image is loaded or the
+        /// save failed, which is shown with the Save As message. With bReloadImage the saved file
+        /// is loaded again, as Save As does; callers that load another image next pass false.
+        /// </summary>
+        private bool handleSaveChanges(bool bReloadImage)
+        {
+            if (m_ActualImageProcessor == null)
+            {
+                return false;
+            }
+            Uri savedUri = m_SelectedImageUri;
+            int saveResult = 0;
+            // File watchers are paused so our own write is not taken as an outside change.
+            DisableFileWatchers();
+            bool readOnly = PoApp.Instance.IsFileOnReadOnlyMedium(savedUri);
+            if (!readOnly)
+            {
+                m_ActualImageProcessor.saveChanges(ref saveResult);
+            }
+            bool bSaved = (!readOnly && saveResult == 0);
+            if (bSaved && bReloadImage)
+            {
+                // delete image processor to release the file, then load the saved file again
+                deleteActualImageObject(true);
+                reloadActualImageObjectByUri(savedUri, true);
+            }
+            EnableFileWatchersByChangedUri(savedUri);
+            if (!bSaved)
+            {
+                string errtxt = Lang._("Photooptimizer.Mainwindow.SaveAsReadOnly.text", "The file '%NAME%' cannot be saved because it is on a read-only medium. \n\nPlease save to another location.");
+                errtxt = errtxt.Replace("%NAME%", savedUri.Filename);
+                new POMessagebox(Lang._("Photooptimizer.Mainwindow.SaveAsReadOnly.title", "Cannot save"), errtxt, POMessagebox.MessageImage.Information, POMessagebox.MessageButton.OK, "").HandleShowModal();
+                return false;
+            }
+            HandleUpdateEnable();
+            return true;
+        }
 
 		private void HandleSaveAsWallpaper()
 		{

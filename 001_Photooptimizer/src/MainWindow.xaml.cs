@@ -423,6 +423,31 @@ namespace Photooptimizer
             StartCloseTimer(1000);
         }
 
+        /// <summary>
+        /// Hands a report (message, caption and, with bAttachLogFiles, the program's log files) to
+        /// the internet module, which sends it.
+        /// </summary>
+        private void SendReport(string sMessage, string sCaption, bool bAttachLogFiles)
+        {
+            var windowHelper = new WindowInteropHelper(this);
+            Ash_Inet.Ash_Inet2.ainet_SendReport(windowHelper.EnsureHandle(), sMessage, sCaption, bAttachLogFiles);
+        }
+
+        /// <summary>
+        /// Closes the program once nMilliseconds have passed.
+        /// </summary>
+        private void StartCloseTimer(int nMilliseconds)
+        {
+            DispatcherTimer timer = new DispatcherTimer();
+            timer.Interval = TimeSpan.FromMilliseconds(nMilliseconds);
+            timer.Tick += (s, e) =>
+            {
+                timer.Stop();
+                CloseApp();
+            };
+            timer.Start();
+        }
+
         private bool HasChanges()
         {
             if (m_ActualImageProcessor == null)

@@ -13,7 +13,7 @@ using Photooptimizer.classes.utils;
 using Common.Logging.Classes;
 using Common.Logging.Interfaces;
 
-namespace Photooptimizer
+namespace Photooptimizer.Dialogs
 {
     /// <summary>
     /// Dialog for configuration of PhotoOptimizer settings.
@@ -29,6 +29,10 @@ namespace Photooptimizer
         /// When true, the database folder is neither shown nor movable through Browse.
         /// </summary>
         bool m_bHasUnsavedChanges;
+        /// <summary>
+        /// The image being edited; the database calls run against it. May be null.
+        /// </summary>
+        PO_ImageProcessorObject m_ImageProcessor;
 
         /// <summary>
         /// Standard constructor.
@@ -52,9 +56,10 @@ namespace Photooptimizer
         /// Blocks until the dialog closes and stores settings only on OK; returns 1 for OK, 0
         /// otherwise. A database move takes effect at once and is not undone by Cancel.
         /// </summary>
-        public int HandleShowModal(bool bHasUnsavedChanges)
+        public int HandleShowModal(PO_ImageProcessorObject imageProcessor)
         {
-            this.m_bHasUnsavedChanges = bHasUnsavedChanges;
+            this.m_ImageProcessor = imageProcessor;
+            this.m_bHasUnsavedChanges = (imageProcessor != null && imageProcessor.HasUnsavedChanges());
             this.m_bOk = false;
             LoadSettings();
             this.ShowDialog();
@@ -103,7 +108,7 @@ namespace Photooptimizer
             string sPath = "";
             if (!this.m_bHasUnsavedChanges)
             {
-                Peru.Uri folder = PoApp.Instance.GetDatabaseFolder();
+                Peru.Uri folder = PoApp.Instance.GetDatabaseFolder(m_ImageProcessor);
                 if (folder != null)
                     sPath = Pathes.UriToNativePath(folder);
             }
@@ -165,7 +170,7 @@ namespace Photooptimizer
 			}
 
 			FolderBrowserDialog folderBrowserDialog = new FolderBrowserDialog();
-            Peru.Uri database = PoApp.Instance.GetDatabaseFolder();
+            Peru.Uri database = PoApp.Instance.GetDatabaseFolder(m_ImageProcessor);
             if (database != null)
                 folderBrowserDialog.SelectedPath = Pathes.UriToNativePath(database);
 
@@ -204,7 +209,7 @@ namespace Photooptimizer
             int nResult = -30;
             if (bResetToDefault)
             {
-                nResult = PoApp.Instance.HandleChangeDatabaseFolder(bResetToDefault, null);
+                nResult = PoApp.Instance.HandleChangeDatabaseFolder(m_ImageProcessor, bResetToDefault, null);
             }
             else if (sPath.Length > 0)
             {
@@ -223,7 +228,7 @@ namespace Photooptimizer
                 else
                 {                                                                       
                     Peru.Uri newFolder = Pathes.NativePathToUri(sPath);
-                    nResult = PoApp.Instance.HandleChangeDatabaseFolder(bResetToDefault, newFolder);
+                    nResult = PoApp.Instance.HandleChangeDatabaseFolder(m_ImageProcessor, bResetToDefault, newFolder);
                 }
             }
 
@@ -240,6 +245,7 @@ namespace Photooptimizer
                     break;
 
                 case -20: sMsgText = Lang._("Photooptimizer.MoveDatabase.Error.NotEnoughSpace", "There is not enough free disc space for the database at the selected destination.\n\nNeeded space: %NEEDEDSPACE%.");
+                    sMsgText = sMsgText.Replace("%NEEDEDSPACE%", (PoApp.Instance.GetDataBaseSize(m_ImageProcessor) / (1024 * 1024) + 1).ToString() + " MB");
                     break;
 
                 case -50: sMsgText = Lang._("Photooptimizer.MoveDatabase.Error.OtherInstanceIsRunning", "Currently the database folder can't be changed. Another photo optimizer is running.");

@@ -67,9 +67,9 @@ namespace Photooptimizer {
             // init menuItemSmall with the stored settings
             for (int i = 0; i < m_MenuItems.Count(); i++) {
                 menuItemSmall mi = new menuItemSmall(false);
-                // The stored int is passed through GetValidMainCommand. A missing key falls back
-                // to the per-slot default tool.
-                mi.MainCommand = Globals.GetValidMainCommand(MainWindow.Instance.LoadInt(Globals.REG_BUTTONCOMMAND_PREF + i.ToString(), (int)Globals.GetDefaultUserTool(i)));
+                // The stored 64-bit value is passed through GetValidMainCommand, as the main
+                // toolbar reads it. A missing key falls back to the per-slot default tool.
+                mi.MainCommand = Globals.GetValidMainCommand(MainWindow.Instance.LoadInt64(Globals.REG_BUTTONCOMMAND_PREF + i.ToString(), (long)Globals.GetDefaultUserTool(i, PoApp.Instance.Features)));
                 mi.AllowDrop = true;
                 mi.DragEnter += new DragEventHandler(menuItemSmall_DragEnter);
                 mi.Drop += new DragEventHandler(menuItemSmall_Drop);
@@ -170,7 +170,7 @@ namespace Photooptimizer {
             foreach (MainCommands command in values) {
                 // Only commands whose value contains every bit of the toolbar prefix mask are
                 // candidates, and the licensed features must also allow them.
-                if (((uint)(int)command & Globals.toolbarAllowedPrefix) == Globals.toolbarAllowedPrefix && isCommandAllowed(command, features)) {
+                if (((ulong)command & Globals.toolbarAllowedPrefix) == Globals.toolbarAllowedPrefix && isCommandAllowed(command, features)) {
                     sorted.Add(command);
                 }
             }
@@ -182,7 +182,7 @@ namespace Photooptimizer {
                 li = new listBoxItem();
                 li.MainCommand = command;
                 li.PreviewMouseLeftButtonDown += new System.Windows.Input.MouseButtonEventHandler(Item_PreviewMouseDown);
-                li.PreviewMouseLeftButtonUp += new System.Windows.Input.MouseButtonEventHandler(Item_PreviewMouseDown);
+                li.PreviewMouseLeftButtonUp += new System.Windows.Input.MouseButtonEventHandler(Item_PreviewMouseUp);
                 li.Width = 300d;
                 Itemlist.Items.Add(li);
             }
@@ -260,10 +260,11 @@ namespace Photooptimizer {
         }
 
         private void OnOkButtonClick(object sender, EventArgs e) {
-            // Slot i is written to the prefix key plus i, the same key InitItemCommands reads.
-            // Closing by Cancel or the close button writes nothing, so edits are discarded.
+            // Slot i is written to the prefix key plus i, the same key InitItemCommands and the
+            // main toolbar read, with all 64 bits of the command. Closing by Cancel or the close
+            // button writes nothing, so edits are discarded.
             for (int i = 0; i < m_MenuItems.Count(); i++) {
-                MainWindow.Instance.StoreInt(Globals.REG_BUTTONCOMMAND_PREF + i.ToString(), (int)m_MenuItems[i].MainCommand);
+                MainWindow.Instance.StoreInt64(Globals.REG_BUTTONCOMMAND_PREF + i.ToString(), (long)m_MenuItems[i].MainCommand);
             }
             this.Close();
         }

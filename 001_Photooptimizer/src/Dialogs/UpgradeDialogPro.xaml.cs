@@ -1,19 +1,28 @@
 using System;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Forms;
 using Common;
 using Photooptimizer.classes;
 using Ash_Lang2.Interop;
+using Common.Logging.Classes;
+using Common.Logging.Interfaces;
 
 namespace Photooptimizer.Dialogs
 {
-    public partial class UpgrateDialog : ChromelessWindow
+    public partial class UpgradeDialogPro : ChromelessWindow
     {
-        public UpgrateDialog()
+        private ILog log = LogfileManager.Instance.GetCurrentClassLogger();
+
+        /// <summary>
+        /// Shown instead of a command the edition does not allow; the caller drops the command.
+        /// </summary>
+        public UpgradeDialogPro(MainCommands command)
         {
             InitializeComponent();
+            log.Info("Command not allowed in this edition: " + command);
 
             Init();
 
@@ -22,9 +31,8 @@ namespace Photooptimizer.Dialogs
 
             String messageText = Lang.@_("Photooptimizer.UpgrateDialog.message", "You will find batch processing and many other great features in Pelmerel® Photo Optimizer 8");
 
-            // Every "7" in the translated text becomes "8", including any other 7 in the sentence.
-            if (messageText.Contains("7"))
-                messageText = messageText.Replace("7", "8");
+            // A translation that still names version 7 of the product is raised to 8; other 7s stay.
+            messageText = Regex.Replace(messageText, @"(optimizer\s*)7\b", "${1}8", RegexOptions.IgnoreCase);
 
             MessageTextBlock.Text = messageText;
         }
