@@ -20,5 +20,10 @@ namespace Ash_Inet
         public static void ainet_SetProductLang(string langId)
         {
         }
+
+        /// <summary>Sends nothing: there is no report server here.</summary>
+        public static void ainet_SendReport(IntPtr hwnd, string sMessage, string sCaption, bool bAttachLogFiles)
+        {
+        }
     }
 }
