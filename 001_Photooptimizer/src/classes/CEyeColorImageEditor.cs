@@ -37,6 +37,10 @@ namespace Photooptimizer.classes
         };
 
         private double m_fScaleFactor;
+        /// <summary>
+        /// Chosen colour as ARGB, sent with the circle.
+        /// </summary>
+        private int m_nColor;
         private Point m_CirclePoint;
         private double m_fRadius;
         #endregion members
@@ -76,17 +80,18 @@ namespace Photooptimizer.classes
             m_BGImage = null;
         }
 
-        public void EndInit(bool bBreak)
+        public override int EndInit(bool bBreak)
         {
+            return m_PictureView.ImageProcessorObject().EndLiveAction(!bBreak);
         }
 
-        public void ExecuteShortCut(String sCommand)
+        public override void ExecuteShortCut(String sCommand)
         {
             switch (sCommand)
             {
                 case "F1":
                     {
-                        MainWindow.Instance.ShowHelp(Globals.HelpIDRedEye);
+                        MainWindow.Instance.ShowHelp(Globals.HelpIDEyeColor);
                         break;
                     }
                 case "F5":
@@ -103,6 +108,8 @@ namespace Photooptimizer.classes
             setState(toolStates.stNone);
             m_CirclePoint.X = -1;
             m_fRadius = 0;
+            // View units per pixel of the real image.
+            m_fScaleFactor = m_PictureView.getImageWidth() / m_PictureView.ImageProcessorObject().GetRealWidth();
             // The scale factor is only logged when not positive; the tool still continues.
             if (m_fScaleFactor <= 0)
                 log.Error("got wrong scale factor ");
@@ -119,11 +126,18 @@ namespace Photooptimizer.classes
 
         public void UpdateEyeColor_ColorAction(System.Drawing.Color color)
         {
-            HandleUpdateImage(true);
+            m_nColor = color.ToArgb();
+            UpdateEye();
         }
 
+        /// <summary>
+        /// Once a circle is ready, its centre and radius in pixels of the real image and the colour
+        /// go to the live action.
+        /// </summary>
         private void UpdateEye()
         {
+            if (m_ActualState == toolStates.stCircleReady)
+                m_PictureView.ImageProcessorObject().UpdateLiveAction_6i(4, (int)(m_CirclePoint.X / m_fScaleFactor), (int)(m_CirclePoint.Y / m_fScaleFactor), (int)(m_fRadius / m_fScaleFactor), m_nColor, 0, 0);
             HandleUpdateImage(true);
         }
 
@@ -219,7 +233,7 @@ namespace Photooptimizer.classes
                 m_PictureView.doInvalidateVisual();
         }
 
-        public void OnRender(DrawingContext dc, System.Windows.Size renderSize)
+        public override void OnRender(DrawingContext dc, System.Windows.Size renderSize)
         {
             if (m_BGImage != null)
             {
