@@ -27,6 +27,10 @@ namespace Photooptimizer.ToolMenuPanels
         
         private watermarkMode                 m_nState;
         private bool    m_bBlocked;
+        /// <summary>
+        /// Set when the panel serves the text tool, whose end goes to the text action.
+        /// </summary>
+        private bool    m_bTextAction;
         private int m_nOpacityDefaultValue = 50;
         OverlayPopupWindowData   m_data;
 
@@ -42,7 +46,7 @@ namespace Photooptimizer.ToolMenuPanels
             try
             {
                 Value1Slider.Visibility = System.Windows.Visibility.Visible;
-                Value1Slider.Visibility = System.Windows.Visibility.Visible;
+                Value1TextBox.Visibility = System.Windows.Visibility.Visible;
                 Value1Label.Visibility = System.Windows.Visibility.Visible;
                 OpacityResetButton.Visibility = System.Windows.Visibility.Visible;
 
@@ -156,6 +160,15 @@ namespace Photooptimizer.ToolMenuPanels
             // The first preview reloads the overlay position; later updates pass false.
             handleUpdateImage(true);
             return 0;
+        }
+
+        /// <summary>
+        /// The text tool uses this panel too: its editor takes the same values as the watermark's.
+        /// </summary>
+        public int setTextActionHandler(ILiveTextActionHandler liveTextActionHandler)
+        {
+            m_bTextAction = true;
+            return setActionHandler((ILiveOverlayActionHandler)liveTextActionHandler);
         }
 
         private void handleUpdateImage(bool bReloadImagePosition)
@@ -340,7 +353,10 @@ namespace Photooptimizer.ToolMenuPanels
                 this.m_Timer = null;
             }
             m_LiveOverlayActionHandler = null;
-            MainWindow.Instance.onEndWatermarkAction(false, true);
+            if (m_bTextAction)
+                MainWindow.Instance.onEndTextAction(false, true);
+            else
+                MainWindow.Instance.onEndWatermarkAction(false, true);
         }
         #endregion
 
@@ -353,7 +369,10 @@ namespace Photooptimizer.ToolMenuPanels
                 this.m_Timer = null;
             }
             m_LiveOverlayActionHandler = null;
-            MainWindow.Instance.onEndWatermarkAction(true, bUpdateImages);
+            if (m_bTextAction)
+                MainWindow.Instance.onEndTextAction(true, bUpdateImages);
+            else
+                MainWindow.Instance.onEndWatermarkAction(true, bUpdateImages);
         }
 
         private void buttonBrowse_Click(object sender, EventArgs e)
