@@ -77,7 +77,8 @@ namespace Photooptimizer
      radioButtonNone.IsChecked = true;
      break;
    }
-   m_LiveCuttingActionHandler.Reset(m_nAspectRatioMode);
+   // A tenth of the image is left free on each side, so all corners can be grabbed.
+   m_LiveCuttingActionHandler.Reset(m_nAspectRatioMode, 0.1);
    EnableButtons(true);
 
    Show();
@@ -109,13 +110,14 @@ namespace Photooptimizer
    IsEnabled = bEnable;
   }
 
+  /// <summary>
+  /// The cut stays on for the next cut on the changed image, so the window stays open.
+  /// </summary>
   private void OnOkButtonClick(object sender, EventArgs e)
   {
-   m_bEndActionSent = true;
    EnableButtons(false);
    MainWindow.Instance.onEndCutAction(false);
    EnableButtons(true);
-   Close();
   }
   
   private void OnCancelButtonClick(object sender, EventArgs e)

@@ -40,16 +40,15 @@ namespace Photooptimizer
         }
 
         /// <summary>
-        /// OK ends the action with false. Cancel and the close image end it with true.
+        /// OK ends the action with false. Cancel and the close image end it with true. After OK
+        /// the tool starts again on the aligned image, so the window stays open.
         /// </summary>
         private void OnOkButtonClick(object sender, EventArgs e)
         {
-            m_bEndActionSent = true;
             // Input stays disabled while the main window handles the end action.
             EnableButtons(false);
             MainWindow.Instance.onEndHorizontalAlignAction(false);
             EnableButtons(true);
-            Close();
         }
 
         private void EnableButtons(bool bEnable)

@@ -504,10 +504,12 @@ namespace Photooptimizer
             // Shows a 1-based position within the range. Effect -1 in range -1..2 gives "1/4".
             szText = szText.Replace("%ACTUALCOUNT%", (m_aActualButtonModes[0] - m_aButtonMinValues[0] + 1).ToString());
             szText = szText.Replace("%TOTALCOUNT%", (m_aButtonMaxValues[0] - m_aButtonMinValues[0] + 1).ToString());
+            btnColor.Content = szText;
 
             szText = Ash_Lang2.Interop.Lang._("Photooptimizer.ImageAge.EffectButton.Text", "Aging (%ACTUALCOUNT%/%TOTALCOUNT%)");
             szText = szText.Replace("%ACTUALCOUNT%", (m_aActualButtonModes[1] - m_aButtonMinValues[1] + 1).ToString());
             szText = szText.Replace("%TOTALCOUNT%", (m_aButtonMaxValues[1] - m_aButtonMinValues[1] + 1).ToString());
+            btnEffect.Content = szText;
         }
 
         /// <summary>

@@ -629,7 +629,7 @@ namespace Photooptimizer
 			if (m_LiveResizingActionHandler != null)
 			{
                 // Clamped into the slider range and truncated, so 12.7 would become 12.
-                m_LiveResizingActionHandler.HandleSendData(1, (int)(Math.Max(Value1Slider.Minimum, Math.Min(Value1Slider.Maximum, Value1Slider.Value))), 0, 0, 0, 0);
+                m_LiveResizingActionHandler.HandleSendData(1, (int)(Math.Max(Value1Slider.Minimum, Math.Min(Value1Slider.Maximum, Value1Slider.Value))), 0, 0, 0, 0, 0);
 			}
 
 		}

@@ -82,7 +82,7 @@ namespace Photooptimizer {
             {
                 m_nUpdateIntervall = 250;
                 Value1Slider.Visibility = System.Windows.Visibility.Visible;
-                Value1Slider.Visibility = System.Windows.Visibility.Visible;
+                Value1TextBox.Visibility = System.Windows.Visibility.Visible;
                 Value1Label.Visibility = System.Windows.Visibility.Visible;
                 OpacityResetButton.Visibility = System.Windows.Visibility.Visible;
 

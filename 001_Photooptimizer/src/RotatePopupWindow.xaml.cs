@@ -254,7 +254,7 @@ namespace Photooptimizer
             m_nMode = int.Parse(button.Tag.ToString());
 
             UpdateMode();
-            MainWindow.Instance.StoreInt(Globals.REG_FREEROTATE_MODE, m_nMode);
+            MainWindow.Instance.StoreInt(Globals.REG_ROTATE_MODE, m_nMode);
             m_LiveRotationActionHandler.UpdateFreeRotation_ModeAction(m_nMode);
         }
 

@@ -17,9 +17,8 @@ namespace Photooptimizer
             ((RotationSwitch)d).iconImage.Source = e.NewValue as BitmapSource;
         }
         /// <summary>
-        /// Registered as "ImageSource"; a new value set through this property goes straight to
-        /// iconImage. The CLR ImageSource property only reads and writes m_ImageObject and does not
-        /// pass through here.
+        /// Registered as "ImageSource"; a new value set through this property, or through the CLR
+        /// ImageSource property, goes straight to iconImage.
         /// </summary>
         public static readonly DependencyProperty SourceProperty = DependencyProperty.Register(
             "ImageSource",
@@ -72,6 +71,7 @@ namespace Photooptimizer
             set
             {
                 m_ImageObject = value;
+                SetValue(SourceProperty, value);
             }
         }
 

@@ -222,7 +222,7 @@ namespace Photooptimizer
 				m_LiveResizingActionHandler.HandleSendData(5, 
 					(int)Math.Max(Value1Slider.Minimum, Math.Min(Value1Slider.Maximum, Value1Slider.Value)), 
 					(int)Math.Max(Value2Slider.Minimum, Math.Min(Value2Slider.Maximum, Value2Slider.Value)),
-					c.R, c.G, c.B);
+					c.R, c.G, c.B, 0);
 			}
 		}
 		

@@ -167,10 +167,10 @@ namespace Photooptimizer
 		{
 			if (m_LiveResizingActionHandler != null)
 			{
-				// Command id 1 carries only the clamped slider value; the remaining four arguments
+				// Command id 1 carries only the clamped slider value; the remaining five arguments
 				// are always 0.
 				m_LiveResizingActionHandler.HandleSendData(1,
-					(int)Math.Max(Value1Slider.Minimum, Math.Min(Value1Slider.Maximum, Value1Slider.Value)), 0, 0, 0, 0);
+					(int)Math.Max(Value1Slider.Minimum, Math.Min(Value1Slider.Maximum, Value1Slider.Value)), 0, 0, 0, 0, 0);
 			}
 		}
 		

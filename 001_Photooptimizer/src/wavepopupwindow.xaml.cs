@@ -194,7 +194,7 @@ namespace Photooptimizer
             {
                 // Both slider values are clamped into [Minimum, Maximum] before truncating to int.
                 // Only R, G and B are sent, so the stored alpha has no effect on the preview.
-                m_LiveResizingActionHandler.HandleSendData(5, (int)Math.Max(Value1Slider.Minimum, Math.Min(Value1Slider.Maximum, (double)Value1Slider.Value)), (int)Math.Max(Value2Slider.Minimum, Math.Min(Value2Slider.Maximum, (double)Value2Slider.Value)), (int)color.R, (int)color.G, (int)color.B); // 5 == mainValueCount
+                m_LiveResizingActionHandler.HandleSendData(5, (int)Math.Max(Value1Slider.Minimum, Math.Min(Value1Slider.Maximum, (double)Value1Slider.Value)), (int)Math.Max(Value2Slider.Minimum, Math.Min(Value2Slider.Maximum, (double)Value2Slider.Value)), (int)color.R, (int)color.G, (int)color.B, 0); // 5 == mainValueCount
             }
 
         }
