@@ -474,7 +474,8 @@ namespace Photooptimizer
             }
             else
             {
-                System.Diagnostics.Process.Start(Globals.GetDefaultLutFolder(MainCommands.filter_user));
+                // A folder opens only through the shell.
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(Globals.GetDefaultLutFolder(MainCommands.filter_user)) { UseShellExecute = true });
             }
         }	
         
@@ -721,6 +722,10 @@ namespace Photooptimizer
             return m_ActualImageProcessor.UpdateLiveAction_3f(3, f1, f2, f3);
         }
 
+        private CBleachingImageEditor m_BleachingEditor;
+        private CRemoveSpotImageEditor m_RemoveSpotEditor;
+        private CCloneAreaImageEditor m_CloneAreaEditor;
+
         /// <summary>
         /// Routes mouse input and drawing to the bleaching editor instead of the main view. The
         /// editor is created once and is reused until the action ends.
@@ -757,7 +762,7 @@ namespace Photooptimizer
 		/// Called by the end of the tool action. The end handling is marshalled to the UI thread
 		/// because it touches controls.
 		/// </summary>
-		public void onEndBleachingAction(bool bBreak, bool bUpdateImages)
+		public void onEndBleachingAction(bool bBreak, bool bUpdateImages = true)
 		{
 			Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() => {
 				handleBleachingEndAction(bBreak, bUpdateImages);
@@ -784,6 +789,9 @@ namespace Photooptimizer
 			// The mode is reset first. When the action was not cancelled, the tool is marked
 			// active again and remembered as the last action.
 			HandleCheckMode(MainCommands.none);
+			mainScrollViewer.inputEventListener = mainView;
+			mainView.outputEventListener = null;
+			mainView.InvalidateVisual();
 
 			// The size-changed path is used, so the view is rebuilt after the retouch.
 			if (bUpdateImages) { updateImages(true, true, true); }
@@ -822,7 +830,7 @@ namespace Photooptimizer
             }
         }
 
-        public void onEndRemoveSpotAction(bool bBreak, bool bUpdateImages)
+        public void onEndRemoveSpotAction(bool bBreak, bool bUpdateImages = true)
         {
             Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() => {
                 handleRemoveSpotEndAction(bBreak, bUpdateImages);
@@ -844,6 +852,9 @@ namespace Photooptimizer
             HandleDarkenEffect(false);
 
             HandleCheckMode(MainCommands.none);
+            mainScrollViewer.inputEventListener = mainView;
+            mainView.outputEventListener = null;
+            mainView.InvalidateVisual();
 
             if (bUpdateImages) { updateImages(true, true, true); }
             if (!bBreak) {
@@ -879,7 +890,7 @@ namespace Photooptimizer
             }
         }
 
-        public void onEndCloneAreaAction(bool bBreak, bool bUpdateImages)
+        public void onEndCloneAreaAction(bool bBreak, bool bUpdateImages = true)
         {
             Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() => {
                 handleCloneAreaEndAction(bBreak, bUpdateImages);
@@ -898,6 +909,9 @@ namespace Photooptimizer
             HandleDarkenEffect(false);
 
             HandleCheckMode(MainCommands.none);
+            mainScrollViewer.inputEventListener = mainView;
+            mainView.outputEventListener = null;
+            mainView.InvalidateVisual();
 
             if (bUpdateImages) { updateImages(true, true, true); }
             if (!bBreak) {

@@ -20,8 +20,11 @@ using Uri = Peru.Uri;
 
 namespace Photooptimizer
 {
-    public partial class MainWindow : IMainWindow
+    public partial class MainWindow : IMainWindow, IRedEyeActionHandler
     {
+        private CWatermarkImageEditor m_WatermarkEditor;
+        private CTextEditor m_TextEditor;
+
         /// <summary>
         /// Fits the zoom before the editor starts, so its overlay is placed against the whole
         /// image.
@@ -123,7 +126,7 @@ namespace Photooptimizer
         /// Callers may be on a worker thread; Invoke runs the end handler on the UI thread and
         /// waits for it.
         /// </summary>
-        public void onEndWatermarkAction(bool bBreak, bool bUpdateImages)
+        public void onEndWatermarkAction(bool bBreak, bool bUpdateImages = true)
         {
             // If we are called from a separate thread we need to invoke ourselves
             Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
@@ -144,6 +147,9 @@ namespace Photooptimizer
         }
 
         #region Image effects actions
+        private CSingleImageEffectsEditor m_SingleImageEffectsEditor;
+        private CMultiImageEffectsEditor m_MultiImageEffectsEditor;
+
         /// <summary>
         /// Start live action with the param infos from the image processor
         /// </summary>
@@ -461,6 +467,7 @@ namespace Photooptimizer
         #endregion Image effects actions
 
         #region Image overlay actions
+        private CImageOverlayEditor m_ImageOverlayEditor;
 
         /// <summary>
         /// Start image overlay action
@@ -531,7 +538,7 @@ namespace Photooptimizer
                 mainToolMenu.closeAllActions(true);
         }
 
-        public void onEndImageOverlayAction(bool bBreak, bool bUpdateImages)
+        public void onEndImageOverlayAction(bool bBreak, bool bUpdateImages = true)
         {
             // If we are called from a separate thread we need to invoke ourselves
             Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
@@ -543,6 +550,8 @@ namespace Photooptimizer
         #endregion Image overlay actions
 
         #region Image age actions
+        private CImageAgeEditor m_ImageAgeEditor;
+
         /// <summary>
         /// Start live action with the param infos from the image processor
         /// </summary>
@@ -616,7 +625,7 @@ namespace Photooptimizer
                 mainToolMenu.closeAllActions(true);
         }
 
-        public void onEndImageAgeAction(bool bBreak, bool bUpdateImages)
+        public void onEndImageAgeAction(bool bBreak, bool bUpdateImages = true)
         {
             // If we are called from a separate thread we need to invoke ourselves
             Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
@@ -644,6 +653,8 @@ namespace Photooptimizer
 
             return objImageProcessor;
         }
+
+        private CImageFrameEditor m_ImageFrameEditor;
 
         /// <summary>
         /// Start image frame live action
@@ -712,7 +723,7 @@ namespace Photooptimizer
                 mainToolMenu.closeAllActions(true);
         }
 
-        public void onEndImageFrameAction(bool bBreak, bool bUpdateImages)
+        public void onEndImageFrameAction(bool bBreak, bool bUpdateImages = true)
         {
             // If we are called from a separate thread we need to invoke ourselves
             Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
@@ -722,6 +733,11 @@ namespace Photooptimizer
             ));
         }
         #endregion Image frame actions
+
+        /// <summary>
+        /// Shared by swirl, implode, wave and shear.
+        /// </summary>
+        private CResizableImageEditor m_ResizableImageEditor;
 
         /// <summary>
         /// start the swirl live action
@@ -899,6 +915,234 @@ namespace Photooptimizer
         }
 
         /// <summary>
+        /// Free rotation and eye colour: both popups end through the rotation end.
+        /// </summary>
+        private CBaseImageEditor m_RotateEditor;
+        private CCutImageEditor m_CutEditor;
+        private CHorizontalAlignImageEditor m_HorizontalAlignEditor;
+        private CPerspectiveImageEditor m_PerspectiveEditor;
+        private CRedEyeImageEditor m_RedEyeEditor;
+
+        /// <summary>
+        /// Start the free rotation: the popup sends angle, mode and colour to the editor, which
+        /// drives the live action of the processor.
+        /// </summary>
+        /// <param name="command">command of the action</param>
+        private void handleStartRotateAction(MainCommands command)
+        {
+            if (m_ActualImageProcessor == null)
+                return;
+
+            HandleGCCollect();
+            m_ActualImageProcessor.InitLiveAction((UInt64)command, (UInt32)Process.GetCurrentProcess().Id);
+
+            CRotateImageEditor rotateEditor = new CRotateImageEditor(mainView, mainView);
+            m_RotateEditor = rotateEditor;
+
+            mainScrollViewer.inputEventListener = rotateEditor;
+            mainView.outputEventListener        = rotateEditor;
+            mainView.InvalidateVisual();
+
+            RotatePopupWindow rotatePopupWindow = new RotatePopupWindow();
+            rotateEditor.Init(rotatePopupWindow);
+            rotatePopupWindow.HandleShowModal(rotateEditor);
+        }
+
+        /// <summary>
+        /// Start the eye colour tool: a circle drawn on the eye gets the colour of the popup.
+        /// </summary>
+        /// <param name="command">command of the action</param>
+        private void handleStartEyeColorAction(MainCommands command)
+        {
+            if (m_ActualImageProcessor == null)
+                return;
+
+            HandleGCCollect();
+            m_ActualImageProcessor.InitLiveAction((UInt64)command, (UInt32)Process.GetCurrentProcess().Id);
+
+            CEyeColorImageEditor eyeColorEditor = new CEyeColorImageEditor(mainView, mainView);
+            m_RotateEditor = eyeColorEditor;
+
+            mainScrollViewer.inputEventListener = eyeColorEditor;
+            mainView.outputEventListener        = eyeColorEditor;
+            mainView.InvalidateVisual();
+
+            EyeColorPopupWindow eyeColorPopupWindow = new EyeColorPopupWindow();
+            eyeColorEditor.Init(eyeColorPopupWindow);
+            eyeColorPopupWindow.HandleShowModal(eyeColorEditor, command);
+        }
+
+        /// <summary>
+        /// Start the cut: the popup chooses the aspect ratio of the selection the editor shows.
+        /// </summary>
+        /// <param name="command">command of the action</param>
+        private void handleStartCutAction(MainCommands command)
+        {
+            if (m_ActualImageProcessor == null)
+                return;
+
+            HandleGCCollect();
+            m_CutEditor = new CCutImageEditor(mainView, mainView, command);
+
+            mainScrollViewer.inputEventListener = m_CutEditor;
+            mainView.outputEventListener        = m_CutEditor;
+            mainView.InvalidateVisual();
+
+            new CutPopupWindow().HandleShowModal(m_CutEditor);
+        }
+
+        private void handleStartHorizontalAlignAction(MainCommands command)
+        {
+            if (m_ActualImageProcessor == null)
+                return;
+
+            HandleGCCollect();
+            m_HorizontalAlignEditor = new CHorizontalAlignImageEditor(mainView, mainView, command);
+            m_HorizontalAlignEditor.Init();
+
+            mainScrollViewer.inputEventListener = m_HorizontalAlignEditor;
+            mainView.outputEventListener        = m_HorizontalAlignEditor;
+            mainView.InvalidateVisual();
+
+            new HorizontalAlignPopupWindow().HandleShowModal();
+        }
+
+        /// <summary>
+        /// The perspective tool has no popup; its editor ends it by the keyboard.
+        /// </summary>
+        private void handleStartPerspectiveAction(MainCommands command)
+        {
+            if (m_ActualImageProcessor == null)
+                return;
+
+            HandleGCCollect();
+            m_PerspectiveEditor = new CPerspectiveImageEditor(mainView, mainView, command);
+            m_PerspectiveEditor.Init();
+
+            mainScrollViewer.inputEventListener = m_PerspectiveEditor;
+            mainView.outputEventListener        = m_PerspectiveEditor;
+            mainView.InvalidateVisual();
+        }
+
+        private void handleStartRedEyeAction(MainCommands command)
+        {
+            if (m_ActualImageProcessor == null)
+                return;
+
+            HandleGCCollect();
+            m_RedEyeEditor = new CRedEyeImageEditor(mainView, mainView);
+
+            mainScrollViewer.inputEventListener = m_RedEyeEditor;
+            mainView.outputEventListener        = m_RedEyeEditor;
+            mainView.InvalidateVisual();
+
+            RedEyePopupWindow redEyePopupWindow = new RedEyePopupWindow();
+            m_RedEyeEditor.Init(redEyePopupWindow);
+            redEyePopupWindow.HandleShowModal();
+        }
+
+        /// <summary>
+        /// Called by the popups when the action ends; they may be on another thread.
+        /// </summary>
+        public void onEndRotateAction(bool bBreak, bool bUpdateImages = true)
+        {
+            // If we are called from a separate thread we need to invoke ourselves
+            Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
+                {
+                    handleRotateEndAction(bBreak, bUpdateImages);
+                }
+            ));
+        }
+
+        public void onEndCutAction(bool bBreak, bool bUpdateImages = true)
+        {
+            // If we are called from a separate thread we need to invoke ourselves
+            Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
+                {
+                    handleCutEndAction(bBreak, bUpdateImages);
+                }
+            ));
+        }
+
+        public void onEndHorizontalAlignAction(bool bBreak, bool bUpdateImages = true)
+        {
+            // If we are called from a separate thread we need to invoke ourselves
+            Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
+                {
+                    handleHorizontalAlignEndAction(bBreak, bUpdateImages);
+                }
+            ));
+        }
+
+        public void onEndPerspectiveAction(bool bBreak, bool bUpdateImages = true)
+        {
+            // If we are called from a separate thread we need to invoke ourselves
+            Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
+                {
+                    handlePerspectiveEndAction(bBreak, bUpdateImages);
+                }
+            ));
+        }
+
+        public void onEndRedEyeAction(bool bBreak)
+        {
+            // If we are called from a separate thread we need to invoke ourselves
+            Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
+                {
+                    handleRedEyeEndAction(bBreak, true);
+                }
+            ));
+        }
+
+        /// <summary>
+        /// The red-eye popup's remove button, with the index of the selected circle.
+        /// </summary>
+        public void onRemoveButtonClick(int nTag)
+        {
+            if (m_RedEyeEditor != null && nTag >= 0)
+                m_RedEyeEditor.RemoveIndex(nTag);
+        }
+
+        /// <summary>
+        /// Ends the red-eye removal; with bBreak false the corrected eyes stay in the image.
+        /// </summary>
+        public void handleRedEyeEndAction(bool bBreak, bool bUpdateImages)
+        {
+            int nRes = 0;
+
+            HandleDarkenEffect(true);
+
+            try
+            {
+                if (m_RedEyeEditor != null)
+                {
+                    nRes = m_RedEyeEditor.EndInit(bBreak);
+                    m_RedEyeEditor = null;
+                }
+            }
+            catch (Exception fx)
+            {
+                log.Exception(fx);
+            }
+
+            HandleShowError(nRes);
+
+            HandleDarkenEffect(false);
+            HandleCheckMode(MainCommands.none);
+
+            m_lastActionCommand = MainCommands.none;
+
+            mainScrollViewer.inputEventListener = mainView;
+            mainView.outputEventListener        = null;
+            mainView.InvalidateVisual();
+
+            if (bUpdateImages)
+                updateImages(true, true);
+
+            mainToolMenu.closeAllActions(bUpdateImages);
+        }
+
+        /// <summary>
         /// called by tool menue when the action must end, this method is already set in xaml with the event property: OnRotateEnd
         /// </summary>
         /// <param name="bBreak">true if the rotation should be aborted, false, the rotation is done and restarts</param>
@@ -937,6 +1181,10 @@ namespace Photooptimizer
 
             m_lastActionCommand = MainCommands.none;
 
+            mainScrollViewer.inputEventListener = mainView;
+            mainView.outputEventListener        = null;
+            mainView.InvalidateVisual();
+
             if (bUpdateImages)
                 updateImages(true, true);
 
@@ -974,7 +1222,12 @@ namespace Photooptimizer
             HandleDarkenEffect(false);
 
             if (bBreak)
+            {
                 HandleCheckMode(MainCommands.none);
+                mainScrollViewer.inputEventListener = mainView;
+                mainView.outputEventListener        = null;
+                mainView.InvalidateVisual();
+            }
 
             if (bUpdateImages)
                 updateImages(true, true);
@@ -1014,7 +1267,12 @@ namespace Photooptimizer
             HandleDarkenEffect(false);
 
             if (bBreak)
+            {
                 HandleCheckMode(MainCommands.none);
+                mainScrollViewer.inputEventListener = mainView;
+                mainView.outputEventListener        = null;
+                mainView.InvalidateVisual();
+            }
 
             if (bUpdateImages)
                 updateImages(true, true);
@@ -1052,7 +1310,12 @@ namespace Photooptimizer
             HandleDarkenEffect(false);
 
             if (bBreak)
+            {
                 HandleCheckMode(MainCommands.none);
+                mainScrollViewer.inputEventListener = mainView;
+                mainView.outputEventListener        = null;
+                mainView.InvalidateVisual();
+            }
 
             if (bUpdateImages)
                 updateImages(true, true);
@@ -1061,7 +1324,7 @@ namespace Photooptimizer
                 m_PerspectiveEditor.Init();
         }
 
-        public void onResizableLiveActionEndAction(bool bBreak, bool bUpdateImages)
+        public void onResizableLiveActionEndAction(bool bBreak, bool bUpdateImages = true)
         {
             // If we are called from a separate thread we need to invoke ourselves
             Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
