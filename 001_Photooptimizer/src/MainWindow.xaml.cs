@@ -252,9 +252,59 @@ namespace Photooptimizer
             handleDoMainCommand(command);
         }
 
+        /// <summary>
+        /// Auto-optimize of the current image on a worker, shown like a direct command.
+        /// </summary>
+        private void handleAutoOptimize2()
+        {
+            if (m_ActualImageProcessor == null)
+            {
+                return;
+            }
+            HandleGCCollect();
+            POBackgroundWorker bw = new POBackgroundWorker(false);
+            bw.DoWork += (s, e) =>
+            {
+                try
+                {
+                    if (m_ActualImageProcessor != null)
+                    {
+                        e.Result = m_ActualImageProcessor.DoAICOptimization();
+                    }
+                }
+                catch (Exception err)
+                {
+                    log.Exception(err);
+                }
+            };
+            bw.RunWorkerCompleted += (s, e) =>
+            {
+                HandleShowError(e.Result is int ? (int)e.Result : -1);
+                updateImages(true, true, false);
+                ShowMainProgress(false, ProgressBarMode.none, true);
+                HandleForceRefresh();
+            };
+            ShowMainProgress(true, ProgressBarMode.none, true);
+            bw.RunWorkerAsync();
+        }
+
+        private bool m_bBlockInputs = false;
+        private MainCommands m_BatchCommand = MainCommands.none;
+        private bool m_bAbortBatchProcessing = false;
+        // feedback level of the last batch auto-optimize, -1 after an error
+        private int m_nBatchProcessingOptimizingLevel = 0;
+
         public void AbortBatchProcessing()
         {
             m_bAbortBatchProcessing = true;
+        }
+
+        /// <summary>
+        /// A click on the progress display of a running batch cancels it.
+        /// </summary>
+        private void circleProgressBar_MouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        {
+            AbortBatchProcessing();
         }
         /// <summary>
         /// Called from the batch worker thread. UI updates are marshalled with Dispatcher.Invoke,
@@ -360,7 +410,7 @@ namespace Photooptimizer
                 {
                     if (!ensureChangesSaved())
                     {
-                        // This return leaves m_bBlockInputs set to true.
+                        m_bBlockInputs = false;
                         return;
                     }
                     m_fileListBox.PrepareBatchProcessing();
@@ -388,6 +438,7 @@ namespace Photooptimizer
                 {
                     log.Exception(e);
                     ShowMainProgress(false, ProgressBarMode.none, true);
+                    m_bBlockInputs = false;
                 }
             }
             else if (initRet == -1)
