@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using Photooptimizer.classes;
 
 namespace Photooptimizer
 {
@@ -9,6 +10,8 @@ namespace Photooptimizer
         public ShareSelection()
         {
             InitializeComponent();
+
+            AshWebuploadItem.MainCommand = MainCommands.ashwebupload;
         }
 
         /// <summary>

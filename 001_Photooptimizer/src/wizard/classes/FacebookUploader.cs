@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Windows.Controls;
 using System.Xml.Serialization;
-using Photooptimizer.Dialogs.Upload;
 using Photooptimizer.Interop.classes;
 using System.Windows;
 using Portal.Flickr;
@@ -133,9 +132,9 @@ namespace Photooptimizer.wizard.classes
         {
             get
             {
-                // The full assembly name forms a pack-style component URI so the icon resolves
+                // The assembly's short name forms a pack-style component URI so the icon resolves
                 // from this assembly's embedded resources.
-                string assemblyname = System.Reflection.Assembly.GetExecutingAssembly().FullName;
+                string assemblyname = System.Reflection.Assembly.GetExecutingAssembly().GetName().Name;
                 return new Uri("/" + assemblyname + ";component/Resources/menu_export_icon_facebook.png", UriKind.Relative);
             }
         }

@@ -53,7 +53,7 @@ namespace Photooptimizer.wizard.classes
         /// Largest image size this portal accepts, used when optimizing photos before upload.
         /// </summary>
         public int MaxImageSize { get { return 1024; } }
-        public System.Uri IconUri { get { return new System.Uri("/Photooptimizer;component/Resources/mein_export_icon_picasa.png", UriKind.Relative); } }
+        public System.Uri IconUri { get { return new System.Uri("/Photooptimizer;component/Resources/menu_export_icon_picasa.png", UriKind.Relative); } }
         public string HelpTopic { get { return Photooptimizer.classes.Globals.HelpIDExportPicasa; } }
     }
 }
