@@ -35,7 +35,8 @@ namespace Photooptimizer
             string sVersion = Assembly.GetExecutingAssembly().GetName().Version.ToString(2);
             app.Init_GUI(ApplicationName, "", sVersion, ApplicationName, AshLangManager.CurrentLanguage.FullID);
             string sLanguage = app.LoadString(Globals.REG_CURRENT_LANGUAGE, AshLangManager.CurrentLanguage.FullID);
-            Ash_Inet.Ash_Inet2.ainet_SetProductLang(sLanguage);
+            AshLangManager.SetLanguage(sLanguage);
+            Ash_Inet.Ash_Inet2.ainet_SetProductLang(AshLangManager.CurrentLanguage.FullID);
             log.Info("started " + ApplicationName + " " + sVersion);
 
             base.OnStartup(e);

@@ -19,6 +19,94 @@ namespace Photooptimizer
     /// </summary>
     public partial class MainWindow : Window, IMainWindow, IFileListInfoProvider, IRotationActionHandler, INotifyPropertyChanged
     {
+        private Common.Logging.Interfaces.ILog log = Common.Logging.Classes.LogfileManager.Instance.GetCurrentClassLogger();
+        private PO_ImageProcessorObject m_ActualImageProcessor = null;
+        private FileListBox m_fileListBox = null;
+        private MainCommands m_lastActionCommand = MainCommands.none;
+        private MainCommands m_ActualLiveActionCommand = MainCommands.none;
+        private Uri m_SelectedImageUri = null;
+        private List<Uri> m_LastSelectedUris = new List<Uri>();
+        private bool m_bAllowedAddSubfolder = true;
+        private bool m_bBlockSelectionChange = false;
+        private bool m_bClearFilelist = false;
+        private bool m_bMultipleImagesSelected = false;
+        private bool m_bClosing = false;
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public MainWindow()
+        {
+            // The menu items ask Instance for their bindings while InitializeComponent creates them.
+            Instance = this;
+            InitializeComponent();
+
+            m_bAllowedAddSubfolder = (LoadInt(Globals.REG_ADDSUBFOLDER, 1) == 1);
+            m_fileListBox = new FileListBox(FilesListBox);
+            m_fileListBox.CollectionChanged += m_fileListBox_CollectionChanged;
+            FileListStateControl.Init(m_fileListBox);
+            m_FolderTreeControl = new FolderTreeControl(folderTreeView);
+            m_BreadCrumbManager = new CBreadCrumbManager(breadCrumbControl, null);
+            multiPictureViewer.Init();
+            InitPictureViewers();
+            InitMainMenu();
+            UpdateContextMenu();
+            updateUserToolControl();
+        }
+
+        /// <summary>
+        /// The width of the user tools, which the tool bar's layout binds to.
+        /// </summary>
+        public double UserToolCtrlActualWidth
+        {
+            get { return UserToolCtrl.ActualWidth; }
+        }
+
+        private void propertyChanged(string sPropertyName)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(sPropertyName));
+        }
+
+        private void Window_Loaded(object sender, RoutedEventArgs e)
+        {
+            PoApp.Instance.OnWindowShown(this);
+            // Selects the last folder, which fills the file list.
+            m_FolderTreeControl.Refresh();
+        }
+
+        private void Window_Closing(object sender, CancelEventArgs e)
+        {
+            if (!m_bClosing)
+            {
+                e.Cancel = true;
+                CloseApp();
+            }
+        }
+
+        /// <summary>
+        /// Asks to save the changes, then shuts the native library down and ends the program.
+        /// </summary>
+        private void CloseApp()
+        {
+            if (m_bClosing || !ensureChangesSaved())
+                return;
+            m_bClosing = true;
+            try
+            {
+                PoApp.Instance.BreakCallbacks();
+                deleteActualImageObject(true);
+                PoApp.Instance.OnBeforeEnd();
+                if (PoApp.Instance.HasSessionBackups())
+                    PoApp.Instance.DeleteSessionBackups();
+                PoApp.Instance.RemoveProxyLogManager(IntPtr.Zero);
+                PoApp.Instance.DeInit();
+            }
+            catch (Exception ex)
+            {
+                log.Exception(ex);
+            }
+            Application.Current.Shutdown();
+        }
+
         private void handleDoMainCommand(MainCommands command)
         {
             m_lastActionCommand = command;
