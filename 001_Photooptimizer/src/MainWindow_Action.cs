@@ -929,7 +929,7 @@ namespace Photooptimizer
                 return;
 
             HandleGCCollect();
-            m_ActualImageProcessor.InitLiveAction((UInt64)command, (UInt32)Process.GetCurrentProcess().Id);
+            m_ActualImageProcessor.InitLiveAction((UInt64)command, (UInt32)Process.GetCurrentProcess().Id, 0);
 
             CRotateImageEditor rotateEditor = new CRotateImageEditor(mainView, mainView);
             m_RotateEditor = rotateEditor;
@@ -953,7 +953,7 @@ namespace Photooptimizer
                 return;
 
             HandleGCCollect();
-            m_ActualImageProcessor.InitLiveAction((UInt64)command, (UInt32)Process.GetCurrentProcess().Id);
+            m_ActualImageProcessor.InitLiveAction((UInt64)command, (UInt32)Process.GetCurrentProcess().Id, 0);
 
             CEyeColorImageEditor eyeColorEditor = new CEyeColorImageEditor(mainView, mainView);
             m_RotateEditor = eyeColorEditor;
