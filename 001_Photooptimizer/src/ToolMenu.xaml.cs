@@ -1,6 +1,9 @@
 #pragma warning disable
+using Ash_Lang2.Interop;
+using Photooptimizer.classes;
 using Photooptimizer.Interop.classes;
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
@@ -44,7 +47,7 @@ namespace Photooptimizer
         private Double m_fSharpenMenuHeight = 165.0;
         private Double m_fNoiseMenuHeight = 132.0;
         private Double m_fDistortMenuHeight = 132.0;
-        private Double m_fExportMenuHeight = 132;
+        private Double m_fExportMenuHeight = 99.0;
 
         /// <summary>
         /// Length of each open or close animation, in seconds.
@@ -61,6 +64,18 @@ namespace Photooptimizer
         public toolMenu()
         {
             this.InitializeComponent();
+
+            menu_basics.Text = Lang._("Photooptimizer.ToolMenu.Basics", "Basics");
+            menu_colorcorrections.Text = Lang._("Photooptimizer.ToolMenu.ColorCorrections", "Color corrections");
+            menu_rotatemirror.Text = Lang._("Photooptimizer.ToolMenu.RotateMirror", "Rotate and mirror");
+            menu_face.Text = Lang._("Photooptimizer.ToolMenu.Face", "Face");
+            menu_effects.Text = Lang._("Photooptimizer.ToolMenu.Effects", "Effects");
+            menu_coloreffects.Text = Lang._("Photooptimizer.ToolMenu.ColorEffects", "Color effects");
+            menu_artistic.Text = Lang._("Photooptimizer.ToolMenu.Artistic", "Artistic");
+            menu_sub_sharpen.Text = Lang._("Photooptimizer.ToolMenu.Sharpen", "Sharpen and blur");
+            menu_noise.Text = Lang._("Photooptimizer.ToolMenu.Noise", "Noise");
+            menu_distort.Text = Lang._("Photooptimizer.ToolMenu.Distort", "Distort");
+            menu_export.Text = Lang._("Photooptimizer.ToolMenu.Export", "Export");
 
             Loaded += new RoutedEventHandler(toolMenu_Loaded);
         }
@@ -203,6 +218,67 @@ namespace Photooptimizer
             menu_face.SetState(m_bFaceVisible);
             menu_effects.SetState(m_bEffectsVisible);
             menu_export.SetState(m_bExportVisible);
+        }
+        #endregion
+
+        #region Tool items
+        /// <summary>
+        /// Every entry of the groups, in menu order.
+        /// </summary>
+        private List<menuItemSub> getItems()
+        {
+            List<menuItemSub> items = new List<menuItemSub>();
+            foreach (Grid group in new Grid[] { submenu_basics, submenu_colorcorrections, submenu_rotatemirror, submenu_face, submenu_effects, submenu_coloreffects, submenu_artistic, submenu_sharpen, submenu_noise, submenu_distort, submenu_export })
+            {
+                foreach (menuItemSub item in ((Panel)group.Children[0]).Children)
+                {
+                    items.Add(item);
+                }
+            }
+            return items;
+        }
+
+        /// <summary>
+        /// The entry of a command, or null when the menu has none for it (for example the mix
+        /// panels and text).
+        /// </summary>
+        public menuItemSub getItem(MainCommands command)
+        {
+            foreach (menuItemSub item in getItems())
+            {
+                if (item.MainCommand == command)
+                {
+                    return item;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Closes the tool window or panel of every entry; each one ends its action as cancelled.
+        /// </summary>
+        public void closeAllActions(bool bUpdateImages)
+        {
+            foreach (menuItemSub item in getItems())
+            {
+                item.closeAction(bUpdateImages);
+            }
+        }
+
+        /// <summary>
+        /// The groups of this menu carry no command of their own, so no tab menu stands for them.
+        /// </summary>
+        public MainCommands getMainTabMenuFromCommand(MainCommands command)
+        {
+            return MainCommands.none;
+        }
+
+        /// <summary>
+        /// Each entry is its own panel, so a command is found under itself.
+        /// </summary>
+        public MainCommands getSubPanelFromCommand(MainCommands command)
+        {
+            return command;
         }
         #endregion
 

@@ -8,6 +8,8 @@ using Common.Logging.Interfaces;
 using Photooptimizer.classes;
 using System.Windows.Media.Imaging;
 using Photooptimizer.classes.utils;
+using Photooptimizer.Interop.classes;
+using Photooptimizer.ToolMenuPanels;
 
 namespace Photooptimizer
 {
@@ -80,12 +82,262 @@ namespace Photooptimizer
 
                 resourceUri = common.getResourceUriDpiDepencent("menu_" + m_MainCommand.ToString() + "_hover.png", this);
                 hovericon.Source = new BitmapImage(new Uri(resourceUri, UriKind.Relative));	
+                Text = Globals.GetCommandTranslation(m_MainCommand);
                 
                 if (!DesignerProperties.GetIsInDesignMode(this)) this.SetBinding(UserControl.IsEnabledProperty, MainWindow.Instance.getBindingFromCommand(m_MainCommand));
             }                
             else icon.Source = null;
         }
         #endregion
+        #region Tool panel
+        /// <summary>
+        /// The window of the tool this entry runs: a popup window, or the window that holds a
+        /// panel. Null while none runs.
+        /// </summary>
+        private Window m_ActionWindow;
+        /// <summary>
+        /// The tool's own UI: the popup window itself, or the panel held by m_ActionWindow.
+        /// </summary>
+        private object m_SubMenuPanel;
+
+        public bool getState()
+        {
+            return m_ActionWindow != null;
+        }
+
+        /// <summary>
+        /// Opening brings the running tool's window to the front; closing ends the tool.
+        /// </summary>
+        public void openSubMenu(bool bOpen)
+        {
+            if (!bOpen)
+                closeAction(true);
+            else if (m_ActionWindow != null)
+                m_ActionWindow.Activate();
+        }
+
+        public object getSubMenuPanel()
+        {
+            return m_SubMenuPanel;
+        }
+
+        /// <summary>
+        /// Closes the tool's window. A popup ends its action as cancelled when it closes; a panel
+        /// is cancelled here.
+        /// </summary>
+        public void closeAction(bool bUpdateImages)
+        {
+            Window window = m_ActionWindow;
+            if (window == null)
+                return;
+            ICancelAction panel = (window != m_SubMenuPanel) ? m_SubMenuPanel as ICancelAction : null;
+            m_ActionWindow = null;
+            m_SubMenuPanel = null;
+            if (panel != null)
+                panel.cancelAction(true, bUpdateImages);
+            window.Close();
+        }
+
+        /// <summary>
+        /// Keeps the window of the started tool; closing it by its own buttons forgets it again.
+        /// A panel's window closed by its title bar cancels the panel.
+        /// </summary>
+        private void setActionWindow(Window window, object panel)
+        {
+            m_ActionWindow = window;
+            m_SubMenuPanel = panel;
+            window.Closed += (s, e) =>
+            {
+                if (m_ActionWindow != window)
+                    return;
+                m_ActionWindow = null;
+                m_SubMenuPanel = null;
+                if (panel is ICancelAction && panel != window)
+                    ((ICancelAction)panel).cancelAction(true, true);
+            };
+        }
+
+        /// <summary>
+        /// Shows a panel in a small window over the main window.
+        /// </summary>
+        private void showPanel(UIElement panel)
+        {
+            Window window = new Window();
+            window.Owner = MainWindow.Instance;
+            window.Title = Globals.GetCommandTranslation(m_MainCommand);
+            window.Content = panel;
+            window.SizeToContent = SizeToContent.WidthAndHeight;
+            window.ResizeMode = ResizeMode.NoResize;
+            window.WindowStyle = WindowStyle.ToolWindow;
+            window.ShowInTaskbar = false;
+            window.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+            setActionWindow(window, panel);
+            window.Show();
+        }
+
+        /// <summary>
+        /// Slider tools: the value sliders of the live action.
+        /// </summary>
+        public void startPanelHandler(MainCommands command, PO_CommandParamInfoObject param)
+        {
+            ValueSliderWindow window = new ValueSliderWindow();
+            window.InitParams(param);
+            setActionWindow(window, window);
+            window.HandleShow(command);
+        }
+
+        /// <summary>
+        /// Light curves have no window of their own; their values are set with the sliders.
+        /// </summary>
+        public void startPanelHandler_LightCurves(MainCommands command, PO_CommandParamInfoObject param)
+        {
+            startPanelHandler(command, param);
+        }
+
+        /// <summary>
+        /// Circle tools: teeth bleaching, remove spot and clone area.
+        /// </summary>
+        public void startPanelHandler(MainCommands command, PO_CommandParamInfoObject param, ILiveCircleToolActionHandler liveCircleToolActionHandler)
+        {
+            if (command == MainCommands.bleaching_tooth)
+            {
+                BleachingPopupWindow window = new BleachingPopupWindow();
+                window.InitParams(param);
+                setActionWindow(window, window);
+                window.HandleShowModal(liveCircleToolActionHandler);
+            }
+            else if (command == MainCommands.removespot)
+            {
+                RemoveSpotPopupWindow window = new RemoveSpotPopupWindow();
+                window.InitParams(param);
+                setActionWindow(window, window);
+                window.HandleShowModal(liveCircleToolActionHandler);
+            }
+            else if (command == MainCommands.clonearea)
+            {
+                CloneAreaPopupWindow window = new CloneAreaPopupWindow();
+                window.InitParams(param);
+                setActionWindow(window, window);
+                window.HandleShowModal(liveCircleToolActionHandler);
+            }
+        }
+
+        /// <summary>
+        /// Distort tools: swirl, implode, wave and shear.
+        /// </summary>
+        public void startPanelHandler(MainCommands command, PO_CommandParamInfoObject param, ILiveResizingActionHandler liveResizingActionHandler)
+        {
+            if (command == MainCommands.swirl)
+            {
+                SwirlPopupWindow window = new SwirlPopupWindow();
+                window.InitParams(param);
+                setActionWindow(window, window);
+                window.HandleShow(command, liveResizingActionHandler);
+            }
+            else if (command == MainCommands.implode)
+            {
+                ImplodePopupWindow window = new ImplodePopupWindow();
+                window.InitParams(param);
+                setActionWindow(window, window);
+                window.HandleShow(command, liveResizingActionHandler);
+            }
+            else if (command == MainCommands.wave)
+            {
+                WavePopupWindow window = new WavePopupWindow();
+                window.InitParams(param);
+                setActionWindow(window, window);
+                window.HandleShow(command, liveResizingActionHandler);
+            }
+            else if (command == MainCommands.shear)
+            {
+                ShearPopupWindow window = new ShearPopupWindow();
+                window.InitParams(param);
+                setActionWindow(window, window);
+                window.HandleShow(command, liveResizingActionHandler);
+            }
+        }
+
+        public void startPanelHandler(PO_CommandParamInfoObject param, ILiveImageAgeActionHandler liveImageAgeActionHandler, Peru.Uri pictureUri)
+        {
+            ImageAgePopupWindow window = new ImageAgePopupWindow();
+            window.InitParams(param);
+            setActionWindow(window, window);
+            window.HandleShow(liveImageAgeActionHandler, pictureUri);
+        }
+
+        public void startPanelHandler(MainCommands command, PO_CommandParamInfoObject param, ILiveImageFrameActionHandler liveImageFrameActionHandler, Peru.Uri pictureUri)
+        {
+            ImageFramePopupWindow window = new ImageFramePopupWindow();
+            window.InitParams(param);
+            setActionWindow(window, window);
+            window.HandleShow(liveImageFrameActionHandler, pictureUri);
+        }
+
+        public void startPanelHandler(MainCommands command, PO_CommandParamInfoObject param, ILiveImageOverlayActionHandler liveImageOverlayActionHandler, Peru.Uri pictureUri)
+        {
+            ImageOverlayPopupWindow window = new ImageOverlayPopupWindow();
+            window.InitParams(param);
+            setActionWindow(window, window);
+            window.HandleShow(liveImageOverlayActionHandler, pictureUri);
+        }
+
+        /// <summary>
+        /// Image effects on the current image or, with bMultiplePicturesSelected, on all selected
+        /// images.
+        /// </summary>
+        public void startPanelHandler(MainCommands command, ILiveImageEffectsActionHandler liveImageEffectsActionHandler, Peru.Uri pictureUri, bool bMultiplePicturesSelected)
+        {
+            ImageEffectsPanel panel = new ImageEffectsPanel();
+            panel.setActionHandler(command, liveImageEffectsActionHandler, pictureUri, bMultiplePicturesSelected);
+            showPanel(panel);
+        }
+
+        public void setWatermarkActionHandler(ILiveWatermarkActionHandler liveWatermarkActionHandler)
+        {
+            OverlayPanel panel = new OverlayPanel();
+            panel.setActionHandler((ILiveOverlayActionHandler)liveWatermarkActionHandler);
+            showPanel(panel);
+        }
+
+        public void setTextActionHandler(ILiveTextActionHandler liveTextActionHandler)
+        {
+            TextPanel panel = new TextPanel();
+            panel.setActionHandler(liveTextActionHandler);
+            showPanel(panel);
+        }
+
+        /// <summary>
+        /// Mix panels: up to four one-click commands as buttons; MainCommands.none leaves a button
+        /// out.
+        /// </summary>
+        public void setActionButtonValues(MainCommands command1, MainCommands command2, MainCommands command3, MainCommands command4)
+        {
+            StackPanel panel = new StackPanel();
+            panel.Orientation = Orientation.Horizontal;
+            foreach (MainCommands command in new MainCommands[] { command1, command2, command3, command4 })
+            {
+                if (command != MainCommands.none)
+                {
+                    menuItemSmall button = new menuItemSmall();
+                    button.MainCommand = command;
+                    panel.Children.Add(button);
+                }
+            }
+            showPanel(panel);
+        }
+
+        /// <summary>
+        /// Resize: asks for the new size and hands it to the main window.
+        /// </summary>
+        public void setResizeHandler()
+        {
+            Size size = MainWindow.Instance.GetRealImageSize();
+            ResizePopupWindow window = new ResizePopupWindow((int)size.Width, (int)size.Height);
+            bool bOk = window.HandleShowModal();
+            MainWindow.Instance.onEndResizeAction(!bOk, window.getMaxSize());
+        }
+        #endregion
+
         #region Event Handlers
         private void userControl_MouseDown(object sender, EventArgs e)
         {

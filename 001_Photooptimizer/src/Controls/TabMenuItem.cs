@@ -1,0 +1,9 @@
+namespace Photooptimizer.Controls
+{
+    /// <summary>
+    /// A tab of the tool menu: a main entry whose command names the tab.
+    /// </summary>
+    public class TabMenuItem : menuItemMain
+    {
+    }
+}
