@@ -36,9 +36,10 @@ namespace Photooptimizer
 		/// <summary>
 		/// Returns true only when the view was refreshed without an exception. On failure the error
 		/// is logged, error -100 is shown and false is returned. bOriginal and bModified are not
-		/// read here; only bSizeChanged picks the refresh path.
+		/// read here; only bSizeChanged picks the refresh path. Callers that leave it out, such as
+		/// the ends of tools that may change the size, get the full rebuild.
 		/// </summary>
-		public bool updateImages(bool bOriginal, bool bModified, bool bSizeChanged)
+		public bool updateImages(bool bOriginal, bool bModified, bool bSizeChanged = true)
 		{
 			try {
 				// Snapshot the current view before the image changes, so the
@@ -514,6 +515,13 @@ namespace Photooptimizer
 			HandleDarkenEffect(false);
 		}
 
+        /// <summary>
+        /// The toolbar has as many user tool slots as the toolbar editor; below m_nUserToolMin an
+        /// empty slot still gets its button.
+        /// </summary>
+        private int m_nUserToolMax = 6;
+        private int m_nUserToolMin = 0;
+
         private void updateUserToolControl()
         {
             // Fill the user tools panel
@@ -700,6 +708,12 @@ namespace Photooptimizer
         {
             if (m_ActualImageProcessor == null) return -1;
             return m_ActualImageProcessor.UpdateLiveAction_1i_1s(nValue1, sValue1);
+        }
+
+        public int UpdateLiveAction_5i(int nParamCount, int nValue1, int nValue2, int nValue3, int nValue4, int nValue5)
+        {
+            if (m_ActualImageProcessor == null) return -1;
+            return m_ActualImageProcessor.UpdateLiveAction_5i(nParamCount, nValue1, nValue2, nValue3, nValue4, nValue5);
         }
 
         public int UpdateLiveAction_6i(int nParamCount, int nValue1, int nValue2, int nValue3, int nValue4, int nValue5, int nValue6)

@@ -76,7 +76,8 @@ namespace Photooptimizer
                     {
                         // Handle Image Error dialog
 
-                        Int32 result = ((Int32)e.Result);
+                        // A worker that left no result failed, so it counts as an error.
+                        Int32 result = (e.Result is Int32) ? (Int32)e.Result : -1;
                         // HandleShowError ignores values of zero or more, so only negative results
                         // lead to the error dialog.
                         HandleShowError(result);
@@ -441,6 +442,18 @@ namespace Photooptimizer
             return m_ActualImageProcessor.HasUnsavedChanges();
         }
 
+        /// <summary>
+        /// Enabled states of the menu entries; each entry binds its IsEnabled to one of them.
+        /// </summary>
+        private MenuItemData m_MenuItemData = new MenuItemData();
+
+        public System.Windows.Data.Binding getBindingFromCommand(MainCommands command)
+        {
+            System.Windows.Data.Binding binding = new System.Windows.Data.Binding(MenuItemData.GetEnablePropertyName(command));
+            binding.Source = m_MenuItemData;
+            return binding;
+        }
+
         public void HandleUpdateEnable()
         {
             if (m_fileListBox == null)
@@ -575,6 +588,94 @@ namespace Photooptimizer
             doCommand(command);
             HandleUpdateEnable();
         }
+
+        /// <summary>
+        /// Starts the tool of a command: the running tool is closed, then the tool's start method
+        /// sets up its editor and opens its window. Returns true when the command starts no tool
+        /// and goes on to doCommand. With several images selected only the image effects start a
+        /// tool; every other command goes on to the batch processing.
+        /// </summary>
+        private bool HandleCheckMode(MainCommands command)
+        {
+            Action start = null;
+            switch (command)
+            {
+                case MainCommands.filter_pelmerel:
+                case MainCommands.mn_filter_lutfiles:
+                case MainCommands.filter_user:
+                    if (m_bMultipleImagesSelected)
+                        start = () => handleStartMultiImageEffectsAction(command);
+                    else
+                        start = () => handleStartSingleImageEffectsAction(command);
+                    break;
+            }
+            if (start == null && !m_bMultipleImagesSelected)
+            {
+                switch (command)
+                {
+                    case MainCommands.cut: start = () => handleStartCutAction(command); break;
+                    case MainCommands.rotate: start = () => handleStartRotateAction(command); break;
+                    case MainCommands.horizontal_align: start = () => handleStartHorizontalAlignAction(command); break;
+                    case MainCommands.perspective: start = () => handleStartPerspectiveAction(command); break;
+                    case MainCommands.red_eye: start = () => handleStartRedEyeAction(command); break;
+                    case MainCommands.eye_color: start = () => handleStartEyeColorAction(command); break;
+                    case MainCommands.bleaching_tooth: start = () => handleStartBleachingAction(command); break;
+                    case MainCommands.removespot: start = () => handleStartRemoveSpotAction(command); break;
+                    case MainCommands.clonearea: start = () => handleStartCloneAreaAction(command); break;
+                    case MainCommands.watermark: start = () => handleStartWatermarkAction(); break;
+                    case MainCommands.text: start = () => handleStartTextAction(); break;
+                    case MainCommands.image_overlay: start = () => handleStartImageOverlayAction(command); break;
+                    case MainCommands.image_age: start = () => handleStartImageAgeLiveAction(command); break;
+                    case MainCommands.image_frame: start = () => handleStartImageFrameLiveAction(command); break;
+                    case MainCommands.swirl: start = () => handleStartSwirlLiveAction(command); break;
+                    case MainCommands.implode: start = () => handleStartImplodeLiveAction(command); break;
+                    case MainCommands.wave: start = () => handleStartWaveLiveAction(command); break;
+                    case MainCommands.shear: start = () => handleStartShearLiveAction(command); break;
+                    case MainCommands.light_curves: start = () => handleLightCurvesAction(command); break;
+                    // Slider tools
+                    case MainCommands.bright_contr:
+                    case MainCommands.color_correction:
+                    case MainCommands.gamma:
+                    case MainCommands.charcoal:
+                    case MainCommands.blueshift:
+                    case MainCommands.shade:
+                    case MainCommands.threshold:
+                    case MainCommands.thresholdadaptive:
+                    case MainCommands.oilpaint:
+                    case MainCommands.sketch:
+                    case MainCommands.posterize:
+                    case MainCommands.solarize:
+                    case MainCommands.sharpen:
+                    case MainCommands.sharpenadaptive:
+                    case MainCommands.blur:
+                    case MainCommands.blurmotion:
+                    case MainCommands.bluradaptive:
+                    case MainCommands.median:
+                    case MainCommands.spread:
+                        start = () => handleStartLiveAction(command);
+                        break;
+                }
+            }
+            if (start == null)
+            {
+                return true;
+            }
+            mainToolMenu.closeAllActions(true);
+            start();
+            return false;
+        }
+
+        /// <summary>
+        /// Marks the tab of a tool menu as the open one.
+        /// </summary>
+        private void handleToolTabMenuItem(MainCommands command, TabMenuItem item)
+        {
+            foreach (TabMenuItem tab in toolTabMenuPanel.Children)
+            {
+                tab.SetState(tab == item);
+            }
+        }
+
         private void doCommand(MainCommands command)
         {
             // With several images selected, every command goes to batch processing; otherwise it
@@ -627,6 +728,42 @@ namespace Photooptimizer
             if (m_ActualImageProcessor != null)
             {
                 mainToolMenu.getItem(MainCommands.resize).setResizeHandler();
+            }
+        }
+
+        /// <summary>
+        /// Called by the resize entry with the longer side the user chose; the image is scaled so
+        /// that its longer side gets that size.
+        /// </summary>
+        public void onEndResizeAction(bool bBreak, int nMaxSize)
+        {
+            if (bBreak || m_ActualImageProcessor == null)
+            {
+                return;
+            }
+            int nRes = m_ActualImageProcessor.DoCommand_6i((ulong)MainCommands.resize, 1, nMaxSize, 0, 0, 0, 0, 0);
+            HandleShowError(nRes);
+            if (nRes >= 0)
+            {
+                updateImages(true, true, true);
+            }
+        }
+
+        /// <summary>
+        /// Shows or hides the progress of a running command: the circle progress bar in circle
+        /// mode, otherwise only the wait cursor. With bDarken the view is darkened meanwhile.
+        /// </summary>
+        private void ShowMainProgress(bool bShow, ProgressBarMode mode, bool bDarken)
+        {
+            if (bShow && mode == ProgressBarMode.circle)
+            {
+                circleProgressBar.setNewProgress(0.0);
+            }
+            circleProgressBar.Visibility = (bShow && mode == ProgressBarMode.circle) ? Visibility.Visible : Visibility.Collapsed;
+            System.Windows.Input.Mouse.OverrideCursor = bShow ? System.Windows.Input.Cursors.Wait : null;
+            if (bDarken)
+            {
+                HandleDarkenEffect(bShow);
             }
         }
 

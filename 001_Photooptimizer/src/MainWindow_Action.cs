@@ -1061,7 +1061,7 @@ namespace Photooptimizer
                 m_PerspectiveEditor.Init();
         }
 
-        public void onResizableLiveActionEndAction(bool bBreak, bool bUpdateImages)
+        public void onResizableLiveActionEndAction(bool bBreak, bool bUpdateImages = true)
         {
             // If we are called from a separate thread we need to invoke ourselves
             Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
@@ -1072,6 +1072,18 @@ namespace Photooptimizer
         }
         
 
+
+        /// <summary>
+        /// Ends the processor's live action, adding it to the picture unless bBreak, while the
+        /// progress is shown. Returns the processor's result.
+        /// </summary>
+        private int handleResizableLiveActionEndActionEndlessProgress(bool bBreak)
+        {
+            ShowMainProgress(true, ProgressBarMode.none, false);
+            int nRes = m_ActualImageProcessor.EndLiveAction(!bBreak);
+            ShowMainProgress(false, ProgressBarMode.none, false);
+            return nRes;
+        }
 
         /// <summary>
         /// called by tool menue when the action must end, this method is already set in xaml with the event property: OnWaveEnd

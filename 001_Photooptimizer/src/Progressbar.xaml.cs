@@ -27,6 +27,21 @@ namespace Photooptimizer {
             }
         }
 
+        /// <summary>
+        /// Batch progress, from 0 to 1.
+        /// </summary>
+        public void setNewProgress(double fProgress) {
+            Progress = fProgress;
+        }
+
+        /// <summary>
+        /// Shows a thumbnail of the image in work behind the bar.
+        /// </summary>
+        public void setBackgroundImage(Peru.Uri uri) {
+            int nError = 0;
+            backgroundImage.Source = MainWindow.Instance.LoadThumbnail(uri, 160, ref nError);
+        }
+
 
 	}
 }

@@ -2,7 +2,7 @@ using System;
 using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
-using DorbeLix.Interop;
+using Ash_Lang2.Interop;
 using Common;
 using Common.Logging.Classes;
 using Common.Logging.Interfaces;
