@@ -637,6 +637,7 @@ namespace Photooptimizer
                     case MainCommands.color_correction:
                     case MainCommands.gamma:
                     case MainCommands.charcoal:
+                    case MainCommands.emboss:
                     case MainCommands.blueshift:
                     case MainCommands.shade:
                     case MainCommands.threshold:

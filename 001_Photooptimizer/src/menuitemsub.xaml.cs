@@ -158,10 +158,15 @@ namespace Photooptimizer
         }
 
         /// <summary>
-        /// Shows a panel in a small window over the main window.
+        /// Shows a panel in a small window over the main window. A panel opened again (the effects
+        /// after each batch) replaces the finished one.
         /// </summary>
         private void showPanel(UIElement panel)
         {
+            Window oldWindow = m_ActionWindow;
+            m_ActionWindow = null;
+            if (oldWindow != null)
+                oldWindow.Close();
             Window window = new Window();
             window.Owner = MainWindow.Instance;
             window.Title = Globals.GetCommandTranslation(m_MainCommand);
@@ -195,31 +200,15 @@ namespace Photooptimizer
         }
 
         /// <summary>
-        /// Circle tools: teeth bleaching, remove spot and clone area.
+        /// Circle tools: teeth bleaching, remove spot and clone area. Their panel opens the tool's
+        /// popup, which is then the newest window of the main window.
         /// </summary>
         public void startPanelHandler(MainCommands command, PO_CommandParamInfoObject param, ILiveCircleToolActionHandler liveCircleToolActionHandler)
         {
-            if (command == MainCommands.bleaching_tooth)
-            {
-                BleachingPopupWindow window = new BleachingPopupWindow();
-                window.InitParams(param);
-                setActionWindow(window, window);
-                window.HandleShowModal(liveCircleToolActionHandler);
-            }
-            else if (command == MainCommands.removespot)
-            {
-                RemoveSpotPopupWindow window = new RemoveSpotPopupWindow();
-                window.InitParams(param);
-                setActionWindow(window, window);
-                window.HandleShowModal(liveCircleToolActionHandler);
-            }
-            else if (command == MainCommands.clonearea)
-            {
-                CloneAreaPopupWindow window = new CloneAreaPopupWindow();
-                window.InitParams(param);
-                setActionWindow(window, window);
-                window.HandleShowModal(liveCircleToolActionHandler);
-            }
+            CircleActionPanel panel = new CircleActionPanel();
+            panel.startPanelHandler(command, param, liveCircleToolActionHandler);
+            WindowCollection windows = MainWindow.Instance.OwnedWindows;
+            setActionWindow(windows[windows.Count - 1], panel);
         }
 
         /// <summary>
@@ -283,12 +272,12 @@ namespace Photooptimizer
 
         /// <summary>
         /// Image effects on the current image or, with bMultiplePicturesSelected, on all selected
-        /// images.
+        /// images. The panel lists the effect files of the command, so it needs no picture.
         /// </summary>
         public void startPanelHandler(MainCommands command, ILiveImageEffectsActionHandler liveImageEffectsActionHandler, Peru.Uri pictureUri, bool bMultiplePicturesSelected)
         {
-            ImageEffectsPanel panel = new ImageEffectsPanel();
-            panel.setActionHandler(command, liveImageEffectsActionHandler, pictureUri, bMultiplePicturesSelected);
+            EffectsPanel panel = new EffectsPanel();
+            panel.setActionHandler(command, liveImageEffectsActionHandler, bMultiplePicturesSelected);
             showPanel(panel);
         }
 
@@ -301,8 +290,8 @@ namespace Photooptimizer
 
         public void setTextActionHandler(ILiveTextActionHandler liveTextActionHandler)
         {
-            TextPanel panel = new TextPanel();
-            panel.setActionHandler(liveTextActionHandler);
+            OverlayPanel panel = new OverlayPanel();
+            panel.setTextActionHandler(liveTextActionHandler);
             showPanel(panel);
         }
 
