@@ -25,7 +25,6 @@ using Microsoft.Win32;
 using Photooptimizer.ToolMenuPanels;
 using Photooptimizer.Dialogs;
 using static Photooptimizer.wizard.classes.UploadWizardRunner;
-using Photooptimizer.Controls;
 using System.Windows.Interop;
 using Uri = Peru.Uri;
 

@@ -7,7 +7,6 @@ using System.Windows.Interop;
 using System.Windows.Threading;
 using Common;
 using Photooptimizer.classes;
-using Photooptimizer.Controls;
 using Photooptimizer.Dialogs;
 using Photooptimizer.Interop.classes;
 using Photooptimizer.printing.classes;

@@ -2,7 +2,7 @@ using System.ComponentModel;
 using System.Windows.Controls;
 using Photooptimizer.classes;
 
-namespace Photooptimizer.Controls
+namespace Photooptimizer
 {
     /// <summary>
     /// A user tool button of the toolbar. Its click is a toolbar action.

@@ -1,4 +1,4 @@
-namespace Photooptimizer.Controls
+namespace Photooptimizer
 {
     /// <summary>
     /// A tab of the tool menu: a main entry whose command names the tab.
