@@ -35,9 +35,10 @@ namespace Photooptimizer
 		/// <summary>
 		/// Returns true only when the view was refreshed without an exception. On failure the error
 		/// is logged, error -100 is shown and false is returned. bOriginal and bModified are not
-		/// read here; only bSizeChanged picks the refresh path.
+		/// read here; only bSizeChanged picks the refresh path. Callers that leave it out, such as
+		/// the ends of tools that may change the size, get the full rebuild.
 		/// </summary>
-		public bool updateImages(bool bOriginal, bool bModified, bool bSizeChanged)
+		public bool updateImages(bool bOriginal, bool bModified, bool bSizeChanged = true)
 		{
 			try {
 				// Snapshot the current view before the image changes, so the
@@ -662,6 +663,13 @@ namespace Photooptimizer
 			}
 			HandleDarkenEffect(false);
 		}
+
+        /// <summary>
+        /// The toolbar has as many user tool slots as the toolbar editor; below m_nUserToolMin an
+        /// empty slot still gets its button.
+        /// </summary>
+        private int m_nUserToolMax = 6;
+        private int m_nUserToolMin = 0;
 
         private void updateUserToolControl()
         {

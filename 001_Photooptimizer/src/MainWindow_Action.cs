@@ -1332,6 +1332,18 @@ namespace Photooptimizer
 
 
         /// <summary>
+        /// Ends the processor's live action, adding it to the picture unless bBreak, while the
+        /// progress is shown. Returns the processor's result.
+        /// </summary>
+        private int handleResizableLiveActionEndActionEndlessProgress(bool bBreak)
+        {
+            ShowMainProgress(true, ProgressBarMode.none, false);
+            int nRes = m_ActualImageProcessor.EndLiveAction(!bBreak);
+            ShowMainProgress(false, ProgressBarMode.none, false);
+            return nRes;
+        }
+
+        /// <summary>
         /// called by tool menue when the action must end, this method is already set in xaml with the event property: OnWaveEnd
         /// </summary>
         /// <param name="bBreak">true if the rotation should be aborted, false, the action is done and restarts</param>
