@@ -43,6 +43,11 @@ namespace Photooptimizer.classes
         optimizeall = 0x1000000000000012,
         mix_rotate_mirror = 0x1000000000000A13,
         mix_color = 0x1000000000000A14,
+        cut = 0x100000000000085C,
+        horizontal_align = 0x100000000000085D,
+        perspective = 0x100000000000085E,
+        eye_color = 0x100000000000085F,
+        light_curves = 0x1000000000000860,
 
         // image tools the free edition locks
         autolevel = 0x2000000000000915,
@@ -81,6 +86,10 @@ namespace Photooptimizer.classes
         removespot = 0x2000000000000836,
         image_frame = 0x2000000000000837,
         image_overlay = 0x2000000000000838,
+        implode = 0x2000000000000861,
+        sharpen = 0x2000000000000862,
+        blur = 0x2000000000000863,
+        median = 0x2000000000000864,
 
         // file and file list
         openfile = 0x3000000000000039,
