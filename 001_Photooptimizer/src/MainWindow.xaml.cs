@@ -48,9 +48,11 @@ namespace Photooptimizer
             m_BreadCrumbManager = new CBreadCrumbManager(breadCrumbControl, null);
             multiPictureViewer.Init();
             InitPictureViewers();
+            mainToolMenu.Init();
             InitMainMenu();
             UpdateContextMenu();
             updateUserToolControl();
+            HandleUpdateEnable();
         }
 
         /// <summary>
