@@ -644,12 +644,14 @@ namespace Photooptimizer.Interop.classes
             public bool bEnableLutFiles;
             public bool bExtendedExportDialog;
 
-            // The tool menu and the toolbar editor read their gates as int flags: the tools stay
-            // locked wherever the edition locks the commands beyond the free set.
-            public int bEnableFaceEffects { get { return bLockNon2022Commands ? 0 : 1; } }
-            public int bEnableEffectOverlays { get { return bLockNon2022Commands ? 0 : 1; } }
-            public int bEnableColorEffects { get { return bLockNon2022Commands ? 0 : 1; } }
-            public int bEnableAshWebUpload { get { return bLockNon2022Commands ? 0 : 1; } }
+            // The tool menu and the toolbar editor read their gates as int flags: the tools open
+            // only for an edition that was reported and doesn't lock the commands beyond the free
+            // set, so an edition not handled unlocks nothing here either.
+            private bool bToolsUnlocked { get { return !bLockNon2022Commands && (bAllowOnly20XXCommandsToolbar || bAllowOnlyPO11CommandsInToolbar || bAllowOnlyPOPro26CommandsInToolbar); } }
+            public int bEnableFaceEffects { get { return bToolsUnlocked ? 1 : 0; } }
+            public int bEnableEffectOverlays { get { return bToolsUnlocked ? 1 : 0; } }
+            public int bEnableColorEffects { get { return bToolsUnlocked ? 1 : 0; } }
+            public int bEnableAshWebUpload { get { return bToolsUnlocked ? 1 : 0; } }
             // Folders of the user's own .cube files come with the LUT files.
             public bool bUserCubeFolders { get { return bEnableLutFiles; } }
         }

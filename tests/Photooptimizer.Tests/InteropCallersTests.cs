@@ -30,6 +30,8 @@ namespace Photooptimizer.Tests
             Assert.Equal(0, features.bEnableColorEffects);
             Assert.Equal(0, features.bEnableAshWebUpload);
             Assert.False(features.bUserCubeFolders);
+            // an edition that was not reported unlocks nothing either
+            Assert.Equal(0, default(PoApp.AppFeatures).bEnableColorEffects);
         }
 
         [Fact]
