@@ -51,6 +51,11 @@ _Static_assert(sizeof(InteropFeaturesStruct) == 9, "must match Marshal.SizeOf = 
 #define POS_CMD_ROTATE_R   0x1000000000000902ULL /* 90 deg right: sides swap */
 #define POS_CMD_MIRROR_H   0x1000000000000903ULL
 #define POS_CMD_MIRROR_V   0x1000000000000904ULL
+#define POS_CMD_IMAGE_AGE  0x100000000000080FULL /* live action: 4 ints (brightness, contrast, colour mode, effect mode) */
+#define POS_CMD_SHEAR      0x2000000000000832ULL /* live actions of 5 ints */
+#define POS_CMD_WAVE       0x2000000000000833ULL
+#define POS_CMD_FRAME      0x2000000000000837ULL /* live actions of 1 int: the chosen frame or overlay */
+#define POS_CMD_OVERLAY    0x2000000000000838ULL
 #define POS_CMD_ROTATE     0x1000000000000808ULL /* 1 param: degrees; 90/270 swap the sides */
 
 /* The exports are defined with API(ret) in pos_*.c (139 DllImport names + POS_ReleaseObject);
@@ -79,7 +84,7 @@ struct PO_ImageProcessor {
     double circles[16][3];
 };
 struct PO_ImageObject { Obj o; int32_t w, h; uint8_t* buf; };
-struct PO_CommandParamInfo { Obj o; int32_t interval; };
+struct PO_CommandParamInfo { Obj o; int32_t interval, nints; int32_t min[5], max[5], def[5]; };
 typedef struct Param { struct Param* next; po_char16* name; int kind; int64_t n; double f; po_char16* s; } Param;
 struct PO_CommandParameters { Obj o; Param* list; int32_t result; };
 struct PO_ResultInfo { Obj o; };

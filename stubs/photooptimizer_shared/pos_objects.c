@@ -4,7 +4,7 @@
 #include "photooptimizer_shared.h"
 #include <stdlib.h>
 
-/* ---- param info: interval 100 ms, one int "Value" 0..100 (default 50), no bools or strings ---- */
+/* ---- param info: interval 100 ms, the ints GetLiveActionParamInfos gives ("Value1".."Value5"), no bools or strings ---- */
 #define PINFO(p) ((PO_CommandParamInfo*)obj_live((p), OT_PARAMINFO))
 API(BOOL32) POS_CommandParamInfoObject_IsValid(PO_CommandParamInfo* p) { return obj_valid(p, OT_PARAMINFO); }
 API(int32_t) POS_CommandParamInfoObject_getUpdateIntervall(PO_CommandParamInfo* p)
@@ -15,14 +15,29 @@ API(int32_t) POS_CommandParamInfoObject_getUpdateIntervall(PO_CommandParamInfo* 
     pos_unlock();
     return r;
 }
-API(int32_t) POS_CommandParamInfoObject_getIntValueCount(PO_CommandParamInfo* p) { return obj_valid(p, OT_PARAMINFO) ? 1 : 0; }
+API(int32_t) POS_CommandParamInfoObject_getIntValueCount(PO_CommandParamInfo* p)
+{
+    int32_t r = 0;
+    pos_lock();
+    if (PINFO(p)) r = p->nints;
+    pos_unlock();
+    return r;
+}
 API(po_str) POS_CommandParamInfoObject_getIntValue(PO_CommandParamInfo* p, int32_t nNumber, int32_t* nMinValue, int32_t* nMaxValue, int32_t* nDefaultValue)
 {
-    if (nNumber != 0 || !obj_valid(p, OT_PARAMINFO)) return NULL;
-    if (nMinValue) *nMinValue = 0;
-    if (nMaxValue) *nMaxValue = 100;
-    if (nDefaultValue) *nDefaultValue = 50;
-    return u16lit("Value");
+    int ok = 0;
+    pos_lock();
+    if (PINFO(p) && nNumber >= 0 && nNumber < p->nints) {
+        ok = 1;
+        if (nMinValue) *nMinValue = p->min[nNumber];
+        if (nMaxValue) *nMaxValue = p->max[nNumber];
+        if (nDefaultValue) *nDefaultValue = p->def[nNumber];
+    }
+    pos_unlock();
+    if (!ok) return NULL;
+    char name[8] = "Value1";
+    name[5] = (char)('1' + nNumber);
+    return u16lit(name);
 }
 API(int32_t) POS_CommandParamInfoObject_getBoolValueCount(PO_CommandParamInfo* p) { return 0; }
 API(po_str) POS_CommandParamInfoObject_getBoolValue(PO_CommandParamInfo* p, int32_t nNumber, BOOL32* bDefaultValue) { return NULL; }

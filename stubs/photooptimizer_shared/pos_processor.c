@@ -131,8 +131,14 @@ API(int32_t) POS_ImageProcessorObject_ExportImageAsWallpaper(PO_ImageProcessor* 
 /* never NULL: the default shape (see pos_objects.c) for every command */
 API(PO_CommandParamInfo*) POS_ImageProcessorObject_GetLiveActionParamInfos(PO_ImageProcessor* p, uint64_t nCommand)
 {
+    /* one int "Value" 0..100 (default 50); the tools that take more or other values as their dialogs ask them */
     PO_CommandParamInfo* pi = obj_new(OT_PARAMINFO, sizeof *pi);
-    if (pi) pi->interval = 100;
+    if (!pi) return NULL;
+    pi->interval = 100;
+    pi->nints = (nCommand == POS_CMD_IMAGE_AGE) ? 4 : (nCommand == POS_CMD_WAVE || nCommand == POS_CMD_SHEAR) ? 5 : 1;
+    for (int i = 0; i < pi->nints; i++) pi->min[i] = 0, pi->max[i] = 100, pi->def[i] = 50;
+    if (nCommand == POS_CMD_IMAGE_AGE) pi->max[2] = pi->max[3] = 3, pi->def[2] = pi->def[3] = 0;
+    if (nCommand == POS_CMD_FRAME || nCommand == POS_CMD_OVERLAY) pi->max[0] = 5, pi->def[0] = -1;
     return pi;
 }
 
