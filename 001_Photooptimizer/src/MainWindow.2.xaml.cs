@@ -359,15 +359,7 @@ namespace Photooptimizer
                 deleteActualImageObject(true);
                 return true;
             }
-            int nResult = 0;
-            m_ActualImageProcessor.saveChanges(ref nResult);
-            if (nResult != 0)
-            {
-                string errtxt = Lang._("Photooptimizer.Mainwindow.SaveChanges.Error", "The changes could not be saved.");
-                new POMessagebox(caption, errtxt, POMessagebox.MessageImage.Information, POMessagebox.MessageButton.OK, "").HandleShowModal();
-                return false;
-            }
-            return true;
+            return handleSaveChanges(false);
         }
 
         /// <summary>
@@ -601,17 +593,13 @@ namespace Photooptimizer
         }
 
         /// <summary>
-        /// After a Yes, the native side deletes every backup of the image database, so no edited
-        /// image can be restored to its original any more.
+        /// The native side deletes every backup of the image database, so no edited image can be
+        /// restored to its original any more.
         /// </summary>
         private void HandleDeleteAllBackups()
         {
-            string msg = Lang._("Photooptimizer.Mainwindow.DeleteAllBackups.Message", "Permanently delete all backups? Edited images can then no longer be restored to their originals.");
-            if (new POMessagebox(Lang._("Photooptimizer.Mainwindow.DeleteAllBackups.Caption", "Delete all backups"), msg, POMessagebox.MessageImage.Delete, POMessagebox.MessageButton.YesNo, "").HandleShowModal())
-            {
-                PoApp.Instance.ForceDeleteAllBackups(m_ActualImageProcessor);
-                HandleUpdateEnable();
-            }
+            PoApp.Instance.ForceDeleteAllBackups(m_ActualImageProcessor);
+            HandleUpdateEnable();
         }
 
         private void handleOpenEffectsFolderDialog()
