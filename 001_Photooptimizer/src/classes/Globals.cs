@@ -133,9 +133,8 @@ namespace Photooptimizer.classes
         }
 
         /// <summary>
-        /// The command of a stored toolbar slot. The toolbar editor stores a slot as int, which keeps
-        /// only the low 32 bits; they are unique over all commands. A value that names no command
-        /// gives the empty slot.
+        /// The command of a stored toolbar slot, matched on the low 32 bits, which are unique over
+        /// all commands. A value that names no command gives the empty slot.
         /// </summary>
         public static MainCommands GetValidMainCommand(long nValue)
         {

@@ -6,13 +6,12 @@ namespace Photooptimizer.classes
     /// processor receives, so neither may change.
     /// Bit layout (the masks are in Globals):
     ///   bits  0-7   number of the command, unique over all values, so the low 32 bits alone
-    ///               (what StoreInt keeps of a toolbar slot) still name one command; for an
+    ///               still name one command; for an
     ///               internet menu item (ainetprefix + item) the item number, 17 = send report
     ///   bit   8     directCommandprefix   0x100  one-click command, run by DoCommand
     ///   bit   9     stayopenUndoPrefix    0x200  panel that is reopened after a toolbar command
     ///   bit  10     viewModePrefix        0x400  with group 4: a view mode
-    ///   bit  11     toolbarAllowedPrefix  0x800  may be put on the toolbar (the toolbar editor
-    ///               tests the low 32 bits only, so the bit stays below bit 32)
+    ///   bit  11     toolbarAllowedPrefix  0x800  may be put on the toolbar
     ///   bit  12     ainetprefix          0x1000  with group 5: an internet menu item
     ///   bits 60-63  group: 1 image tool of every edition, 2 image tool the free edition locks,
     ///               3 file and file list, 4 view, 5 program and help
