@@ -137,7 +137,8 @@ namespace Photooptimizer
                 // These heights must match the rows left visible above, at 33 each. Face keeps
                 // only red eyes: 1 × 33 = 33. Effects keeps only image age: 33. Colour effects
                 // keeps 3 rows: 99. Sharpen and noise keep 2 rows each: 66. Artistic and distort
-                // lose every row: 0. The same table appears in Init, so change both together.
+                // lose every row: 0. Export without web upload keeps 2 rows: 66. The same table
+                // appears in Init, so change both together.
                 m_fFaceMenuHeight = (curFeatures.bEnableFaceEffects != 0 ? 132 : 33);
                 m_fEffectsMenuHeight = (curFeatures.bEnableEffectOverlays != 0 ? 198 : 33);
                 m_fColorEffectsMenuHeight = (curFeatures.bEnableColorEffects != 0 ? 165 : 99);
@@ -145,6 +146,7 @@ namespace Photooptimizer
                 m_fSharpenMenuHeight = (curFeatures.bEnableColorEffects != 0 ? 165 : 66);
                 m_fNoiseMenuHeight = (curFeatures.bEnableColorEffects != 0 ? 132 : 66);
                 m_fDistortMenuHeight = (curFeatures.bEnableColorEffects != 0 ? 132 : 0);
+                m_fExportMenuHeight = (curFeatures.bEnableAshWebUpload != 0 ? 99 : 66);
             }
         }
 
@@ -166,6 +168,7 @@ namespace Photooptimizer
                 m_fSharpenMenuHeight = (curFeatures.bEnableColorEffects != 0 ? 165 : 66);
                 m_fNoiseMenuHeight = (curFeatures.bEnableColorEffects != 0 ? 132 : 66);
                 m_fDistortMenuHeight = (curFeatures.bEnableColorEffects != 0 ? 132 : 0);
+                m_fExportMenuHeight = (curFeatures.bEnableAshWebUpload != 0 ? 99 : 66);
             }
 
             // This sets every group's height to 0 directly, with no animation. It matches the
@@ -235,12 +238,18 @@ namespace Photooptimizer
                     items.Add(item);
                 }
             }
+            items.AddRange(m_HiddenItems.Values);
             return items;
         }
 
         /// <summary>
-        /// The entry of a command, or null when the menu has none for it (for example the mix
-        /// panels and text).
+        /// Entries that are not shown, for the tools the menu has no entry for (text, light curves,
+        /// the mix panels, the filters) and that the toolbar starts: they hold the tool's window.
+        /// </summary>
+        private Dictionary<MainCommands, menuItemSub> m_HiddenItems = new Dictionary<MainCommands, menuItemSub>();
+
+        /// <summary>
+        /// The entry of a command; a command the menu has no entry for gets a hidden one.
         /// </summary>
         public menuItemSub getItem(MainCommands command)
         {
@@ -251,7 +260,10 @@ namespace Photooptimizer
                     return item;
                 }
             }
-            return null;
+            menuItemSub hiddenItem = new menuItemSub(false);
+            hiddenItem.MainCommand = command;
+            m_HiddenItems[command] = hiddenItem;
+            return hiddenItem;
         }
 
         /// <summary>
