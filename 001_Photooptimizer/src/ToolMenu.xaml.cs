@@ -244,7 +244,7 @@ namespace Photooptimizer
 
         /// <summary>
         /// Entries that are not shown, for the tools the menu has no entry for (text, light curves,
-        /// the mix panels, the filters) and that the toolbar starts: they hold the tool's window.
+        /// the mix panels) and that the toolbar starts: they hold the tool's window.
         /// </summary>
         private Dictionary<MainCommands, menuItemSub> m_HiddenItems = new Dictionary<MainCommands, menuItemSub>();
 
