@@ -62,7 +62,9 @@ namespace Photooptimizer.wizard.classes
                         continue;
                     }
                     uploader.UploadPhoto(aPortals[nPortal], converted, uri.Filename, "", album.Name);
-                    File.Delete(Pathes.UriToNativePath(converted));
+                    // only the copy made for the upload, never the user's file
+                    if (!converted.Equals(uri))
+                        File.Delete(Pathes.UriToNativePath(converted));
                     nUploaded++;
                 }
                 string sMessage = Lang._("Photooptimizer.Upload.Done.Message", "%COUNT% images were uploaded to %PORTAL%.").Replace("%COUNT%", nUploaded.ToString()).Replace("%PORTAL%", uploader.PortalName);
