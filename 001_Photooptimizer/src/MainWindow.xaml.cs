@@ -49,6 +49,8 @@ namespace Photooptimizer
             multiPictureViewer.Init();
             InitPictureViewers();
             mainToolMenu.Init();
+            foreach (TabMenuItem tab in toolTabMenuPanel.Children)
+                tab.Text = Globals.GetCommandTranslation(tab.MainCommand);
             InitMainMenu();
             UpdateContextMenu();
             updateUserToolControl();
