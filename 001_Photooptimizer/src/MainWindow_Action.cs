@@ -59,7 +59,9 @@ namespace Photooptimizer
             mainView.outputEventListener        = m_TextEditor;
             mainView.InvalidateVisual();
 
-            mainToolMenu.getItem(MainCommands.text).setTextActionHandler(m_TextEditor);
+            // The tool menu has no entry for text; the watermark entry, whose panel the text tool
+            // shares, holds its panel, so closing the tools also ends the text action.
+            mainToolMenu.getItem(MainCommands.watermark).setTextActionHandler(m_TextEditor);
         }
 
         /// <summary>
