@@ -132,11 +132,12 @@ namespace Photooptimizer
 
   private void OnOkButtonClick(object sender, EventArgs e)
   {
-   MainWindow.Instance.onEndCloneAreaAction(false);
-   // The radius is stored only on OK, so Cancel keeps the previously stored radius.
+   // The radius is stored only on OK, so Cancel keeps the previously stored radius. It is stored
+   // before the end, which starts the tool again with the stored radius.
    double nValue = System.Math.Max(Value1Slider.Minimum, System.Math.Min(Value1Slider.Maximum, Value1Slider.Value));
    MainWindow.Instance.StoreInt(Photooptimizer.classes.Globals.REG_CLONEAREA_RADIUS, (int)nValue);
    m_bEndActionSent = true;
+   MainWindow.Instance.onEndCloneAreaAction(false);
    Close();
   }
   

@@ -161,15 +161,15 @@ namespace Photooptimizer
 
         private void OnOkButtonClick(object sender, System.EventArgs e)
         {
-            // mit den Werten rechnen
-            MainWindow.Instance.onEndRemoveSpotAction(false);
-
             // Werte speichern
             int nValue = (int)System.Math.Max(Value1Slider.Minimum, System.Math.Min(Value1Slider.Maximum, Value1Slider.Value));
             // The radius is stored only on OK; Cancel and closing keep the earlier stored value.
+            // It is stored before the end, which starts the tool again with the stored radius.
             MainWindow.Instance.StoreInt(Globals.REG_REMOVESPOT_RADIUS, nValue);
 
             m_bEndActionSent = true;
+            // mit den Werten rechnen
+            MainWindow.Instance.onEndRemoveSpotAction(false);
             Close();
         }
 
