@@ -623,8 +623,15 @@ namespace Photooptimizer
             }
             else
             {
-                // A folder opens only through the shell.
-                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(Globals.GetDefaultLutFolder(MainCommands.filter_user)) { UseShellExecute = true });
+                // A folder opens only through the shell; a folder that doesn't exist (yet) fails.
+                try
+                {
+                    System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(Globals.GetDefaultLutFolder(MainCommands.filter_user)) { UseShellExecute = true });
+                }
+                catch (Exception ex)
+                {
+                    log.Exception(ex);
+                }
             }
         }	
         
