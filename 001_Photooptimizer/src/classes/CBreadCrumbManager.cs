@@ -73,6 +73,8 @@ namespace Photooptimizer.classes
         {
             DefaultBreadCrumbControlItem item = (DefaultBreadCrumbControlItem)args.Item;
             TreeViewItemEx tvi = item.UserData as TreeViewItemEx;
+            // A folder that was never expanded still holds only its loading placeholder.
+            tvi.EnsureChildrenInitialized();
             // Each child becomes a dropdown entry; a node with no children gives an empty menu.
             foreach (TreeViewItemEx fItem in tvi.Children)
             {
