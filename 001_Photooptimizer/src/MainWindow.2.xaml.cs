@@ -30,7 +30,7 @@ using Uri = Peru.Uri;
 
 namespace Photooptimizer
 {	
-	public partial class MainWindow : Window, Interop.classes.IMainWindow, IFileListInfoProvider, IRotationActionHandler, INotifyPropertyChanged
+	public partial class MainWindow : Window, Interop.classes.IMainWindow, IFileListInfoProvider, IRotationActionHandler, IBreadcrumbItemSelected, INotifyPropertyChanged
 	{
 		/// <summary>
 		/// Returns true only when the view was refreshed without an exception. On failure the error
