@@ -1017,6 +1017,8 @@ namespace Photooptimizer
             mainScrollViewer.inputEventListener = m_PerspectiveEditor;
             mainView.outputEventListener        = m_PerspectiveEditor;
             mainView.InvalidateVisual();
+            // Return and Escape reach the editor through the focused scroll viewer.
+            mainScrollViewer.Focus();
         }
 
         private void handleStartRedEyeAction(MainCommands command)
