@@ -9,6 +9,13 @@ namespace Common
     {
         public event EventHandler Pressed;
 
+        public ImageButton()
+        {
+            // without its art the button still has a size to click
+            MinWidth = 20;
+            MinHeight = 20;
+        }
+
         protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
         {
             base.OnMouseLeftButtonDown(e);
