@@ -1,6 +1,3 @@
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
 using Photooptimizer.classes;
 
 namespace Photooptimizer
@@ -8,7 +5,7 @@ namespace Photooptimizer
     /// <summary>
     /// Popup of the view modes; an item sends its view mode command to the main window.
     /// </summary>
-    public partial class ViewModeSelection : UserControl
+    public partial class ViewModeSelection : SelectionPopup
     {
         public ViewModeSelection()
         {
@@ -17,32 +14,6 @@ namespace Photooptimizer
             singleItem.MainCommand = MainCommands.viewmode_single;
             sideBySideItem.MainCommand = MainCommands.viewmode_sidebyside;
             topBottomItem.MainCommand = MainCommands.viewmode_topbottom;
-        }
-
-        /// <summary>
-        /// Shows the popup at the given point; in the lower half it is shifted up by its own height
-        /// so it opens above the point.
-        /// </summary>
-        public void HandleShowModal(Point point, bool bInLowerHalf)
-        {
-            Margin = new Thickness(point.X, point.Y - (bInLowerHalf == true ? this.ActualHeight : 0), 0, 0);
-            Visibility = Visibility.Visible;
-            Focusable = true;
-            Focus();
-        }
-
-        /// <summary>
-        /// A loss of focus or a mouse press hides the popup; the pressed item still runs its
-        /// command.
-        /// </summary>
-        private void UserControl_LostFocus(object sender, RoutedEventArgs e)
-        {
-            Visibility = Visibility.Hidden;
-        }
-
-        private void UserControl_PreviewMouseDown(object sender, MouseButtonEventArgs e)
-        {
-            Visibility = Visibility.Hidden;
         }
     }
 }
