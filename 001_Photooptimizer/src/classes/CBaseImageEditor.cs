@@ -78,6 +78,20 @@ namespace Photooptimizer.classes
         }
 
         /// <summary>
+        /// The index of the last handle within 10 view units of the point, or -1.
+        /// </summary>
+        protected static int findHandle(Point p, params Point[] aHandles)
+        {
+            int nFound = -1;
+            for (int i = 0; i < aHandles.Length; i++)
+            {
+                if ((p - aHandles[i]).Length <= 10)
+                    nFound = i;
+            }
+            return nFound;
+        }
+
+        /// <summary>
         /// Pixels of the real image per view unit, e.g. 2 for a 2000 pixel wide image shown 1000
         /// units wide.
         /// </summary>

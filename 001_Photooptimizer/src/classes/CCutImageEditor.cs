@@ -115,12 +115,7 @@ namespace Photooptimizer.classes
         public override void OnLeftMouseDown(object sender, MouseButtonEventArgs e)
         {
             Point mousePoint = e.GetPosition(m_InputElement);
-            m_nDragMode = -1;
-            for (int i = 0; i < 4; i++)
-            {
-                if ((mousePoint - GetCorner(i)).Length <= 10)
-                    m_nDragMode = i;
-            }
+            m_nDragMode = findHandle(mousePoint, GetCorner(0), GetCorner(1), GetCorner(2), GetCorner(3));
             if (m_nDragMode < 0 && m_CutRect.Contains(mousePoint))
                 m_nDragMode = 4;
             m_LastMousePoint = mousePoint;

@@ -60,12 +60,7 @@ namespace Photooptimizer.classes
             }
             else
             {
-                m_nDragPoint = -1;
-                for (int i = 0; i < 2; i++)
-                {
-                    if ((mousePoint - m_aPoints[i]).Length <= 10)
-                        m_nDragPoint = i;
-                }
+                m_nDragPoint = findHandle(mousePoint, m_aPoints);
             }
             m_PictureView.doInvalidateVisual();
         }

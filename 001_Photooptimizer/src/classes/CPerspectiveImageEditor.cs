@@ -67,12 +67,7 @@ namespace Photooptimizer.classes
         public override void OnLeftMouseDown(object sender, MouseButtonEventArgs e)
         {
             Point mousePoint = e.GetPosition(m_InputElement);
-            m_nDragCorner = -1;
-            for (int i = 0; i < 4; i++)
-            {
-                if ((mousePoint - m_aCorners[i]).Length <= 10)
-                    m_nDragCorner = i;
-            }
+            m_nDragCorner = findHandle(mousePoint, m_aCorners);
         }
 
         public override void OnLeftMouseUp(object sender, MouseButtonEventArgs e)
