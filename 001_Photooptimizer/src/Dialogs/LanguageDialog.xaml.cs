@@ -12,8 +12,6 @@ namespace Photooptimizer.Dialogs
     /// </summary>
     public partial class LanguageDialog : ChromelessWindow
     {
-        private bool m_bOk;
-
         public LanguageDialog(string sProductId, string sCaption, string sText)
         {
             InitializeComponent();
@@ -42,17 +40,15 @@ namespace Photooptimizer.Dialogs
         /// </summary>
         public bool HandleShowModal()
         {
-            m_bOk = false;
-            ShowDialog();
-            if (m_bOk && LanguageList.SelectedValue != null)
+            bool bOk = ShowDialog() == true;
+            if (bOk && LanguageList.SelectedValue != null)
                 AshLangManager.SetLanguage((string)LanguageList.SelectedValue);
-            return m_bOk;
+            return bOk;
         }
 
         private void OKButton_Click(object sender, RoutedEventArgs e)
         {
-            m_bOk = true;
-            Close();
+            DialogResult = true;
         }
 
         private void CancelButton_Click(object sender, RoutedEventArgs e)

@@ -17,7 +17,6 @@ namespace Photooptimizer.Dialogs
         public enum MessageButton { OK, YesNo }
 
         private string m_sHelpId;
-        private bool m_bYes;
 
         public POMessagebox(string sCaption, string sMessage, MessageImage image, MessageButton buttons, string sHelpId)
         {
@@ -59,15 +58,12 @@ namespace Photooptimizer.Dialogs
         /// </summary>
         public bool HandleShowModal()
         {
-            m_bYes = false;
-            ShowDialog();
-            return m_bYes;
+            return ShowDialog() == true;
         }
 
         private void YesButton_Click(object sender, RoutedEventArgs e)
         {
-            m_bYes = true;
-            Close();
+            DialogResult = true;
         }
 
         private void NoButton_Click(object sender, RoutedEventArgs e)
