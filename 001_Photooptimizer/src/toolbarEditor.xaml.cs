@@ -65,11 +65,12 @@ namespace Photooptimizer {
 
         private void InitItemCommands() {
             // init menuItemSmall with the stored settings
+            PoApp.AppFeatures features = PoApp.Instance.Features;
             for (int i = 0; i < m_MenuItems.Count(); i++) {
                 menuItemSmall mi = new menuItemSmall(false);
                 // The stored 64-bit value is passed through GetValidMainCommand, as the main
                 // toolbar reads it. A missing key falls back to the per-slot default tool.
-                mi.MainCommand = Globals.GetValidMainCommand(MainWindow.Instance.LoadInt64(Globals.REG_BUTTONCOMMAND_PREF + i.ToString(), (long)Globals.GetDefaultUserTool(i, PoApp.Instance.Features)));
+                mi.MainCommand = Globals.GetValidMainCommand(MainWindow.Instance.LoadInt64(Globals.REG_BUTTONCOMMAND_PREF + i.ToString(), (long)Globals.GetDefaultUserTool(i, features)));
                 mi.AllowDrop = true;
                 mi.DragEnter += new DragEventHandler(menuItemSmall_DragEnter);
                 mi.Drop += new DragEventHandler(menuItemSmall_Drop);

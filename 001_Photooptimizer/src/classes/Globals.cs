@@ -160,11 +160,6 @@ namespace Photooptimizer.classes
             return m_aDefaultUserTools[i];
         }
 
-        public static MainCommands GetDefaultUserTool(int i)
-        {
-            return GetDefaultUserTool(i, PoApp.Instance.Features);
-        }
-
         /// <summary>
         /// The folder of the LUT files a filter command uses: the user's own filters for
         /// filter_user, otherwise the folder next to the program.
