@@ -107,6 +107,9 @@ namespace Photooptimizer
         /// </summary>
         private void deleteActualImageObject(bool bClearActualImageUri)
         {
+            // The running tool ends first, while its processor is still there: another image,
+            // several images, a saved copy reloaded, or the program's end.
+            mainToolMenu.closeAllActions(false);
             HandleGCCollect();
 
             try

@@ -87,10 +87,12 @@ namespace Photooptimizer
         }
 
         /// <summary>
-        /// Asks to save the changes, then shuts the native library down and ends the program.
+        /// Ends the open tool and asks to save the changes, then shuts the native library down and
+        /// ends the program.
         /// </summary>
         private void CloseApp()
         {
+            mainToolMenu.closeAllActions(false);
             if (m_bClosing || !ensureChangesSaved())
                 return;
             m_bClosing = true;

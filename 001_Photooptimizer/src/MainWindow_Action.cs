@@ -941,6 +941,7 @@ namespace Photooptimizer
             mainView.InvalidateVisual();
 
             RotatePopupWindow rotatePopupWindow = new RotatePopupWindow();
+            mainToolMenu.getItem(command).setActionWindow(rotatePopupWindow, rotatePopupWindow);
             rotateEditor.Init(rotatePopupWindow);
             rotatePopupWindow.HandleShowModal(rotateEditor);
         }
@@ -965,6 +966,7 @@ namespace Photooptimizer
             mainView.InvalidateVisual();
 
             EyeColorPopupWindow eyeColorPopupWindow = new EyeColorPopupWindow();
+            mainToolMenu.getItem(command).setActionWindow(eyeColorPopupWindow, eyeColorPopupWindow);
             eyeColorEditor.Init(eyeColorPopupWindow);
             eyeColorPopupWindow.HandleShowModal(eyeColorEditor, command);
         }
@@ -985,7 +987,9 @@ namespace Photooptimizer
             mainView.outputEventListener        = m_CutEditor;
             mainView.InvalidateVisual();
 
-            new CutPopupWindow().HandleShowModal(m_CutEditor);
+            CutPopupWindow cutPopupWindow = new CutPopupWindow();
+            mainToolMenu.getItem(command).setActionWindow(cutPopupWindow, cutPopupWindow);
+            cutPopupWindow.HandleShowModal(m_CutEditor);
         }
 
         private void handleStartHorizontalAlignAction(MainCommands command)
@@ -1001,11 +1005,14 @@ namespace Photooptimizer
             mainView.outputEventListener        = m_HorizontalAlignEditor;
             mainView.InvalidateVisual();
 
-            new HorizontalAlignPopupWindow().HandleShowModal();
+            HorizontalAlignPopupWindow horizontalAlignPopupWindow = new HorizontalAlignPopupWindow();
+            mainToolMenu.getItem(command).setActionWindow(horizontalAlignPopupWindow, horizontalAlignPopupWindow);
+            horizontalAlignPopupWindow.HandleShowModal();
         }
 
         /// <summary>
-        /// The perspective tool has no popup; its editor ends it by the keyboard.
+        /// The perspective tool has no popup; its editor ends it by the keyboard, and closing the
+        /// tools cancels it through the editor.
         /// </summary>
         private void handleStartPerspectiveAction(MainCommands command)
         {
@@ -1021,6 +1028,7 @@ namespace Photooptimizer
             mainView.InvalidateVisual();
             // Return and Escape reach the editor through the focused scroll viewer.
             mainScrollViewer.Focus();
+            mainToolMenu.getItem(command).setCancelAction(m_PerspectiveEditor);
         }
 
         private void handleStartRedEyeAction(MainCommands command)
@@ -1036,6 +1044,7 @@ namespace Photooptimizer
             mainView.InvalidateVisual();
 
             RedEyePopupWindow redEyePopupWindow = new RedEyePopupWindow();
+            mainToolMenu.getItem(command).setActionWindow(redEyePopupWindow, redEyePopupWindow);
             m_RedEyeEditor.Init(redEyePopupWindow);
             redEyePopupWindow.HandleShowModal();
         }
@@ -1286,6 +1295,10 @@ namespace Photooptimizer
         /// <param name="bBreak">true if distort should be aborted, false the distort step is done, and restarts</param>
         public void handlePerspectiveEndAction(bool bBreak, bool bUpdateImages)
         {
+            // Ended by Escape already: the tool menu's later cancel finds nothing to end.
+            if (m_PerspectiveEditor == null)
+                return;
+
             int nRes = 0;
 
             HandleDarkenEffect(true);

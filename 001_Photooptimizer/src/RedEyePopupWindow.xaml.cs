@@ -96,10 +96,10 @@ namespace Photooptimizer {
         /// <param name="sender"></param>
         /// <param name="e"></param>
         private void OnOkButtonClick(object sender, EventArgs e) {
-            // The flag is set before Close so that Window_Closed does not send a second,
-            // cancelling end action after OK.
-            MainWindow.Instance.onEndRedEyeAction(false);
+            // The flag is set before the end action, which closes this window through the tool
+            // menu, so that Window_Closed does not send a second, cancelling end action after OK.
             m_bEndActionSent = true;
+            MainWindow.Instance.onEndRedEyeAction(false);
             Close();
         }
 
@@ -109,8 +109,8 @@ namespace Photooptimizer {
         /// <param name="sender"></param>
         /// <param name="e"></param>
         private void OnCancelButtonClick(object sender, EventArgs e) {
-            MainWindow.Instance.onEndRedEyeAction(true);
             m_bEndActionSent = true;
+            MainWindow.Instance.onEndRedEyeAction(true);
             Close();
         }
 
@@ -132,8 +132,8 @@ namespace Photooptimizer {
         }
         private void ImageButton_Click(object sender, EventArgs e) {
             /* Same as the Cancel button */
-            MainWindow.Instance.onEndRedEyeAction(true);
             m_bEndActionSent = true;
+            MainWindow.Instance.onEndRedEyeAction(true);
             Close();
         }
         /// <summary>

@@ -128,21 +128,30 @@ namespace Photooptimizer
         public void closeAction(bool bUpdateImages)
         {
             Window window = m_ActionWindow;
-            if (window == null)
-                return;
             ICancelAction panel = (window != m_SubMenuPanel) ? m_SubMenuPanel as ICancelAction : null;
             m_ActionWindow = null;
             m_SubMenuPanel = null;
             if (panel != null)
                 panel.cancelAction(true, bUpdateImages);
-            window.Close();
+            if (window != null)
+                window.Close();
+        }
+
+        /// <summary>
+        /// A tool without a window of its own (perspective): closing the tools cancels it.
+        /// </summary>
+        internal void setCancelAction(ICancelAction action)
+        {
+            m_SubMenuPanel = action;
         }
 
         /// <summary>
         /// Keeps the window of the started tool; closing it by its own buttons forgets it again.
-        /// A panel's window closed by its title bar cancels the panel.
+        /// A panel's window closed by its title bar cancels the panel. The main window hands in
+        /// the popups of the tools it opens itself (rotate, cut, red eye...), so closing the tools
+        /// ends them as well.
         /// </summary>
-        private void setActionWindow(Window window, object panel)
+        public void setActionWindow(Window window, object panel)
         {
             m_ActionWindow = window;
             m_SubMenuPanel = panel;

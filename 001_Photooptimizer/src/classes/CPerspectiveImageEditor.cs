@@ -11,7 +11,7 @@ namespace Photooptimizer.classes
     /// the corners of what should become a rectangle. The tool has no popup: Return applies and
     /// starts again, Escape ends it.
     /// </summary>
-    public class CPerspectiveImageEditor : CBaseImageEditor, IOutputEventListener
+    public class CPerspectiveImageEditor : CBaseImageEditor, IOutputEventListener, ICancelAction
     {
         private MainCommands m_Command;
         /// <summary>
@@ -62,6 +62,14 @@ namespace Photooptimizer.classes
                     MainWindow.Instance.onEndPerspectiveAction(true);
                     break;
             }
+        }
+
+        /// <summary>
+        /// Closing the tools ends the perspective as Escape does.
+        /// </summary>
+        public void cancelAction(bool bDefault, bool bUpdateImages)
+        {
+            MainWindow.Instance.onEndPerspectiveAction(true, bUpdateImages);
         }
 
         public override void OnLeftMouseDown(object sender, MouseButtonEventArgs e)
