@@ -301,6 +301,8 @@ namespace Photooptimizer
                     (int)Math.Max(Value4Slider.Minimum, Math.Min(Value4Slider.Maximum, Value4Slider.Value)),
                     (int)Math.Max(Value5Slider.Minimum, Math.Min(Value5Slider.Maximum, Value5Slider.Value)));
             }
+            // Show the live result, as the editors redraw after their updates.
+            MainWindow.Instance.mainView.updateModifiedImage(false, true);
         }
 
         /// <summary>

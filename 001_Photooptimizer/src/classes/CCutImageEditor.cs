@@ -144,13 +144,18 @@ namespace Photooptimizer.classes
             }
             else
             {
-                // The opposite corner stays; with a ratio the height follows the width.
+                // The opposite corner stays; with a ratio the height follows the width, held to the
+                // room above or below the fixed corner so the rectangle stays on the image.
                 Point fixedCorner = GetCorner((m_nDragMode + 2) % 4);
                 double fWidth = Math.Abs(mousePoint.X - fixedCorner.X);
                 double fHeight = Math.Abs(mousePoint.Y - fixedCorner.Y);
                 double fRatio = GetAspectRatio();
                 if (fRatio > 0)
-                    fHeight = fWidth / fRatio;
+                {
+                    double fRoom = (mousePoint.Y < fixedCorner.Y) ? fixedCorner.Y : m_PictureView.getImageHeight() - fixedCorner.Y;
+                    fHeight = Math.Min(fWidth / fRatio, fRoom);
+                    fWidth = fHeight * fRatio;
+                }
                 double fLeft = (mousePoint.X < fixedCorner.X) ? fixedCorner.X - fWidth : fixedCorner.X;
                 double fTop = (mousePoint.Y < fixedCorner.Y) ? fixedCorner.Y - fHeight : fixedCorner.Y;
                 m_CutRect = new Rect(fLeft, fTop, fWidth, fHeight);
