@@ -346,8 +346,8 @@ namespace Photooptimizer
 
         /// <summary>
         /// Before the shown image is left: when it has unsaved changes the user is asked whether to
-        /// save them. Yes saves them; No discards them with the image. Returns false only when the
-        /// save fails, so the caller stays on the image.
+        /// save them. Yes saves them; No discards them with the image. Returns false when the user
+        /// cancels or the save fails, so the caller stays on the image.
         /// </summary>
         private bool ensureChangesSaved()
         {
@@ -357,7 +357,12 @@ namespace Photooptimizer
             }
             string caption = Lang._("Photooptimizer.Mainwindow.SaveChanges.Caption", "Save changes");
             string msg = Lang._("Photooptimizer.Mainwindow.SaveChanges.Message", "The image has been changed. Do you want to save the changes?");
-            if (!new POMessagebox(caption, msg, POMessagebox.MessageImage.Information, POMessagebox.MessageButton.YesNo, "").HandleShowModal())
+            bool? answer = new POMessagebox(caption, msg, POMessagebox.MessageImage.Information, POMessagebox.MessageButton.YesNoCancel, "").ShowDialog();
+            if (answer == null)
+            {
+                return false;
+            }
+            if (answer == false)
             {
                 deleteActualImageObject(true);
                 return true;
@@ -771,6 +776,7 @@ namespace Photooptimizer
         {
             mainMenu.Items.Clear();
             mainMenu.Items.Add(CreateMainMenu(Lang._("Photooptimizer.MainMenu.File", "File"), MainCommands.openfolder, MainCommands.openfile, MainCommands.store, MainCommands.saveas, MainCommands.print, MainCommands.clear_list, MainCommands.deleteallbackups, MainCommands.exitprogram));
+            mainMenu.Items.Add(CreateMainMenu(Lang._("Photooptimizer.MainMenu.View", "View"), MainCommands.refresh, MainCommands.zoom_fit, MainCommands.zoom_fitwidth, MainCommands.zoom_fitheight, MainCommands.scroll_left, MainCommands.scroll_right));
             mainMenu.Items.Add(CreateMainMenu(Lang._("Photooptimizer.MainMenu.Extras", "Extras"), MainCommands.settings, MainCommands.usertoolsedit, MainCommands.effectsfolder, MainCommands.language));
             System.Windows.Controls.MenuItem help = CreateMainMenu(Lang._("Photooptimizer.MainMenu.Help", "Help"), MainCommands.helpcontents, MainCommands.about);
             // Item 17 of the internet module sends a report (see handleDoMainCommand).

@@ -73,7 +73,7 @@ namespace Photooptimizer
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
             PoApp.Instance.OnWindowShown(this);
-            // Selects the last folder, which fills the file list.
+            // Nothing is selected yet, so the favourites folder is selected, which fills the file list.
             m_FolderTreeControl.Refresh();
         }
 
@@ -577,6 +577,9 @@ namespace Photooptimizer
             else if (initRet == -1)
             {
                 m_bBlockInputs = false;
+                // Not declined by the user but refused by this edition: say so.
+                if (command == MainCommands.autooptimize && !PoApp.Instance.Features.bAllowBatchProcessingOptimize)
+                    new UpgradeDialogPro(command).ShowDialog();
                 return;
             }
             else

@@ -8,13 +8,13 @@ using Ash_Lang2.Interop;
 namespace Photooptimizer.Dialogs
 {
     /// <summary>
-    /// The program's message box: a caption, a text, an icon, OK or Yes/No, and a help button
+    /// The program's message box: a caption, a text, an icon, OK, Yes/No or Yes/No/Cancel, and a help button
     /// when a help id is given.
     /// </summary>
     public partial class POMessagebox : ChromelessWindow
     {
         public enum MessageImage { Information, Error, Delete }
-        public enum MessageButton { OK, YesNo }
+        public enum MessageButton { OK, YesNo, YesNoCancel }
 
         private string m_sHelpId;
 
@@ -37,7 +37,7 @@ namespace Photooptimizer.Dialogs
                 icon = System.Drawing.SystemIcons.Warning;
             MessageImageControl.Source = Imaging.CreateBitmapSourceFromHIcon(icon.Handle, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
 
-            if (buttons == MessageButton.YesNo)
+            if (buttons != MessageButton.OK)
             {
                 YesButton.Content = Lang._("Photooptimizer.Messagebox.Yes", "Yes");
                 NoButton.Content = Lang._("Photooptimizer.Messagebox.No", "No");
@@ -46,6 +46,14 @@ namespace Photooptimizer.Dialogs
             {
                 YesButton.Content = Lang._("Photooptimizer.Messagebox.OK", "OK");
                 NoButton.Visibility = Visibility.Collapsed;
+            }
+
+            if (buttons == MessageButton.YesNoCancel)
+            {
+                // ShowDialog gives null for Cancel; Escape no longer answers No
+                CancelButton.Content = Lang._("Photooptimizer.Messagebox.Cancel", "Cancel");
+                CancelButton.Visibility = Visibility.Visible;
+                NoButton.IsCancel = false;
             }
 
             m_sHelpId = sHelpId;
@@ -67,6 +75,11 @@ namespace Photooptimizer.Dialogs
         }
 
         private void NoButton_Click(object sender, RoutedEventArgs e)
+        {
+            DialogResult = false;
+        }
+
+        private void CancelButton_Click(object sender, RoutedEventArgs e)
         {
             Close();
         }

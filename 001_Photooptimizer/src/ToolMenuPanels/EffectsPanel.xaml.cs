@@ -10,9 +10,9 @@ using Photooptimizer.Interop.classes;
 namespace Photooptimizer.ToolMenuPanels
 {
     /// <summary>
-    /// Panel of the image effects (LUT presets): lists the effect files of the command's folder,
-    /// hands the chosen one to the editor for the preview and applies it, to the shown image or as
-    /// a batch to the selected images.
+    /// Panel of the image effects (LUT presets): lists the effect files of the command's folder and
+    /// of the user's filter folder, hands the chosen one to the editor for the preview and applies
+    /// it, to the shown image or as a batch to the selected images.
     /// </summary>
     public partial class EffectsPanel : UserControl, ICancelAction
     {
@@ -37,19 +37,29 @@ namespace Photooptimizer.ToolMenuPanels
             applyButton.IsEnabled = false;
 
             effectsListBox.Items.Clear();
+            // The command's folder, then the user's own filters where they are another folder.
+            string sFolder = Globals.GetDefaultLutFolder(command);
+            string sUserFolder = Globals.GetDefaultLutFolder(MainCommands.filter_user);
+            addEffects(sFolder);
+            if (sUserFolder != sFolder)
+                addEffects(sUserFolder);
+            return 0;
+        }
+
+        private void addEffects(string sFolder)
+        {
             try
             {
-                foreach (string sFile in Directory.GetFiles(Globals.GetDefaultLutFolder(command)))
+                foreach (string sFile in Directory.GetFiles(sFolder))
                 {
                     effectsListBox.Items.Add(new ListBoxItem() { Content = Path.GetFileNameWithoutExtension(sFile), Tag = Peru.Pathes.NativePathToUri(sFile).ToString() });
                 }
             }
             catch (Exception ex)
             {
-                // A missing folder leaves the list empty.
+                // A missing folder adds nothing.
                 log.Exception(ex);
             }
-            return 0;
         }
 
         private void effectsListBox_SelectionChanged(object sender, SelectionChangedEventArgs e)

@@ -34,9 +34,15 @@ namespace Common
                 return;
             if (parent != this && Owner == null && parent.IsLoaded)
                 Owner = parent;
-            WindowStartupLocation = WindowStartupLocation.Manual;
             double dWidth = double.IsNaN(Width) ? ActualWidth : Width;
             double dHeight = double.IsNaN(Height) ? ActualHeight : Height;
+            if (dWidth <= 0 || dHeight <= 0)
+            {
+                // Without a set size the window is measured only when shown; WPF centres it over its owner then.
+                WindowStartupLocation = WindowStartupLocation.CenterOwner;
+                return;
+            }
+            WindowStartupLocation = WindowStartupLocation.Manual;
             Left = parent.Left + (parent.ActualWidth - dWidth) / 2;
             Top = parent.Top + (parent.ActualHeight - dHeight) / 2;
         }

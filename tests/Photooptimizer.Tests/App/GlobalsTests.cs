@@ -81,5 +81,23 @@ namespace Photooptimizer.Tests.App
             Assert.Equal(MainCommands.rotate_l, Globals.GetDefaultUserTool(0, features));
             Assert.Equal(MainCommands.usertoolsnone, Globals.GetDefaultUserTool(6, features));
         }
+
+        [Fact]
+        public void ProgramFiltersShipBesideTheProgram()
+        {
+            // the effects panel lists this folder; the build copies it to the output
+            Assert.NotEmpty(System.IO.Directory.GetFiles(Globals.GetDefaultLutFolder(MainCommands.mn_filter_lutfiles)));
+        }
+
+        [Fact]
+        public void EveryCommandHasACaptionOtherThanItsName()
+        {
+            // captions, tooltips and the view-mode list show this text
+            foreach (MainCommands command in Enum.GetValues(typeof(MainCommands)))
+            {
+                if (command != MainCommands.none)
+                    Assert.NotEqual(command.ToString(), Globals.GetCommandTranslation(command));
+            }
+        }
     }
 }
