@@ -8,8 +8,8 @@ using Ash_Lang2.Interop;
 namespace Photooptimizer.Dialogs
 {
     /// <summary>
-    /// The program's message box: a caption, a text, an icon, OK, Yes/No or Yes/No/Cancel, and a help button
-    /// when a help id is given.
+    /// The program's message box: a caption, a text, an icon, OK, Yes/No or Yes/No/Cancel, and a
+    /// help button when a help id is given.
     /// </summary>
     public partial class POMessagebox : ChromelessWindow
     {

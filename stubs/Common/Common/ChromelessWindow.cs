@@ -38,7 +38,8 @@ namespace Common
             double dHeight = double.IsNaN(Height) ? ActualHeight : Height;
             if (dWidth <= 0 || dHeight <= 0)
             {
-                // Without a set size the window is measured only when shown; WPF centres it over its owner then.
+                // Without a set size the window is measured only when shown; WPF then centres it
+                // over its owner.
                 WindowStartupLocation = WindowStartupLocation.CenterOwner;
                 return;
             }
