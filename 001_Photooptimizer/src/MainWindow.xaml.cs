@@ -578,7 +578,7 @@ namespace Photooptimizer
             {
                 m_bBlockInputs = false;
                 // Not declined by the user but refused by this edition: say so.
-                if (command == MainCommands.autooptimize && !PoApp.Instance.Features.bAllowBatchProcessingOptimize)
+                if (CBatchProcessing.IsRefusedByEdition(command))
                     new UpgradeDialogPro(command).ShowDialog();
                 return;
             }

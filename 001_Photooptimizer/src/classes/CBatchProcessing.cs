@@ -69,11 +69,19 @@ namespace Photooptimizer.classes
             {
                 return 0;
             }
-            if (command == MainCommands.autooptimize && !PoApp.Instance.Features.bAllowBatchProcessingOptimize)
+            if (IsRefusedByEdition(command))
             {
                 return -1;
             }
             return ConfirmBatch(command) ? 1 : -1;
+        }
+
+        /// <summary>
+        /// The edition allows no batch auto-optimize.
+        /// </summary>
+        public static bool IsRefusedByEdition(MainCommands command)
+        {
+            return command == MainCommands.autooptimize && !PoApp.Instance.Features.bAllowBatchProcessingOptimize;
         }
 
         /// <summary>
