@@ -153,6 +153,9 @@ namespace Photooptimizer
   /// </summary>
   private void Window_Closed(object sender, EventArgs e)
   {
+   // No pending tick may reach the handler once the action has ended.
+   if (m_Timer != null)
+    m_Timer.Stop();
    if (!m_bEndActionSent)
     MainWindow.Instance.onEndCloneAreaAction(true);
   }

@@ -572,6 +572,11 @@ namespace Photooptimizer
             // Set before Close so that Window_Closed does not send a second end action.
             m_bCloseHandled = true;
             EnableButtons(false);
+            // A change still waiting for the timer is sent first, so OK applies the values it stores.
+            if (m_Timer.IsEnabled)
+            {
+                dispatcherTimer_Tick(m_Timer, EventArgs.Empty);
+            }
             MainWindow.Instance.onEndImageAgeAction(false);
             EnableButtons(true);
             Close();
@@ -592,6 +597,11 @@ namespace Photooptimizer
         /// </summary>
         private void Window_Closed(object sender, EventArgs e)
         {
+            // No pending tick may send data once the action has ended.
+            if (m_Timer != null)
+            {
+                m_Timer.Stop();
+            }
             if (!m_bCloseHandled)
             {
                 m_bResult = false;

@@ -664,6 +664,11 @@ namespace Photooptimizer
 		{
             m_bEndActionSent = true;
 			StoreValues();
+			// A slider change still waiting for the timer is sent first, so OK confirms the value shown.
+			if (m_Timer.IsEnabled)
+			{
+				dispatcherTimer_Tick(m_Timer, EventArgs.Empty);
+			}
             MainWindow.Instance.onResizableLiveActionEndAction(false);
 			this.Close();
 		}
@@ -685,6 +690,11 @@ namespace Photooptimizer
 
 		private void Window_Closed(object sender, EventArgs e)
 		{
+			// No pending tick may send data once the action has ended.
+			if (m_Timer != null)
+			{
+				m_Timer.Stop();
+			}
 			// Closing without a button counts as cancel.
 			if (!m_bEndActionSent)
 			{

@@ -253,6 +253,10 @@ namespace Photooptimizer {
             if (!m_bEndActionSent) {
                     MainWindow.Instance.onEndWatermarkAction(bCancel);
             }
+            // No pending tick may send a preview once the action has ended.
+            if (m_Timer != null) {
+                m_Timer.Stop();
+            }
             
             m_bEndActionSent = true;
             Close();

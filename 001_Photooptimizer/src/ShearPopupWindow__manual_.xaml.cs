@@ -310,6 +310,11 @@ namespace Photooptimizer
 			// The colour is stored only on OK, so Cancel or closing leaves the previously saved
 			// colour.
 			StoreValues();
+			// A change still waiting for the timer is sent first, so OK confirms the values shown.
+			if (m_Timer.IsEnabled)
+			{
+				dispatcherTimer_Tick(m_Timer, EventArgs.Empty);
+			}
 			MainWindow.Instance.onResizableLiveActionEndAction(false);
 			this.Close();
 		}
@@ -354,6 +359,11 @@ namespace Photooptimizer
 		/// <param name="e">Der Std. DotNet-Parameter für das Ereignis</param>
 		void Window_Closed(object sender, EventArgs e)
 		{
+			// No pending tick may send data once the action has ended.
+			if (m_Timer != null)
+			{
+				m_Timer.Stop();
+			}
 			// Closing by any other route still ends the live action as cancelled, so the preview
 			// is discarded.
 			if (!m_bEndActionSent)

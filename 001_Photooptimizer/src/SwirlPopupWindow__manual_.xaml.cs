@@ -252,6 +252,11 @@ namespace Photooptimizer
 		{
 			m_bEndActionSent = true;
 			StoreValues();
+			// A change still waiting for the timer is sent first, so OK confirms the values shown.
+			if (m_Timer.IsEnabled)
+			{
+				dispatcherTimer_Tick(m_Timer, EventArgs.Empty);
+			}
 			MainWindow.Instance.onResizableLiveActionEndAction(false);
 			this.Close();
 		}
@@ -286,6 +291,11 @@ namespace Photooptimizer
 		/// <param name="e">Der Std. DotNet-Parameter für das Ereignis</param>
 		void Window_Closed(object sender, EventArgs e)
 		{
+			// No pending tick may send data once the action has ended.
+			if (m_Timer != null)
+			{
+				m_Timer.Stop();
+			}
 			// Any other way of closing ends the live action as cancelled.
 			if (!m_bEndActionSent)
 			{

@@ -376,6 +376,11 @@ namespace Photooptimizer
             m_bEndActionSent = true;
             this.EnableButtons(false);
             m_bResult = true;
+            // A slider change still waiting for the timer is sent first, so OK confirms the values shown.
+            if (m_Timer.IsEnabled)
+            {
+                dispatcherTimer_Tick(m_Timer, EventArgs.Empty);
+            }
             // false here confirms the action, while cancel and the caption button pass true.
             MainWindow.Instance.onResizableLiveActionEndAction(false);
             this.EnableButtons(true);
@@ -426,6 +431,11 @@ namespace Photooptimizer
         /// </summary>
         private void Window_Closed(object sender, EventArgs e)
         {
+            // No pending tick may send data once the action has ended.
+            if (m_Timer != null)
+            {
+                m_Timer.Stop();
+            }
             if (!m_bEndActionSent)
             {
                 MainWindow.Instance.onResizableLiveActionEndAction(true);

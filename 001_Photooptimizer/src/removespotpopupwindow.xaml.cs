@@ -167,6 +167,10 @@ namespace Photooptimizer
             // It is stored before the end, which starts the tool again with the stored radius.
             MainWindow.Instance.StoreInt(Globals.REG_REMOVESPOT_RADIUS, nValue);
 
+            // A radius still waiting for the timer is sent first, so the action ends with the radius shown.
+            if (m_Timer.IsEnabled)
+                dispatcherTimer_Tick(m_Timer, EventArgs.Empty);
+
             m_bEndActionSent = true;
             // mit den Werten rechnen
             MainWindow.Instance.onEndRemoveSpotAction(false);
@@ -182,6 +186,9 @@ namespace Photooptimizer
 
         private void Window_Closed(object sender, System.EventArgs e)
         {
+            // No pending tick may reach the handler once the action has ended.
+            if (m_Timer != null)
+                m_Timer.Stop();
             // Covers closing by other means, so onEndRemoveSpotAction(true) is still called
             // exactly once.
             if (!m_bEndActionSent)

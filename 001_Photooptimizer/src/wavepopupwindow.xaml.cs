@@ -248,7 +248,10 @@ namespace Photooptimizer
             m_bEndActionSent = true;
             StoreValues();
             // Values are stored before the end action is sent. Cancel and the close button skip
-            // storing, so the colour is remembered only on OK.
+            // storing, so the colour is remembered only on OK. A change still waiting for the timer
+            // is sent first, so OK confirms the values shown.
+            if (m_Timer.IsEnabled)
+                dispatcherTimer_Tick(m_Timer, EventArgs.Empty);
             MainWindow.Instance.onResizableLiveActionEndAction(false);
             Close();
         }
@@ -279,6 +282,9 @@ namespace Photooptimizer
 
         private void Window_Closed(object sender, EventArgs e)
         {
+            // No pending tick may send data once the action has ended.
+            if (m_Timer != null)
+                m_Timer.Stop();
             // Closing by any other path still ends the live action as a cancel.
             if (!m_bEndActionSent)
                 MainWindow.Instance.onResizableLiveActionEndAction(true);
