@@ -379,6 +379,7 @@ namespace Photooptimizer
             if (m_fileListBox == null) { return; }
             if (!ensureChangesSaved()) { return; }
 
+            List<Uri> previousUris = m_LastSelectedUris;
             m_LastSelectedUris = m_fileListBox.GetSelectedItemUris();
             bool bMultiple = m_LastSelectedUris.Count > 1;
             // Control visibility is only toggled when the single/multiple mode actually flips, not
@@ -412,9 +413,9 @@ namespace Photooptimizer
                 // are both released.
                 deleteActualImageObject(true);
                 List<BitmapSource> images = m_fileListBox.GetSelectedItemImages();
-                // The thumbnails are rebuilt only when the count differs. A new selection with the
-                // same count keeps the old set.
-                if (multiPictureViewer.Count() != images.Count)
+                // The thumbnails are rebuilt only when the selection or the count differs, so an
+                // unchanged selection keeps its scatter.
+                if (multiPictureViewer.Count() != images.Count || !System.Linq.Enumerable.SequenceEqual(m_LastSelectedUris, previousUris))
                 {
                     clearImages();
                     List<Uri> selectedUris = m_fileListBox.GetSelectedItemUris();

@@ -555,15 +555,16 @@ namespace Photooptimizer
                     batch.BatchProcessingCompleted += bp_BatchProcessingCompleted;
                     m_bAbortBatchProcessing = false;
                     log.Info("DoBatch");
-                    // If DoBatch does not start, no completion callback follows, so inputs are
-                    // unblocked here. If it starts, they are unblocked by
-                    // bp_BatchProcessingCompleted.
+                    // If DoBatch does not start, no completion callback follows, so the batch
+                    // preparation is undone and inputs are unblocked here. If it starts, that is
+                    // done by bp_BatchProcessingCompleted.
                     if (batch.DoBatch(oFilesToProcess.ToArray()))
                     {
                         ShowMainProgress(true, ProgressBarMode.circle, true);
                     }
                     else
                     {
+                        m_fileListBox.FinalizeBatchProcessing();
                         m_bBlockInputs = false;
                     }
                 }
@@ -571,6 +572,7 @@ namespace Photooptimizer
                 {
                     log.Exception(e);
                     ShowMainProgress(false, ProgressBarMode.none, true);
+                    m_fileListBox.FinalizeBatchProcessing();
                     m_bBlockInputs = false;
                 }
             }

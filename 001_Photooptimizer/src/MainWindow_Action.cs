@@ -366,17 +366,21 @@ namespace Photooptimizer
 
                     log.Info("DoBatch");
                     // The progress indicator is shown only after DoBatch returns true. On false
-                    // the completion handler is not waited for, and the guard is cleared here
-                    // instead.
+                    // the completion handler is not waited for, and the batch preparation and
+                    // the guard are undone here instead.
                     if (bp.DoBatch(aImageUris.ToArray()))
                         ShowMainProgress(true, ProgressBarMode.circle, true);
                     else
+                    {
+                        m_fileListBox.FinalizeBatchProcessing();
                         m_bBlockInputs = false;
+                    }
                 }
                 catch (Exception fx)
                 {
                     log.Exception(fx);
                     ShowMainProgress(false, ProgressBarMode.none, true);
+                    m_fileListBox.FinalizeBatchProcessing();
                     m_bBlockInputs = false;
                 }
             }

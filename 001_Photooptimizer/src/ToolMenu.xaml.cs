@@ -172,7 +172,13 @@ namespace Photooptimizer
             }
 
             // This sets every group's height to 0 directly, with no animation. It matches the
-            // flags cleared below, so the next click on any header opens it.
+            // flags cleared below, so the next click on any header opens it. The end value a
+            // finished storyboard still holds is dropped first, or it would override these heights.
+            foreach (Grid submenu in new Grid[] { submenu_basics, submenu_colorcorrections, submenu_rotatemirror, submenu_face, submenu_effects,
+                submenu_coloreffects, submenu_artistic, submenu_sharpen, submenu_noise, submenu_distort, submenu_export })
+            {
+                submenu.BeginAnimation(HeightProperty, null);
+            }
             submenu_basics.Height = 0;
             submenu_colorcorrections.Height = 0;
             submenu_rotatemirror.Height = 0;

@@ -45,8 +45,8 @@ namespace Photooptimizer
             // window coordinates, where the popup is placed.
             Point point = MainWindow.Instance.PointFromScreen(this.PointToScreen(new Point(0, this.ActualHeight / 2)));
             // True when the selector sits in the lower half of the main window, measured against
-            // the window's Height.
-            var v = point.Y > MainWindow.Instance.Height / 2;
+            // the window's rendered height (maximized or sized to content as well).
+            var v = point.Y > MainWindow.Instance.ActualHeight / 2;
             ViewModeSelectionWindow.HandleShowModal(point, v);
         }
 

@@ -87,6 +87,8 @@ namespace Photooptimizer
             {
                 icon.Source = null;
                 label.Content = "";
+                // Without a command no command's enabled state is followed.
+                System.Windows.Data.BindingOperations.ClearBinding(this, UIElement.IsEnabledProperty);
             }
         }
 

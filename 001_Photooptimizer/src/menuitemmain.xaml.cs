@@ -51,9 +51,7 @@ namespace Photooptimizer
 
         public object Text
         {
-            // The getter casts to string, so a non-string caption set through SetValue throws
-            // here.
-            get { return (string)this.GetValue(TextProperty); }
+            get { return this.GetValue(TextProperty); }
             set { this.SetValue(TextProperty, value); }
         }
 

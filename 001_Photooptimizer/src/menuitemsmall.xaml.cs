@@ -69,7 +69,13 @@ namespace Photooptimizer
 
                 if (!DesignerProperties.GetIsInDesignMode(this) && m_bEnableEvents) this.SetBinding(UserControl.IsEnabledProperty, MainWindow.Instance.getBindingFromCommand(m_MainCommand));
             }                
-            else icon.Source = null;
+            else
+            {
+                // Without a command no icon is shown and no command's enabled state is followed.
+                icon.Source = null;
+                hovericon.Source = null;
+                System.Windows.Data.BindingOperations.ClearBinding(this, UserControl.IsEnabledProperty);
+            }
 
             // The tooltip is set even for an undefined command.
             this.ToolTip = Globals.GetCommandTranslation(m_MainCommand);			

@@ -62,9 +62,7 @@ namespace Photooptimizer
 		
         public object Text
         {
-            // The getter casts to string, so a non-string caption set through SetValue throws
-            // here.
-            get { return (string)this.GetValue(TextProperty); }
+            get { return this.GetValue(TextProperty); }
             set { this.SetValue(TextProperty, value); }
         }
 
@@ -86,7 +84,13 @@ namespace Photooptimizer
                 
                 if (!DesignerProperties.GetIsInDesignMode(this)) this.SetBinding(UserControl.IsEnabledProperty, MainWindow.Instance.getBindingFromCommand(m_MainCommand));
             }                
-            else icon.Source = null;
+            else
+            {
+                // Without a command no icon is shown and no command's enabled state is followed.
+                icon.Source = null;
+                hovericon.Source = null;
+                System.Windows.Data.BindingOperations.ClearBinding(this, UserControl.IsEnabledProperty);
+            }
         }
         #endregion
         #region Tool panel

@@ -62,9 +62,7 @@ namespace Photooptimizer
 
         public Object Text
         {
-            // The cast throws if Text was set to a non-string object, although the property is
-            // typed Object.
-            get { return (string)GetValue(TextProperty); }
+            get { return GetValue(TextProperty); }
             set { SetValue(TextProperty, value); }
         }
 
@@ -91,8 +89,10 @@ namespace Photooptimizer
             }
             else
             {
-                // Only the normal icon is cleared; the hover icon keeps its previous image.
+                // Without a command no icon is shown and no command's enabled state is followed.
                 icon.Source = null;
+                hovericon.Source = null;
+                BindingOperations.ClearBinding(this, System.Windows.Controls.Image.IsEnabledProperty);
             }
         }
 

@@ -215,6 +215,8 @@ namespace Photooptimizer {
             // menuItemSmall_Drop, or slots reject the data.
             var dataObject = new DataObject("pos_listBoxItem_drag", li);
             DragDrop.DoDragDrop(li, dataObject, DragDropEffects.Move);
+            // DoDragDrop returns when the drag ends, on a slot or anywhere else.
+            this.Cursor = Cursors.Arrow;
         }
 
         private void Itemlist_PreviewMouseMove(object sender, System.Windows.Input.MouseEventArgs e) {
@@ -252,7 +254,7 @@ namespace Photooptimizer {
                 }
             }
             // Restores the hand cursor set in StartDrag. This only runs when the drop lands on a
-            // slot.
+            // slot; StartDrag restores it for a drag that ends elsewhere.
             this.Cursor = Cursors.Arrow;
         }
 

@@ -244,10 +244,8 @@ namespace Photooptimizer.classes
                     double fRadius = fVector.Length;
                     if (fRadius > 0)
                     {
-                        // While dragging, the preview circle is drawn at 80 percent of the drag
-                        // length, for example a 50 pixel drag shows a 40 pixel radius, whereas the
-                        // finished circle uses the full length.
-                        fRadius *= 0.8;
+                        // While dragging, the preview circle has the drag length as its radius,
+                        // as the finished circle has.
                         SolidColorBrush translucentBrush = new SolidColorBrush(Colors.White);
                         // A fully transparent fill keeps only the white outline visible.
                         translucentBrush.Opacity = 0.0;
