@@ -95,9 +95,11 @@ namespace Photooptimizer
 
                 foreach (Photooptimizer.classes.ImageAgeListBoxItem item in m_aBorderEffectListBoxItems)
                 {
-                    item.ColorMode = m_selectedColorItem.ColorMode;
                     lock (m_aColorModeImages)
                     {
+                        // Set under the lock, so the resolver never sets the preview of the
+                        // colour this replaces.
+                        item.ColorMode = m_selectedColorItem.ColorMode;
                         // The resolver may not have rendered this color yet. In that case the
                         // resolver sets the preview itself later.
                         if (item.ColorMode < m_aColorModeImages.Count)
@@ -125,15 +127,18 @@ namespace Photooptimizer
                 // Expects a non-null item. It pushes the chosen effect onto every color item.
                 foreach (Photooptimizer.classes.ImageAgeListBoxItem item in m_aColorEffectListBoxItems)
                 {
-                    item.EffectMode = m_selectedOverlayItem.EffectMode;
                     lock (m_aEffectImages)
                     {
+                        // The mode is set under the lock, so the resolver reads it either before
+                        // or after this change, never in between.
+                        item.EffectMode = m_selectedOverlayItem.EffectMode;
                         // Only items that already have a preview take the overlay here. The
                         // resolver sets PreviewImage last, so items it has not reached get their
-                        // overlay from the resolver.
-                        if (item.EffectMode >= 0 && item.EffectMode < m_aEffectImages.Count && item.PreviewImage != null)
+                        // overlay from the resolver. A mode not rendered yet shows no overlay
+                        // until the resolver renders it.
+                        if (item.PreviewImage != null)
                         {
-                            item.EffectImage = m_aEffectImages[item.EffectMode];
+                            item.EffectImage = (item.EffectMode >= 0 && item.EffectMode < m_aEffectImages.Count) ? m_aEffectImages[item.EffectMode] : null;
                         }
                     }
                 }
@@ -341,11 +346,14 @@ namespace Photooptimizer
                     { 
                         int nWidth = obj.GetWidth();
                         int nHeight = obj.GetHeight();  
+                        // Read once: the overlay selection changes the mode from the UI thread.
+                        int nEffectMode;
               
                         lock (m_aEffectImages)
                         {
+                            nEffectMode = item.EffectMode;
                             // Pads with nulls so the effect mode can be used as an index below.
-                            while (item.EffectMode >= m_aEffectImages.Count)
+                            while (nEffectMode >= m_aEffectImages.Count)
                             {
                                 m_aEffectImages.Add(null);
                             }
@@ -353,24 +361,40 @@ namespace Photooptimizer
 
                         // Each effect image is rendered only once and then reused for every item
                         // with that mode.
-                        if (item.EffectMode >= 0 && m_aEffectImages[item.EffectMode] == null)
+                        if (nEffectMode >= 0 && m_aEffectImages[nEffectMode] == null)
                         {
-                            classes.ImageProcessorBitmapSource ipbs = new classes.ImageProcessorBitmapSource(obj, (int)Common.Enum_ImageView.PO_OVERLAY_IMAGE + item.EffectMode, obj.GetWidth(), obj.GetHeight());
+                            classes.ImageProcessorBitmapSource ipbs = new classes.ImageProcessorBitmapSource(obj, (int)Common.Enum_ImageView.PO_OVERLAY_IMAGE + nEffectMode, obj.GetWidth(), obj.GetHeight());
                             BitmapSource bitmap = classes.utils.common.copyImage(ipbs); 
                             lock (m_aEffectImages)
                             {
-                                m_aEffectImages[item.EffectMode] = bitmap;
+                                m_aEffectImages[nEffectMode] = bitmap;
+                                // Items the selection moved to this mode before it was rendered
+                                // take it now.
+                                foreach (classes.ImageAgeListBoxItem other in m_aItems)
+                                {
+                                    if (other.EffectMode == nEffectMode && other.PreviewImage != null)
+                                    {
+                                        other.EffectImage = bitmap;
+                                    }
+                                }
                             }   
                         }
 
-                        if (item.EffectMode >= 0)
+                        lock (m_aEffectImages)
                         {
-                            item.EffectImage = m_aEffectImages[item.EffectMode];
-                        }
+                            // The selection may have changed the mode since it was read; the item
+                            // takes the overlay of its mode now, none while that one is not rendered.
+                            nEffectMode = item.EffectMode;
+                            item.EffectImage = (nEffectMode >= 0 && nEffectMode < m_aEffectImages.Count) ? m_aEffectImages[nEffectMode] : null;
 
-                        // Set after EffectImage, because the overlay setter treats a non-null
-                        // preview as proof that the resolver is done with the item.
-                        item.PreviewImage = m_aColorModeImages[item.ColorMode];
+                            // Set after EffectImage, because the overlay setter treats a non-null
+                            // preview as proof that the resolver is done with the item. The colour
+                            // selection sets the mode under this lock.
+                            lock (m_aColorModeImages)
+                            {
+                                item.PreviewImage = m_aColorModeImages[item.ColorMode];
+                            }
+                        }
 
                     }
                 }

@@ -38,7 +38,7 @@ namespace Photooptimizer.classes
 		private int m_nMode = 0;
 		private static readonly Common.Logging.Interfaces.ILog log = LogfileManager.Instance.GetCurrentClassLogger();
 		private bool m_bMaxReached = false;
-		private static Peru.StringComparer numericBasedStringComparer;
+		private Peru.StringComparer numericBasedStringComparer;
 		private int m_nSortDirection;
 
 		public FileListBox(ListBox listBox)
@@ -63,8 +63,7 @@ namespace Photooptimizer.classes
 			}
 		}
 		/// <summary>
-		/// The comparer is static but disposed per instance, so a second list shares the disposed
-		/// comparer.
+		/// Each list owns its comparer, so disposing it here leaves other lists' comparers intact.
 		/// </summary>
 		~FileListBox()
 		{
@@ -446,11 +445,16 @@ namespace Photooptimizer.classes
                 {
                     if (item.uri.Equals(deletedUri))
                     {
-                        this.m_ListBox.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(
+                        // Not waited for: the UI thread may itself wait for the list lock held
+                        // here, so the removal takes that lock there once it is free.
+                        this.m_ListBox.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(
                             delegate()
                             {
-                                fileListDictionary.Remove(item.uri);
-                                listBoxItems.Remove(item);
+                                lock (m_ListLock)
+                                {
+                                    fileListDictionary.Remove(item.uri);
+                                    listBoxItems.Remove(item);
+                                }
                             }
                         ));
                         break;
@@ -523,7 +527,9 @@ namespace Photooptimizer.classes
 							newItem = new PreviewItem(newUri);
 							newItem.Index = listBoxItems.Count();
 							newItem.PropertyChanged += new PropertyChangedEventHandler(previewItem_PropertyChanged);
-							this.m_ListBox.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(
+							// Not waited for: the insert takes the list lock held here, so waiting
+							// from a watcher thread would never end.
+							this.m_ListBox.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(
 								delegate()
 								{
 									lock (m_ListLock)
@@ -614,38 +620,39 @@ namespace Photooptimizer.classes
 					return;
 				}
 			}
-            bool bFound;
+            PreviewItem renamedItem = null;
             lock (m_ListLock)
             {
-                bFound = false;
                 foreach (PreviewItem item in listBoxItems)
                 {
                     if (item.uri.Equals(oldUri))
                     {
-                        // The rename is applied on the UI thread and Invoke waits for it, so
-                        // bFound is set before it is read below.
-                        this.m_ListBox.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(
-                            delegate ()
-                            {
-                                // The duplicate guard follows the new name.
-                                fileListDictionary.Remove(item.uri);
-                                fileListDictionary[newUri] = item.Index;
-                                item.uri = newUri;
-                                bFound = true;
-                            }
-                        )
-                        );
+                        renamedItem = item;
                         break;
                     }
                 }
-
-				// A rename from an unlisted name, such as a temporary file, is treated as a newly
-				// created file.
-				if (!bFound)
-				{
-					handleOnFileCreated(newUri);
-                }
             }
+            // The rename is applied on the UI thread and Invoke waits for it, with the list lock
+            // released: a fill insert on the UI thread may be waiting for that lock.
+            if (renamedItem != null)
+            {
+                this.m_ListBox.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(
+                    delegate ()
+                    {
+                        // The duplicate guard follows the new name.
+                        fileListDictionary.Remove(renamedItem.uri);
+                        fileListDictionary[newUri] = renamedItem.Index;
+                        renamedItem.uri = newUri;
+                    }
+                )
+                );
+            }
+			// A rename from an unlisted name, such as a temporary file, is treated as a newly
+			// created file.
+			else
+			{
+				handleOnFileCreated(newUri);
+			}
 		}
 
 		//---------------------------------------------------------------------------------
@@ -1021,7 +1028,7 @@ namespace Photooptimizer.classes
 
 		}
 
-		static int NumericBasedStringComparer(Peru.Uri uri1, Peru.Uri uri2)
+		int NumericBasedStringComparer(Peru.Uri uri1, Peru.Uri uri2)
 		{
 			// A null uri or a comparer that failed to be created counts as equal, so inserts then
 			// keep arrival order instead of throwing.

@@ -31,9 +31,9 @@ namespace Photooptimizer.classes
         public TreeViewItemEx(Uri _uri, Uri _iconUri, string _name)
         {
             // Each instance takes the next value of a static counter, so ids follow creation
-            // order. The Id setter can overwrite it.
-            this.Actualid = TreeViewItemEx.globalId;
-            TreeViewItemEx.globalId++;
+            // order, also for nodes created on several workers at once. The Id setter can
+            // overwrite it.
+            this.Actualid = Interlocked.Increment(ref TreeViewItemEx.globalId) - 1;
             uri = _uri;
             iconUri = _iconUri;
             Header = _name;
@@ -175,6 +175,10 @@ namespace Photooptimizer.classes
             {
                 Monitor.Enter(_childrenLock, ref lockTaken);
 
+                // A node whose children failed to load or were skipped has no list to update.
+                if (this._children == null)
+                    return;
+
                 Action del = null;
 
                 for (int i = 0; i < this._children.Count; i++)
@@ -186,20 +190,21 @@ namespace Photooptimizer.classes
                     {
                         if (del == null)
                         {
+                            TreeViewItemEx child = _children[i];
                             del = new Action(() =>
                             {
-                                _children[i].uri = newUri;
-                                _children[i].Header = newFilename;
+                                child.uri = newUri;
+                                child.Header = newFilename;
 
-                                _children[i].notifyPropertyChanged("uri");
-                                _children[i].notifyPropertyChanged("Header");
+                                child.notifyPropertyChanged("uri");
+                                child.notifyPropertyChanged("Header");
                             });
                         }
 
-                        // The change is applied on the UI thread. Invoke is synchronous, so i
-                        // still holds the matched index when the delegate runs. Only the first
-                        // match is updated.
-                        Application.Current.Dispatcher.Invoke(del, null);
+                        // The change is applied on the UI thread to the matched child. It is not
+                        // waited for, since the UI thread takes this lock to read Children. Only
+                        // the first match is updated.
+                        Application.Current.Dispatcher.BeginInvoke(del);
                         break;
                     }
                 }
@@ -232,6 +237,10 @@ namespace Photooptimizer.classes
             {
                 Monitor.Enter(_childrenLock, ref lockTaken);
 
+                // A node whose children failed to load or were skipped has no list to update.
+                if (this._children == null)
+                    return;
+
                 Action del = null;
 
                 for (int i = 0; i < this._children.Count; i++)
@@ -241,11 +250,14 @@ namespace Photooptimizer.classes
                     {
                         if (del == null)
                         {
-                            // Only the first child with a matching URI is removed.
-                            del = new Action(() => { _children.RemoveAt(i); });
+                            // Only the first child with a matching URI is removed. The removal
+                            // is not waited for, since the UI thread takes this lock to read
+                            // Children; it takes the lock there once this thread has let it go.
+                            TreeViewItemEx child = _children[i];
+                            del = new Action(() => { lock (_childrenLock) { _children.Remove(child); } });
                         }
 
-                        Application.Current.Dispatcher.Invoke(del, null);
+                        Application.Current.Dispatcher.BeginInvoke(del);
 
                         break;
                     }
@@ -293,13 +305,19 @@ namespace Photooptimizer.classes
                             TreeViewItemEx tmpChild = new TreeViewItemEx(newUri, iconUri, filename);
                             tmpChild.Parent = this;
 
+                            lock (_childrenLock)
+                            {
                                 // The new child is added at the end and is not re-sorted, even for
-                                // file locations.
-                                _children.Add(tmpChild);
+                                // file locations. A node whose children failed to load or were
+                                // skipped has no list to add to.
+                                if (_children != null)
+                                    _children.Add(tmpChild);
+                            }
                         });
                     }
 
-                    Application.Current.Dispatcher.Invoke(del, null);
+                    // Not waited for, since the UI thread takes this lock to read Children.
+                    Application.Current.Dispatcher.BeginInvoke(del);
                 }
                 finally
                 {
