@@ -191,8 +191,8 @@ namespace Photooptimizer
                         String txt = m_ActualImageProcessor.GetLoadingError();
                         string id = m_ActualImageProcessor.GetLoadingErrorId();
                         // A non-empty loading error text wins over the validity check. The error
-                        // is shown and the half-loaded processor is dropped.
-                        if (txt.Length > 0 && !bQuiet)
+                        // is shown, unless bQuiet, and the half-loaded processor is dropped.
+                        if (txt.Length > 0)
                         {
                             // Size errors get their own localized text, which embeds the original
                             // error text. Other ids are looked up as language keys, with the
@@ -207,24 +207,26 @@ namespace Photooptimizer
                                 txt = Lang._(id, txt);
                             }
 
-                            Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
-                            {
-                                log.Info("error loading image: " + txt);
-                                string show = Lang._("Photooptimizer.Information.Text", "Information:\n\n%TEXT%");
-                                show = show.Replace("%TEXT%", txt);
-                                new POMessagebox(Lang._("Photooptimizer.Information.Title", "Information"), show, POMessagebox.MessageImage.Information, POMessagebox.MessageButton.OK, "").HandleShowModal();
-                            }));
+                            if (!bQuiet)
+                                Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
+                                {
+                                    log.Info("error loading image: " + txt);
+                                    string show = Lang._("Photooptimizer.Information.Text", "Information:\n\n%TEXT%");
+                                    show = show.Replace("%TEXT%", txt);
+                                    new POMessagebox(Lang._("Photooptimizer.Information.Title", "Information"), show, POMessagebox.MessageImage.Information, POMessagebox.MessageButton.OK, "").HandleShowModal();
+                                }));
                             deleteActualImageObject(false);
                         }
-                        else if (!m_ActualImageProcessor.IsValid() && !bQuiet)
+                        else if (!m_ActualImageProcessor.IsValid())
                         {
-                            Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
-                            {
-                                log.Info("error loading image - file format not supported");
-                                string errtxt = Lang._("pop.loadImageInfo", "Could not load the image. It is possible that the file format is not supported.");
-                                new POMessagebox(Lang._("Photooptimizer.Information.Title", "Information"), errtxt, POMessagebox.MessageImage.Information, POMessagebox.MessageButton.OK, "").HandleShowModal();
+                            if (!bQuiet)
+                                Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
+                                {
+                                    log.Info("error loading image - file format not supported");
+                                    string errtxt = Lang._("pop.loadImageInfo", "Could not load the image. It is possible that the file format is not supported.");
+                                    new POMessagebox(Lang._("Photooptimizer.Information.Title", "Information"), errtxt, POMessagebox.MessageImage.Information, POMessagebox.MessageButton.OK, "").HandleShowModal();
 
-                            }));
+                                }));
                             deleteActualImageObject(false);
                         }
                         else
