@@ -746,16 +746,10 @@ namespace Photooptimizer.Interop.classes
                     // int range.
                     var cbPixels = (long)ims.BackBufferStride * (long)ims.PixelHeight;
 
-                    // The pixels are written into BackBuffer under Lock, and the dirty rectangle
-                    // makes Unlock copy them to the front buffer that is shown.
-                    ims.Lock();
+                    // The pixels are written straight into BackBuffer. No Lock/AddDirtyRect is
+                    // done because the bitmap has not been shown yet and is frozen right after.
                     if (!imageObj.PutImageInBuffer(ims.BackBuffer, (int)cbPixels, imageObj.GetWidth(), imageObj.GetHeight()))
-                    {
-                        ims.Unlock();
                         return null;
-                    }
-                    ims.AddDirtyRect(new System.Windows.Int32Rect(0, 0, ims.PixelWidth, ims.PixelHeight));
-                    ims.Unlock();
 
                     // Freezing makes the bitmap read-only and usable from threads other than the
                     // one that created it, such as the UI thread.

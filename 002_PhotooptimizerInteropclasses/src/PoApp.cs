@@ -310,16 +310,11 @@ namespace Photooptimizer.Interop.classes
 
                     // Width and height are passed again so the native copy matches the bitmap
                     // created above. If false, the buffer contents are incomplete and the bitmap
-                    // is dropped. The back buffer is written under Lock, and the dirty rectangle
-                    // makes Unlock copy it to the front buffer that is shown.
-                    winWriteableBitmap.Lock();
+                    // is dropped.
                     if (imageobject.PutImageInBuffer(winWriteableBitmap.BackBuffer, nBufferSize, imageobject.GetWidth(), imageobject.GetHeight()) == false)
                     {
-                        winWriteableBitmap.Unlock();
                         return null;
                     }
-                    winWriteableBitmap.AddDirtyRect(new Int32Rect(0, 0, winWriteableBitmap.PixelWidth, winWriteableBitmap.PixelHeight));
-                    winWriteableBitmap.Unlock();
 
                     // A frozen bitmap is read-only and can be used from threads other than the one
                     // that created it. No further writes to the back buffer are possible after
