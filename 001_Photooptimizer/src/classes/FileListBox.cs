@@ -424,6 +424,7 @@ namespace Photooptimizer.classes
 					return;
 				}
 			}
+            PreviewItem deletedItem = null;
             lock (m_ListLock)
             {
                 Peru.Uri deletedUri = Pathes.NativePathToUri(e.FullPath);
@@ -445,21 +446,25 @@ namespace Photooptimizer.classes
                 {
                     if (item.uri.Equals(deletedUri))
                     {
-                        // Not waited for: the UI thread may itself wait for the list lock held
-                        // here, so the removal takes that lock there once it is free.
-                        this.m_ListBox.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(
-                            delegate()
-                            {
-                                lock (m_ListLock)
-                                {
-                                    fileListDictionary.Remove(item.uri);
-                                    listBoxItems.Remove(item);
-                                }
-                            }
-                        ));
+                        deletedItem = item;
                         break;
                     }
                 }
+            }
+            // Removed on the UI thread, which is waited for with the list lock released: a fill
+            // insert on the UI thread may be waiting for that lock. The removal takes it there.
+            if (deletedItem != null)
+            {
+                this.m_ListBox.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(
+                    delegate()
+                    {
+                        lock (m_ListLock)
+                        {
+                            fileListDictionary.Remove(deletedItem.uri);
+                            listBoxItems.Remove(deletedItem);
+                        }
+                    }
+                ));
             }
         }
 
@@ -502,80 +507,80 @@ namespace Photooptimizer.classes
 					}
 					return;
 				}
+            }
 
-				if (MainWindow.Instance.GuessCanHandleFile(newUri))
+			// The insert below runs on the UI thread and is waited for with the list lock released:
+			// it takes that lock itself, and a fill insert on the UI thread may be waiting for it.
+			if (MainWindow.Instance.GuessCanHandleFile(newUri))
+			{
+				try
 				{
-					try
+					Peru.Uri parentFolder = Pathes.NativePathToUri(Pathes.GetParentFolder(newUri));
+					bool bFound = false;
+					lock (m_WatcherLock)
 					{
-						Peru.Uri parentFolder = Pathes.NativePathToUri(Pathes.GetParentFolder(newUri));
-						bool bFound = false;
-						lock (m_WatcherLock)
+						foreach (Peru.Uri uri in m_aWatchedDirectories)
 						{
-							foreach (Peru.Uri uri in m_aWatchedDirectories)
+							if (uri.ToString().CompareTo(parentFolder.ToString()) == 0)
 							{
-								if (uri.ToString().CompareTo(parentFolder.ToString()) == 0)
-								{
-									bFound = true;
-									break;
-								}
+								bFound = true;
+								break;
 							}
 						}
-						// Only files inside a watched folder are added, which keeps created files
-						// in unrelated folders out of the list.
-						if (bFound)
-						{
-							newItem = new PreviewItem(newUri);
-							newItem.Index = listBoxItems.Count();
-							newItem.PropertyChanged += new PropertyChangedEventHandler(previewItem_PropertyChanged);
-							// Not waited for: the insert takes the list lock held here, so waiting
-							// from a watcher thread would never end.
-							this.m_ListBox.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(
-								delegate()
+					}
+					// Only files inside a watched folder are added, which keeps created files
+					// in unrelated folders out of the list.
+					if (bFound)
+					{
+						newItem = new PreviewItem(newUri);
+						newItem.Index = listBoxItems.Count();
+						newItem.PropertyChanged += new PropertyChangedEventHandler(previewItem_PropertyChanged);
+						this.m_ListBox.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(
+							delegate()
+							{
+								lock (m_ListLock)
 								{
-									lock (m_ListLock)
+									Int32 nIndex = getIndex(newItem);
+									if (!fileListDictionary.ContainsKey(newItem.uri))
 									{
-										Int32 nIndex = getIndex(newItem);
-										if (!fileListDictionary.ContainsKey(newItem.uri))
-										{
-											fileListDictionary.Add(newItem.uri, newItem.Index);
-											listBoxItems.Insert(nIndex, newItem);
-                                        }
-										else
-										{
-											log.Info("existed uri: " + newItem.uri.ToString());
-										}
-									}
-
-									bool bAnyItemSelected = false;
-									foreach (PreviewItem item in listBoxItems)
+										fileListDictionary.Add(newItem.uri, newItem.Index);
+										listBoxItems.Insert(nIndex, newItem);
+                                    }
+									else
 									{
-										if (item.Selected)
-										{
-											bAnyItemSelected = true;
-											break;
-										}
-									}
-
-									if (!bAnyItemSelected)
-									{
-										// Automatic selection happens only when the new file is
-										// the sole item and nothing is selected yet.
-										if(m_ListBox.Items.Count == 1)
-										{
-											SelectItem(0, true);
-										}
+										log.Info("existed uri: " + newItem.uri.ToString());
 									}
 								}
-							));
-						}
-					}
-					catch (Exception e)
-					{
-						log.Exception(e);
-					}
 
+								bool bAnyItemSelected = false;
+								foreach (PreviewItem item in listBoxItems)
+								{
+									if (item.Selected)
+									{
+										bAnyItemSelected = true;
+										break;
+									}
+								}
+
+								if (!bAnyItemSelected)
+								{
+									// Automatic selection happens only when the new file is
+									// the sole item and nothing is selected yet.
+									if(m_ListBox.Items.Count == 1)
+									{
+										SelectItem(0, true);
+									}
+								}
+							}
+						));
+					}
 				}
-            }
+				catch (Exception e)
+				{
+					log.Exception(e);
+				}
+
+			}
         }
 		public void HandleFileCreated(Peru.Uri createdUri)
 		{

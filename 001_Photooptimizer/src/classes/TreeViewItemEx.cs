@@ -170,6 +170,7 @@ namespace Photooptimizer.classes
             // The new header is the last path segment. For example, "C:\Photos\Trip" gives "Trip".
             string newFilename = e.FullPath.Substring(e.FullPath.LastIndexOf("\\") + 1);
 
+            Action del = null;
             bool lockTaken = false;
             try
             {
@@ -178,8 +179,6 @@ namespace Photooptimizer.classes
                 // A node whose children failed to load or were skipped has no list to update.
                 if (this._children == null)
                     return;
-
-                Action del = null;
 
                 for (int i = 0; i < this._children.Count; i++)
                 {
@@ -201,10 +200,7 @@ namespace Photooptimizer.classes
                             });
                         }
 
-                        // The change is applied on the UI thread to the matched child. It is not
-                        // waited for, since the UI thread takes this lock to read Children. Only
-                        // the first match is updated.
-                        Application.Current.Dispatcher.BeginInvoke(del);
+                        // Only the first match is updated.
                         break;
                     }
                 }
@@ -216,6 +212,11 @@ namespace Photooptimizer.classes
                     Monitor.Exit(_childrenLock);
                 }
             }
+
+            // The change is applied on the UI thread to the matched child, and waited for with the
+            // lock released, since the UI thread takes it to read Children.
+            if (del != null)
+                Application.Current.Dispatcher.Invoke(del, null);
         }
 
         void watcher_Deleted(object sender, FileSystemEventArgs e)
@@ -232,6 +233,7 @@ namespace Photooptimizer.classes
             if (uri == null)
                 return;
 
+            Action del = null;
             bool lockTaken = false;
             try
             {
@@ -241,8 +243,6 @@ namespace Photooptimizer.classes
                 if (this._children == null)
                     return;
 
-                Action del = null;
-
                 for (int i = 0; i < this._children.Count; i++)
                 {
                     Uri childUri = convertUri(_children[i].uri);
@@ -250,14 +250,10 @@ namespace Photooptimizer.classes
                     {
                         if (del == null)
                         {
-                            // Only the first child with a matching URI is removed. The removal
-                            // is not waited for, since the UI thread takes this lock to read
-                            // Children; it takes the lock there once this thread has let it go.
+                            // Only the first child with a matching URI is removed.
                             TreeViewItemEx child = _children[i];
                             del = new Action(() => { lock (_childrenLock) { _children.Remove(child); } });
                         }
-
-                        Application.Current.Dispatcher.BeginInvoke(del);
 
                         break;
                     }
@@ -270,6 +266,11 @@ namespace Photooptimizer.classes
                     Monitor.Exit(_childrenLock);
                 }
             }
+
+            // Removed on the UI thread, which is waited for with the lock released, since the UI
+            // thread takes it to read Children; the removal takes it there.
+            if (del != null)
+                Application.Current.Dispatcher.Invoke(del, null);
         }
 
         void watcher_Created(object sender, FileSystemEventArgs e)
@@ -316,8 +317,6 @@ namespace Photooptimizer.classes
                         });
                     }
 
-                    // Not waited for, since the UI thread takes this lock to read Children.
-                    Application.Current.Dispatcher.BeginInvoke(del);
                 }
                 finally
                 {
@@ -326,6 +325,10 @@ namespace Photooptimizer.classes
                         Monitor.Exit(_childrenLock);
                     }
                 }
+
+                // Added on the UI thread, which is waited for with the lock released, since the UI
+                // thread takes it to read Children; the insert takes it there.
+                Application.Current.Dispatcher.Invoke(del, null);
             }
         }
 
