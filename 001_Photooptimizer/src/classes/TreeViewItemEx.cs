@@ -289,45 +289,26 @@ namespace Photooptimizer.classes
 
             if (hdstore != null)
             {
-                Action del = null;
-
                 Uri iconUri = hdstore.GetIconURI(false);
                 string filename = e.FullPath.Substring(e.FullPath.LastIndexOf("\\") + 1);
 
-                bool lockTaken = false;
-                try
+                Action del = new Action(() =>
                 {
-                    Monitor.Enter(_childrenLock, ref lockTaken);
+                    TreeViewItemEx tmpChild = new TreeViewItemEx(newUri, iconUri, filename);
+                    tmpChild.Parent = this;
 
-                    if (del == null)
+                    lock (_childrenLock)
                     {
-                        del = new Action(() =>
-                        {
-                            TreeViewItemEx tmpChild = new TreeViewItemEx(newUri, iconUri, filename);
-                            tmpChild.Parent = this;
-
-                            lock (_childrenLock)
-                            {
-                                // The new child is added at the end and is not re-sorted, even for
-                                // file locations. A node whose children failed to load or were
-                                // skipped has no list to add to.
-                                if (_children != null)
-                                    _children.Add(tmpChild);
-                            }
-                        });
+                        // The new child is added at the end and is not re-sorted, even for
+                        // file locations. A node whose children failed to load or were
+                        // skipped has no list to add to.
+                        if (_children != null)
+                            _children.Add(tmpChild);
                     }
+                });
 
-                }
-                finally
-                {
-                    if (lockTaken)
-                    {
-                        Monitor.Exit(_childrenLock);
-                    }
-                }
-
-                // Added on the UI thread, which is waited for with the lock released, since the UI
-                // thread takes it to read Children; the insert takes it there.
+                // Added on the UI thread, which is waited for without holding the lock, since the
+                // UI thread takes it to read Children; the insert takes it there.
                 Application.Current.Dispatcher.Invoke(del, null);
             }
         }
