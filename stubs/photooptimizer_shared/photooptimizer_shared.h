@@ -1,6 +1,6 @@
 /* Plain stand-in of the native image library photooptimizer_shared.dll, for builds and tests
  * without the real engine. It exports every entry point that the [DllImport]s in
- * 002_PhotooptimizerInteropclasses import (139 names) plus POS_ReleaseObject. This header holds
+ * Photooptimizer.Interop import (139 names) plus POS_ReleaseObject. This header holds
  * the ABI types and the stand-in's internals. ABI rules: strings are UTF-16 (uint16_t, never
  * wchar_t), a .NET bool is a 4-byte BOOL32, InteropFeaturesStruct is 9 bytes packed, every
  * returned po_str is a fresh malloc'd copy that the caller frees with POS_ReleaseString

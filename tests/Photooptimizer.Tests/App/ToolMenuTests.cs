@@ -16,11 +16,11 @@ namespace Photooptimizer.Tests.App
         public void EveryEntryOfTheToolMenuNamesACommand()
         {
             DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory);
-            while (!File.Exists(Path.Combine(dir.FullName, "001_Photooptimizer", "src", "ToolMenu.xaml")))
+            while (!File.Exists(Path.Combine(dir.FullName, "Photooptimizer", "src", "ToolMenu.xaml")))
             {
                 dir = dir.Parent;
             }
-            string xaml = File.ReadAllText(Path.Combine(dir.FullName, "001_Photooptimizer", "src", "ToolMenu.xaml"));
+            string xaml = File.ReadAllText(Path.Combine(dir.FullName, "Photooptimizer", "src", "ToolMenu.xaml"));
 
             MatchCollection entries = Regex.Matches(xaml, "<local:menuItemSub [^>]*/>");
             Assert.Equal(50, entries.Count);
