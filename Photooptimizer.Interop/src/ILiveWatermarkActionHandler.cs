@@ -12,7 +12,7 @@ namespace Photooptimizer.Interop.classes
     public interface ILiveWatermarkActionHandler
     {
         // POS_LiveWatermarkActionHandler_UpdateWatermarkAction
-        int UpdateWatermerkAction( watermarkMode nState
+        int UpdateWatermarkAction( watermarkMode nState
                                 , Peru.Uri imageUri, string sUsertext, string sFontName, int nFontStyle, Int32 nTextColorARGB
                                 , int nOpacity
                                 , bool bKeepAspectRatio

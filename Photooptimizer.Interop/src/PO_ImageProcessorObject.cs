@@ -23,32 +23,32 @@ namespace Photooptimizer.Interop.classes
         /// since DllImport defaults to Winapi, which is StdCall on Windows.
         /// </summary>
         [DllImport("photooptimizer_shared.dll", CallingConvention = CallingConvention.StdCall)]
-        private static extern IntPtr POS_ImageProcessorObject_GetLoadingError(IntPtr pImageObject);
+        private static extern IntPtr POS_ImageProcessorObject_GetLoadingError(IntPtr pImageProcessorObject);
 
         [DllImport("photooptimizer_shared.dll", CallingConvention = CallingConvention.StdCall)]
-        private static extern IntPtr POS_ImageProcessorObject_GetLoadingErrorId(IntPtr pImageObject);
+        private static extern IntPtr POS_ImageProcessorObject_GetLoadingErrorId(IntPtr pImageProcessorObject);
 
         /// <summary>
         /// The bool return is marshalled as a 4-byte Win32 BOOL by default, so any nonzero native
         /// value reads as true.
         /// </summary>
         [DllImport("photooptimizer_shared.dll", CallingConvention = CallingConvention.StdCall)]
-        protected static extern bool POS_ImageProcessorObject_IsValid(IntPtr pImageObject);
+        protected static extern bool POS_ImageProcessorObject_IsValid(IntPtr pImageProcessorObject);
         
         [DllImport("photooptimizer_shared.dll", CallingConvention = CallingConvention.StdCall)]
-        protected static extern IntPtr POS_ImageProcessorObject_GetImageInfos(IntPtr pImageObject);
+        protected static extern IntPtr POS_ImageProcessorObject_GetImageInfos(IntPtr pImageProcessorObject);
 
         [DllImport("photooptimizer_shared.dll", CallingConvention = CallingConvention.StdCall)]
-        protected static extern int POS_ImageProcessorObject_GetWidthForDisplayPixel(IntPtr pImageObject);
+        protected static extern int POS_ImageProcessorObject_GetWidthForDisplayPixel(IntPtr pImageProcessorObject);
 
         [DllImport("photooptimizer_shared.dll", CallingConvention = CallingConvention.StdCall)]
-        protected static extern int POS_ImageProcessorObject_GetHeightForDisplayPixel(IntPtr pImageObject);
+        protected static extern int POS_ImageProcessorObject_GetHeightForDisplayPixel(IntPtr pImageProcessorObject);
 
         [DllImport("photooptimizer_shared.dll", CallingConvention = CallingConvention.StdCall)]
-        protected static extern int POS_ImageProcessorObject_GetImageWidthPixel(IntPtr pImageObject);
+        protected static extern int POS_ImageProcessorObject_GetImageWidthPixel(IntPtr pImageProcessorObject);
 
         [DllImport("photooptimizer_shared.dll", CallingConvention = CallingConvention.StdCall)]
-        protected static extern int POS_ImageProcessorObject_GetImageHeightPixel(IntPtr pImageObject);
+        protected static extern int POS_ImageProcessorObject_GetImageHeightPixel(IntPtr pImageProcessorObject);
 
         /// <summary>
         /// nBufferSize is in bytes and must cover the whole target area; the caller owns
@@ -194,7 +194,7 @@ namespace Photooptimizer.Interop.classes
             [MarshalAs(UnmanagedType.LPWStr)]
             string sFontName,
             int nFontStyle,
-            int nTectColor,
+            int nTextColor,
             int nOpacity,
             double fDestinationWidth,
             double fDestinationHeight,
@@ -697,8 +697,7 @@ namespace Photooptimizer.Interop.classes
         /// </summary>
         public bool ImageAgeGetFrameRect(int nFrameNumber, ref double fTop, ref double fBottom, ref double fLeft, ref double fRight, ref double fWidth, ref double fHeight)
         {
-            int nRes = POS_ImageProcessorObject_ImageAge_GetFrameRect( instance,  nFrameNumber,  ref fTop,  ref fBottom,  ref fLeft,  ref fRight,  ref fWidth, ref fHeight);
-            return (nRes == 0);
+            return POS_ImageProcessorObject_ImageAge_GetFrameRect( instance,  nFrameNumber,  ref fTop,  ref fBottom,  ref fLeft,  ref fRight,  ref fWidth, ref fHeight) == 0;
         }
 
         /// <summary>
@@ -744,7 +743,7 @@ namespace Photooptimizer.Interop.classes
                     // Computed in long to avoid overflow. For example, 1000 x 800 gives a stride
                     // of 4000 and 3,200,000 bytes. The later cast to int still limits the size to
                     // int range.
-                    var cbPixels = (long)ims.BackBufferStride * (long)ims.PixelHeight;
+                    var cbPixels = (long)ims.BackBufferStride * ims.PixelHeight;
 
                     // The pixels are written straight into BackBuffer. No Lock/AddDirtyRect is
                     // done because the bitmap has not been shown yet and is frozen right after.

@@ -15,7 +15,7 @@ namespace Photooptimizer.Interop.classes
     /// </summary>
     public class PoApp
     {
-        private WindowInteropHelper? m_ixveNoWindowInteropHelper;
+        private WindowInteropHelper? m_WindowInteropHelper;
 
         private static PoApp? _instance;
         private Common.Logging.Interfaces.ILog log = Common.Logging.Classes.LogfileManager.Instance.GetCurrentClassLogger();
@@ -183,7 +183,7 @@ namespace Photooptimizer.Interop.classes
         public void DeInit()
         {
             POS_DeInit();
-            m_ixveNoWindowInteropHelper = null;
+            m_WindowInteropHelper = null;
         }
 
 
@@ -197,8 +197,8 @@ namespace Photooptimizer.Interop.classes
             // EnsureHandle creates the window handle if it does not exist yet, so a valid handle
             // is passed even before the window is fully shown. The helper stays referenced until
             // DeInit.
-            m_ixveNoWindowInteropHelper = new(window);
-            return POS_OnWindowShown(m_ixveNoWindowInteropHelper.EnsureHandle());
+            m_WindowInteropHelper = new(window);
+            return POS_OnWindowShown(m_WindowInteropHelper.EnsureHandle());
         }
 
         public void OnBeforeEnd()
@@ -472,7 +472,7 @@ namespace Photooptimizer.Interop.classes
         {
             return POS_IsSaveSupportedOnFileExtension(sFileExtension);
         }
-        public string GetPrefferredFileExtensionSave(string? sDefaultextension)
+        public string GetPreferredFileExtensionSave(string? sDefaultextension)
         {
             return POBase.getStringFromIntPtr(POS_GetPrefferredFileExtensionSave(sDefaultextension));
         }

@@ -32,7 +32,7 @@ namespace Photooptimizer.Interop.classes
         /// <param name="nOpacity">opacity</param>
         /// <returns>source image</returns>
         // POS_CreatePic2Object_CreateCurrentWatermarkImage
-        PO_ImageObject CreateWatermarkImage(int nState, Peru.Uri imageUri, string sUsertext, string sFontName, int nFontStyle, Int32 nTextColor, int nOpacity, double fDestinationWidth, double fDestinationHeight, ref double fOrigialImageHeight, ref double fOriginalImageWidth);
+        PO_ImageObject CreateWatermarkImage(int nState, Peru.Uri imageUri, string sUsertext, string sFontName, int nFontStyle, Int32 nTextColor, int nOpacity, double fDestinationWidth, double fDestinationHeight, ref double fOriginalImageHeight, ref double fOriginalImageWidth);
 
         /// <summary>
         /// create a new image with watermark...

@@ -846,7 +846,7 @@ namespace Photooptimizer
 			}
 			// When the current extension cannot be saved, fileExt becomes the preferred save
 			// extension. It is used for the filter, the default extension and a renamed file name.
-			fileExt = PoApp.Instance.GetPrefferredFileExtensionSave(fileExt);
+			fileExt = PoApp.Instance.GetPreferredFileExtensionSave(fileExt);
 			
 			System.Windows.Forms.SaveFileDialog saveDlg = new System.Windows.Forms.SaveFileDialog();
 			saveDlg.Filter = PoApp.Instance.GetSupportedFileExtensionsSave(fileExt);

@@ -195,7 +195,7 @@ API(int32_t) POS_ImageProcessorObject_Watermark_EndInit(PO_ImageProcessor* p, in
     WITH_PROC(int32_t, 0, if (nAdd) touch(ip))
 }
 API(int32_t) POS_ImageProcessorObject_Watermark_UpdateOverlayImage(PO_ImageProcessor* p, int32_t nMode, const po_char16* sImageUri, const po_char16* sUserText,
-                                                                   const po_char16* sFontName, int32_t nFontStyle, int32_t nTectColor, int32_t nOpacity,
+                                                                   const po_char16* sFontName, int32_t nFontStyle, int32_t nTextColor, int32_t nOpacity,
                                                                    double fDestinationWidth, double fDestinationHeight, int32_t bKeepAspectRatio,
                                                                    double* fResultWidth, double* fResultHeight)
 {

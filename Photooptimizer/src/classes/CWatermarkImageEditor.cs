@@ -74,7 +74,7 @@ namespace Photooptimizer.classes
             return nRes;
         }
 
-        public int UpdateWatermerkAction(watermarkMode nState, Uri imageUri, string sUsertext, string sFontName, int nFontStyle, Int32 nTextColorARGB, int nOpacity, bool bKeepAspectRatio, bool bReloadImagePosition, bool bTakeOldSize)
+        public int UpdateWatermarkAction(watermarkMode nState, Uri imageUri, string sUsertext, string sFontName, int nFontStyle, Int32 nTextColorARGB, int nOpacity, bool bKeepAspectRatio, bool bReloadImagePosition, bool bTakeOldSize)
         {
             return UpdateOverlayAction(nState, imageUri, sUsertext, sFontName, nFontStyle, nTextColorARGB, nOpacity, bKeepAspectRatio, bReloadImagePosition, bTakeOldSize);
         }
