@@ -178,9 +178,7 @@ namespace Photooptimizer
                         // result > 0 means the image changed, and result > 1 is passed as the
                         // third updateImages argument. Above 7, file watchers are re-enabled for
                         // the current file, so higher codes imply the lower conditions.
-                        var ret = result > 0;
-
-                        updateImages(ret, true, result > 1);
+                        updateImages(result > 0, true, result > 1);
 
                         handleResetViewMode();
                         if (result > 7 && m_SelectedImageUri != null)
@@ -213,10 +211,10 @@ namespace Photooptimizer
                         zoomControl.Zoom_Minus();
                         break;
                     case MainCommands.email:
-                        HandleUpdload(Photooptimizer.wizard.classes.UploadWizardRunner.UploadType.Mail);
+                        HandleUpload(Photooptimizer.wizard.classes.UploadWizardRunner.UploadType.Mail);
                         break;
                     case MainCommands.ashwebupload:
-                        HandleUpdload(Photooptimizer.wizard.classes.UploadWizardRunner.UploadType.Ashupload);
+                        HandleUpload(Photooptimizer.wizard.classes.UploadWizardRunner.UploadType.Ashupload);
                         break;
                     case MainCommands.wallpaper:
                         HandleSaveAsWallpaper();
@@ -282,7 +280,7 @@ namespace Photooptimizer
                             ));
                         break;
                     case MainCommands.autooptimize:
-                        handleAutoOptimize2();
+                        handleAutoOptimize();
                         break;
                     case MainCommands.selectall:
                         handleSelectAllFiles();
@@ -388,7 +386,7 @@ namespace Photooptimizer
         /// <summary>
         /// Auto-optimize of the current image on a worker, shown like a direct command.
         /// </summary>
-        private void handleAutoOptimize2()
+        private void handleAutoOptimize()
         {
             if (m_ActualImageProcessor == null)
             {
@@ -602,8 +600,7 @@ namespace Photooptimizer
             string str = Ash_Lang2.Interop.Lang.@_("Photooptimizer.Mainwindow.Error.ImageProcessing.Message", "The image could not be processed correctly. Please restart %APPNAME% and try again.");
             str = Ash_Lang2.Interop.Lang.@_("Photooptimizer.Mainwindow.Error.ImageProcessingSendReport.Message", "The image could not be processed correctly.\n\nTo help us diagnose and fix the problem, you can send us a crash report.\n\nDo you want to send a report now?");
             var opt = new POMessagebox(Ash_Lang2.Interop.Lang.@_("Photooptimizer.Error.Caption", "Error detected"), str, POMessagebox.MessageImage.Error, POMessagebox.MessageButton.YesNo, "");
-            var option = opt.HandleShowModal();
-            if (option)
+            if (opt.HandleShowModal())
             {
                 SendReport("error detected during image processing", "Crash Report %APPNAME%", true);
                 ((App)Application.Current).CleanupLastCrashes();
@@ -735,17 +732,17 @@ namespace Photooptimizer
                 {
                     handleToolTabMenuItem(parentCmd, tabItem);
                     var panelcommand = mainToolMenu.getSubPanelFromCommand(command);
-                    var refresh = HandleCheckMode(panelcommand);
-                    var item2 = mainToolMenu.getItem(panelcommand);
-                    if (item2 != null)
+                    HandleCheckMode(panelcommand);
+                    var panelItem = mainToolMenu.getItem(panelcommand);
+                    if (panelItem != null)
                     {
                         // Only a closed panel is opened, and its direct command is run. If the
                         // panel is already open, nothing runs, and in both cases the common path
                         // below is skipped.
-                        if (!item2.getState())
+                        if (!panelItem.getState())
                         {
                             mainToolMenu.closeAllActions(true);
-                            item2.openSubMenu(true);
+                            panelItem.openSubMenu(true);
                             if (((ulong)command & Globals.directCommandprefix) == Globals.directCommandprefix)
                             {
                                 doCommand(command);
@@ -764,7 +761,7 @@ namespace Photooptimizer
                     {
                         return;
                     }
-                    var refresh = HandleCheckMode(lastMenuCommand);
+                    HandleCheckMode(lastMenuCommand);
                     var lastItem = mainToolMenu.getItem(lastMenuCommand);
                     if (lastItem != null)
                     {
@@ -777,8 +774,7 @@ namespace Photooptimizer
                 }
             }
 
-            var doUpdate = HandleCheckMode(command);
-            if (!doUpdate)
+            if (!HandleCheckMode(command))
             {
                 return;
             }
@@ -844,7 +840,7 @@ namespace Photooptimizer
                     case MainCommands.implode: start = () => handleStartImplodeLiveAction(command); break;
                     case MainCommands.wave: start = () => handleStartWaveLiveAction(command); break;
                     case MainCommands.shear: start = () => handleStartShearLiveAction(command); break;
-                    case MainCommands.light_curves: start = () => handleLightCurvesAction(command); break;
+                    case MainCommands.light_curves: start = () => handleStartLightCurvesAction(command); break;
                     // Slider tools
                     case MainCommands.bright_contr:
                     case MainCommands.color_correction:
@@ -927,7 +923,7 @@ namespace Photooptimizer
         {
             if (m_ActualImageProcessor != null)
             {
-                return new Size((double)m_ActualImageProcessor.GetRealWidth(), (double)m_ActualImageProcessor.GetRealHeight());
+                return new Size(m_ActualImageProcessor.GetRealWidth(), m_ActualImageProcessor.GetRealHeight());
             }
             else
             {

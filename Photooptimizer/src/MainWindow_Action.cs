@@ -650,7 +650,7 @@ namespace Photooptimizer
             // Scaling is applied only for a positive nMaxSize; zero or a negative value keeps the
             // loaded preview size.
             if (nMaxSize > 0)
-                objImageProcessor.DoCommand_6i(1152921504606849040UL, 1, nMaxSize, 0, 0, 0, 0, 0);
+                objImageProcessor.DoCommand_6i((ulong)MainCommands.resize, 1, nMaxSize, 0, 0, 0, 0, 0);
 
             return objImageProcessor;
         }
@@ -898,7 +898,7 @@ namespace Photooptimizer
         /// Start light curves
         /// </summary>
         /// <param name="command">command of the action</param>
-        private void handleLightCurvesAction(MainCommands command)
+        private void handleStartLightCurvesAction(MainCommands command)
         {
             if (m_ActualImageProcessor == null)
                 return;

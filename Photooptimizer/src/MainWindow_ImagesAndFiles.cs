@@ -457,7 +457,7 @@ namespace Photooptimizer
         private void UpdateUsability()
         {
             ClearFileListButton.IsEnabled = (m_fileListBox.GetItemCount() > 0);
-            FileListStateControl.SelectButtonsIsEnabeld(m_fileListBox.GetItemCount() > 0);
+            FileListStateControl.SelectButtonsIsEnabled(m_fileListBox.GetItemCount() > 0);
         }
 
         /// <summary>
@@ -484,7 +484,7 @@ namespace Photooptimizer
             {
                 return;
             }
-            m_BreadCrumbManager.SetCurrentFolderUri(item);
+            m_BreadCrumbManager.SetCurrentFolder(item);
             PoApp.Instance.SetCurrentFolderUri(item.uri);
             m_fileListBox.BreakLoading();
             ((IFileListBox)m_fileListBox).ClearFileList();
@@ -535,7 +535,7 @@ namespace Photooptimizer
             return TryFindResource(sKey);
         }
 
-        private void HandleUpdload(UploadWizardRunner.UploadType uploadType)
+        private void HandleUpload(UploadWizardRunner.UploadType uploadType)
 		{
 			if (m_fileListBox == null) { return; }
 
@@ -645,9 +645,9 @@ namespace Photooptimizer
                     // quality 100.
                     int bOriginal = Instance.LoadInt(Globals.REG_USEORIGINALFILEDATE, 0);
                     int bMetaData = Instance.LoadInt(Globals.REG_STOREMETADATA, 1);
-                    int compress = Instance.LoadInt(Globals.REG_JPEGQUALITY, 100);
+                    int nQuality = Instance.LoadInt(Globals.REG_JPEGQUALITY, 100);
 
-                    m_ActualImageProcessor.UpdateParams(bMetaData, bOriginal, compress);
+                    m_ActualImageProcessor.UpdateParams(bMetaData, bOriginal, nQuality);
 
                 }
                 m_bAllowedAddSubfolder = (Instance.LoadInt(Globals.REG_ADDSUBFOLDER, 1) == 1);

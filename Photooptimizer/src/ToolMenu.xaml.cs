@@ -302,11 +302,11 @@ namespace Photooptimizer
 
         #region Animations
         /// <summary>
-        /// Animates the Height of the element named sMenuName from startHeight to endheight. The
+        /// Animates the Height of the element named sMenuName from startHeight to endHeight. The
         /// name is resolved in this control's name scope, so it must equal an x:Name in
         /// ToolMenu.xaml. A misspelt name fails only when the storyboard starts.
         /// </summary>
-        private void startSubMenuAnimation(string sMenuName, Double startHeight, Double endheight)
+        private void startSubMenuAnimation(string sMenuName, Double startHeight, Double endHeight)
         {
             // A fresh storyboard is built on every click. When it starts on the same Height
             // property, it takes over from any animation still running there.
@@ -317,7 +317,7 @@ namespace Photooptimizer
             // The first key frame is pinned at time 0. This makes the animation jump to
             // startHeight rather than continue from whatever the current animated value is.
             EasingDoubleKeyFrame startFrame = new EasingDoubleKeyFrame(startHeight, KeyTime.FromTimeSpan(TimeSpan.FromSeconds(0.0)));
-            EasingDoubleKeyFrame endFrame = new EasingDoubleKeyFrame(endheight, KeyTime.FromTimeSpan(TimeSpan.FromSeconds(m_fAnimationDuration)));
+            EasingDoubleKeyFrame endFrame = new EasingDoubleKeyFrame(endHeight, KeyTime.FromTimeSpan(TimeSpan.FromSeconds(m_fAnimationDuration)));
 
             // EaseOut applies to the segment ending at endFrame: fast at first, slowing as it
             // reaches the target height.
@@ -355,13 +355,11 @@ namespace Photooptimizer
             {
                 // Closing starts from the current height, which may be partway through an opening
                 // animation. This keeps the collapse from jumping. Opening always starts from 0.
-                Double startheight = submenu_basics.Height;
-                startSubMenuAnimation("submenu_basics", startheight, 0);
+                startSubMenuAnimation("submenu_basics", submenu_basics.Height, 0);
             }
             else
             {
-                Double endheight = m_fBasicsMenuHeight;
-                startSubMenuAnimation("submenu_basics", 0, endheight);
+                startSubMenuAnimation("submenu_basics", 0, m_fBasicsMenuHeight);
             }
             m_bBasicsVisible = !m_bBasicsVisible;
             updateIconStates();
@@ -372,13 +370,11 @@ namespace Photooptimizer
         {
             if (m_bColorCorrectionVisible)
             {
-                Double startheight = submenu_colorcorrections.Height;
-                startSubMenuAnimation("submenu_colorcorrections", startheight, 0);
+                startSubMenuAnimation("submenu_colorcorrections", submenu_colorcorrections.Height, 0);
             }
             else
             {
-                Double endheight = m_fColorCorrectionMenuHeight;
-                startSubMenuAnimation("submenu_colorcorrections", 0, endheight);
+                startSubMenuAnimation("submenu_colorcorrections", 0, m_fColorCorrectionMenuHeight);
             }
             m_bColorCorrectionVisible = !m_bColorCorrectionVisible;
 
@@ -393,13 +389,11 @@ namespace Photooptimizer
         {
             if (m_bRotateVisible)
             {
-                Double startheight = submenu_rotatemirror.Height;
-                startSubMenuAnimation("submenu_rotatemirror", startheight, 0);
+                startSubMenuAnimation("submenu_rotatemirror", submenu_rotatemirror.Height, 0);
             }
             else
             {
-                Double endheight = m_fRotateMenuHeight;
-                startSubMenuAnimation("submenu_rotatemirror", 0, endheight);
+                startSubMenuAnimation("submenu_rotatemirror", 0, m_fRotateMenuHeight);
             }
             m_bRotateVisible = !m_bRotateVisible;
             menu_rotatemirror.SetState(m_bRotateVisible);
@@ -411,13 +405,11 @@ namespace Photooptimizer
         {
             if (m_bFaceVisible)
             {
-                Double startheight = submenu_face.Height;
-                startSubMenuAnimation("submenu_face", startheight, 0);
+                startSubMenuAnimation("submenu_face", submenu_face.Height, 0);
             }
             else
             {
-                Double endheight = m_fFaceMenuHeight;
-                startSubMenuAnimation("submenu_face", 0, endheight);
+                startSubMenuAnimation("submenu_face", 0, m_fFaceMenuHeight);
             }
             m_bFaceVisible = !m_bFaceVisible;
 
@@ -429,8 +421,7 @@ namespace Photooptimizer
         {
             if (m_bEffectsVisible)
             {
-                Double startheight = submenu_effects.Height;
-                startSubMenuAnimation("submenu_effects", startheight, 0);
+                startSubMenuAnimation("submenu_effects", submenu_effects.Height, 0);
             }
             else
             {
@@ -448,13 +439,11 @@ namespace Photooptimizer
         {
             if (m_bColorEffectsVisible)
             {
-                Double startheight = submenu_coloreffects.Height;
-                startSubMenuAnimation("submenu_coloreffects", startheight, 0);
+                startSubMenuAnimation("submenu_coloreffects", submenu_coloreffects.Height, 0);
             }
             else
             {
-                Double endheight = m_fColorEffectsMenuHeight;
-                startSubMenuAnimation("submenu_coloreffects", 0, endheight);
+                startSubMenuAnimation("submenu_coloreffects", 0, m_fColorEffectsMenuHeight);
             }
             m_bColorEffectsVisible = !m_bColorEffectsVisible;
 
@@ -468,13 +457,11 @@ namespace Photooptimizer
         {
             if (m_bArtisticVisible)
             {
-                Double startheight = submenu_artistic.Height;
-                startSubMenuAnimation("submenu_artistic", startheight, 0);
+                startSubMenuAnimation("submenu_artistic", submenu_artistic.Height, 0);
             }
             else
             {
-                Double endheight = m_fArtisticMenuHeight;
-                startSubMenuAnimation("submenu_artistic", 0, endheight);
+                startSubMenuAnimation("submenu_artistic", 0, m_fArtisticMenuHeight);
             }
             m_bArtisticVisible = !m_bArtisticVisible;
 
@@ -488,13 +475,11 @@ namespace Photooptimizer
         {
             if (m_bSharpenVisible)
             {
-                Double startheight = submenu_sharpen.Height;
-                startSubMenuAnimation("submenu_sharpen", startheight, 0);
+                startSubMenuAnimation("submenu_sharpen", submenu_sharpen.Height, 0);
             }
             else
             {
-                Double endheight = m_fSharpenMenuHeight;
-                startSubMenuAnimation("submenu_sharpen", 0, endheight);
+                startSubMenuAnimation("submenu_sharpen", 0, m_fSharpenMenuHeight);
             }
             m_bSharpenVisible = !m_bSharpenVisible;
 
@@ -510,13 +495,11 @@ namespace Photooptimizer
         {
             if (m_bNoiseVisible)
             {
-                Double startheight = submenu_noise.Height;
-                startSubMenuAnimation("submenu_noise", startheight, 0);
+                startSubMenuAnimation("submenu_noise", submenu_noise.Height, 0);
             }
             else
             {
-                Double endheight = m_fNoiseMenuHeight;
-                startSubMenuAnimation("submenu_noise", 0, endheight);
+                startSubMenuAnimation("submenu_noise", 0, m_fNoiseMenuHeight);
             }
             m_bNoiseVisible = !m_bNoiseVisible;
 
@@ -530,13 +513,11 @@ namespace Photooptimizer
         {
             if (m_bDistortVisible)
             {
-                Double startheight = submenu_distort.Height;
-                startSubMenuAnimation("submenu_distort", startheight, 0);
+                startSubMenuAnimation("submenu_distort", submenu_distort.Height, 0);
             }
             else
             {
-                Double endheight = m_fDistortMenuHeight;
-                startSubMenuAnimation("submenu_distort", 0, endheight);
+                startSubMenuAnimation("submenu_distort", 0, m_fDistortMenuHeight);
             }
             m_bDistortVisible = !m_bDistortVisible;
 
@@ -550,13 +531,11 @@ namespace Photooptimizer
         {
             if (m_bExportVisible)
             {
-                Double startheight = submenu_export.Height;
-                startSubMenuAnimation("submenu_export", startheight, 0);
+                startSubMenuAnimation("submenu_export", submenu_export.Height, 0);
             }
             else
             {
-                Double endheight = m_fExportMenuHeight;
-                startSubMenuAnimation("submenu_export", 0, endheight);
+                startSubMenuAnimation("submenu_export", 0, m_fExportMenuHeight);
             }
             m_bExportVisible = !m_bExportVisible;
             updateIconStates();

@@ -56,11 +56,11 @@ namespace Photooptimizer
             if (m_MainCommand != MainCommands.none)
             {
                 //Set overlay images
-                var swe = Assembly.GetExecutingAssembly().GetName().Name;
+                var assemblyName = Assembly.GetExecutingAssembly().GetName().Name;
                 // The pack URI carries the executing assembly's short name, so the overlay images
                 // come from this assembly's resources.
-                hoveroverlay.ImageSource = new BitmapImage(new Uri("pack://application:,,,/" + swe + ";component/Resources/view_modes_hover.png"));
-                clickoverlay.ImageSource = new BitmapImage(new Uri("pack://application:,,,/" + swe + ";component/Resources/view_modes_click.png"));
+                hoveroverlay.ImageSource = new BitmapImage(new Uri("pack://application:,,,/" + assemblyName + ";component/Resources/view_modes_hover.png"));
+                clickoverlay.ImageSource = new BitmapImage(new Uri("pack://application:,,,/" + assemblyName + ";component/Resources/view_modes_click.png"));
 
                 hoveroverlay.ScaleSizes = new System.Windows.Thickness(7);
                 clickoverlay.ScaleSizes = new System.Windows.Thickness(7);
@@ -96,8 +96,7 @@ namespace Photooptimizer
         {
             this.BeginStoryboard((Storyboard)this.Resources["MouseEnterStoryboard"]);
 
-            var color = this.FindResource("LabelColorSelected") as SolidColorBrush;
-            this.label.Foreground = color;
+            this.label.Foreground = this.FindResource("LabelColorSelected") as SolidColorBrush;
         }
 
         private void userControl_MouseLeave(object sender, System.Windows.Input.MouseEventArgs e)
@@ -107,8 +106,7 @@ namespace Photooptimizer
             // is released outside the control.
             this.BeginStoryboard((Storyboard)this.Resources["MouseUpStoryboard"]);
 
-            var color = this.FindResource("LabelBasicColor") as SolidColorBrush;
-            this.label.Foreground = color;
+            this.label.Foreground = this.FindResource("LabelBasicColor") as SolidColorBrush;
         }
 
         private void userControl_MouseUp(object sender, System.Windows.Input.MouseButtonEventArgs e)

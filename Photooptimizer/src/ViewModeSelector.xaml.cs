@@ -46,8 +46,8 @@ namespace Photooptimizer
             Point point = MainWindow.Instance.PointFromScreen(this.PointToScreen(new Point(0, this.ActualHeight / 2)));
             // True when the selector sits in the lower half of the main window, measured against
             // the window's rendered height (maximized or sized to content as well).
-            var v = point.Y > MainWindow.Instance.ActualHeight / 2;
-            ViewModeSelectionWindow.HandleShowModal(point, v);
+            var bInLowerHalf = point.Y > MainWindow.Instance.ActualHeight / 2;
+            ViewModeSelectionWindow.HandleShowModal(point, bInLowerHalf);
         }
 
         private void UserControl_MouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e)

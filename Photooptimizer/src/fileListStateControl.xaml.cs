@@ -48,7 +48,7 @@ namespace Photooptimizer
         {
         }
 
-        public void SelectButtonsIsEnabeld(bool isEnabled)
+        public void SelectButtonsIsEnabled(bool isEnabled)
         {
             this.selectallButton.IsEnabled = isEnabled;
             this.unselectButton.IsEnabled = isEnabled;

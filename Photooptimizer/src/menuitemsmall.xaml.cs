@@ -61,10 +61,10 @@ namespace Photooptimizer
         {
             if (!(MainCommands.none).Equals(m_MainCommand))
             {
-                String resourceUri = common.getResourceUriDpiDepencent("menu_" + m_MainCommand.ToString() + ".png", this);
+                String resourceUri = common.getResourceUriDpiDependent("menu_" + m_MainCommand.ToString() + ".png", this);
                 icon.Source = new BitmapImage(new Uri(resourceUri, UriKind.Relative));	
 
-			    resourceUri = common.getResourceUriDpiDepencent("menu_" + m_MainCommand.ToString() + "_hover.png", this);
+			    resourceUri = common.getResourceUriDpiDependent("menu_" + m_MainCommand.ToString() + "_hover.png", this);
                 hovericon.Source = new BitmapImage(new Uri(resourceUri, UriKind.Relative));	
 
                 if (!DesignerProperties.GetIsInDesignMode(this) && m_bEnableEvents) this.SetBinding(UserControl.IsEnabledProperty, MainWindow.Instance.getBindingFromCommand(m_MainCommand));

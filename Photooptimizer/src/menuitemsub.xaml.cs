@@ -75,10 +75,10 @@ namespace Photooptimizer
         {            
             if (!(MainCommands.none).Equals(m_MainCommand))
             {
-                String resourceUri = common.getResourceUriDpiDepencent("menu_" + m_MainCommand.ToString() + ".png", this);
+                String resourceUri = common.getResourceUriDpiDependent("menu_" + m_MainCommand.ToString() + ".png", this);
                 icon.Source = new BitmapImage(new Uri(resourceUri, UriKind.Relative));
 
-                resourceUri = common.getResourceUriDpiDepencent("menu_" + m_MainCommand.ToString() + "_hover.png", this);
+                resourceUri = common.getResourceUriDpiDependent("menu_" + m_MainCommand.ToString() + "_hover.png", this);
                 hovericon.Source = new BitmapImage(new Uri(resourceUri, UriKind.Relative));	
                 Text = Globals.GetCommandTranslation(m_MainCommand);
                 

@@ -83,8 +83,7 @@ namespace Photooptimizer
                 // The designer has no MainWindow instance, so the binding is skipped there.
                 if (System.ComponentModel.DesignerProperties.GetIsInDesignMode(this) == false)
                 {
-                    Binding myBinding = MainWindow.Instance.getBindingFromCommand(m_MainCommand);
-                    this.SetBinding(System.Windows.Controls.Image.IsEnabledProperty, myBinding);
+                    this.SetBinding(System.Windows.Controls.Image.IsEnabledProperty, MainWindow.Instance.getBindingFromCommand(m_MainCommand));
                 }
             }
             else

@@ -25,8 +25,6 @@ namespace Photooptimizer
                 return null;
             }
 
-            string teststr = uri.ToString();
-
             // Only items whose containers are already generated are examined, and items without a
             // container are skipped.
             foreach (TreeViewItemEx subitem in items)

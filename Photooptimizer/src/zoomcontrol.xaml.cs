@@ -12,7 +12,7 @@ namespace Photooptimizer
     public partial class ZoomControl : UserControl, IZoomControl
     {
         IZoomControlListener m_ZoomControlListener;
-        double m_fOffset;
+        double m_fFitFactor;
         /// <summary>
         /// Suppresses listener notifications while Init or InitRange set up the slider.
         /// </summary>
@@ -21,15 +21,15 @@ namespace Photooptimizer
         /// Set while the listener is being notified, so that SetValue calls made back into this
         /// control do not move the slider in a loop.
         /// </summary>
-        bool m_bBlocked2;
+        bool m_bNotifyingListener;
 
 
         public ZoomControl()
         {
             InitializeComponent();
-            m_fOffset = 0.0;
+            m_fFitFactor = 0.0;
             m_bBlocked = false;
-            m_bBlocked2 = false;
+            m_bNotifyingListener = false;
         }
 
         public void Init(IZoomControlListener zoomControlListener)
@@ -51,7 +51,7 @@ namespace Photooptimizer
 
             // The fit factor is the zoom at slider position 20. Each 10 positions doubles or
             // halves it.
-            m_fOffset = fFitValue;
+            m_fFitFactor = fFitValue;
 
 
             // Slider range 0..60 gives factors from fit/4 (0) to fit*16 (60). For example, with
@@ -92,19 +92,19 @@ namespace Photooptimizer
         private double calcZoomFactor(double fSliderValue)
         {
             double fValue = (fSliderValue - 20.0) / 10.0;
-            return Math.Pow(2.0, fValue) * m_fOffset;
+            return Math.Pow(2.0, fValue) * m_fFitFactor;
         }
 
         private double calcSliderValue(double fFactor)
         {
-            // A zero factor or zero offset has no logarithm, so it maps to slider 0, the smallest
+            // A zero factor or zero fit factor has no logarithm, so it maps to slider 0, the smallest
             // zoom.
-            if (Math.Abs(fFactor) < 0.0001 || Math.Abs(m_fOffset) < 0.0001)
+            if (Math.Abs(fFactor) < 0.0001 || Math.Abs(m_fFitFactor) < 0.0001)
                 return 0.0;
 
             // Inverse of calcZoomFactor. For example, factor = 4*fit gives log2 = 2, which is
             // slider 40. Negative ratios give NaN.
-            double fValue = Math.Log(fFactor / m_fOffset, 2.0);
+            double fValue = Math.Log(fFactor / m_fFitFactor, 2.0);
 
             return fValue * 10.0 + 20.0;
         }
@@ -117,9 +117,9 @@ namespace Photooptimizer
 
             // zoom in, out, to fit
 
-            m_bBlocked2 = true;
+            m_bNotifyingListener = true;
             m_ZoomControlListener.SetZoomExternal( calcZoomFactor(zoomSlider.Value) );
-            m_bBlocked2 = false;
+            m_bNotifyingListener = false;
         }
 
 
@@ -130,7 +130,7 @@ namespace Photooptimizer
 
         public void SetValue(double fValue)
         {
-            if (m_bBlocked2)
+            if (m_bNotifyingListener)
                 return;
 
             double fSliderValue = calcSliderValue( fValue );

@@ -30,7 +30,7 @@ namespace Photooptimizer.classes
         /// <summary>
         /// A null node gives an empty trail.
         /// </summary>
-        public void SetCurrentFolderUri(TreeViewItemEx treeViewItem)
+        public void SetCurrentFolder(TreeViewItemEx treeViewItem)
         {
             List<BreadCrumbControlItem> items = new List<BreadCrumbControlItem>();
             TreeViewItemEx item = treeViewItem;
@@ -46,9 +46,7 @@ namespace Photooptimizer.classes
                 bitem.TextStyle = m_itemFontStyle;
                 items.Add(bitem);
 
-                // The cast throws if a parent is not a TreeViewItemEx, so every ancestor must be
-                // one.
-                item = (TreeViewItemEx)item.Parent;
+                item = item.Parent;
             }
             // Reversed so the root is shown leftmost and the current folder last.
             items.Reverse();

@@ -30,7 +30,7 @@ namespace Photooptimizer.classes
 
 		private object m_WatcherLock = new object();
 		private object m_ListLock = new object();
-		private object _FileListLock = new object();
+		private object m_BatchSelectionLock = new object();
 		private List<Peru.Uri> m_aWatchedDirectories = new List<Peru.Uri>();
 		private List<FileSystemWatcher> m_aWatchers = new List<FileSystemWatcher>();
 		private List<Peru.Uri> m_SelectedUrisBeforeBatch = new List<Peru.Uri>();
@@ -39,14 +39,14 @@ namespace Photooptimizer.classes
 		private static readonly Common.Logging.Interfaces.ILog log = LogfileManager.Instance.GetCurrentClassLogger();
 		private bool m_bMaxReached = false;
 		private Peru.StringComparer numericBasedStringComparer;
-		private int m_nSortDirection;
+		private int m_nSortMethod;
 
 		public FileListBox(ListBox listBox)
 		{
 			m_ListBox = listBox;
 			m_ListBox.PreviewMouseWheel += new MouseWheelEventHandler(m_ListBox_PreviewMouseWheel);
 			m_ListBox.ItemsSource = listBoxItems;
-			m_nSortDirection = MainWindow.Instance.LoadInt(Globals.REG_FILELIST_SORTMETHOD, 1);
+			m_nSortMethod = MainWindow.Instance.LoadInt(Globals.REG_FILELIST_SORTMETHOD, 1);
 			listBoxItems.CollectionChanged += new NotifyCollectionChangedEventHandler(listBoxItems_CollectionChanged);
 			m_ListBox.AddHandler(ListBoxItem.SelectedEvent, new RoutedEventHandler(ListBoxItemSelected), true);
 			m_ListBox.AddHandler(ListBoxItem.UnselectedEvent, new RoutedEventHandler(ListBoxItemUnSelected), true);
@@ -168,14 +168,12 @@ namespace Photooptimizer.classes
 			if (nMode == 0)
 			{
 				// Vertical
-				Style style = (Style)MainWindow.Instance.loadResource("ListBoxVerticalWrapStyle");
-				m_ListBox.Style = style;
+				m_ListBox.Style = (Style)MainWindow.Instance.loadResource("ListBoxVerticalWrapStyle");
 			}
 			else
 			{
 				// Horizontal
-				Style style = (Style)MainWindow.Instance.loadResource("ListBoxHorizontalWrapStyle");
-				m_ListBox.Style = style;
+				m_ListBox.Style = (Style)MainWindow.Instance.loadResource("ListBoxHorizontalWrapStyle");
 			}
 		}
 
@@ -294,7 +292,7 @@ namespace Photooptimizer.classes
 				m_ListFillWorker.CancelAsync();
 			}
 			m_bMaxReached = false;
-			((IMainWindow)MainWindow.Instance).onStartFileListBoxProgressIndicator();
+			MainWindow.Instance.onStartFileListBoxProgressIndicator();
 			m_ListFillWorker = new Common.POBackgroundWorker(false);
 			m_ListFillWorker.DoWork += new DoWorkEventHandler(FillFileListThread);
 			m_ListFillWorker.WorkerSupportsCancellation = true;
@@ -312,7 +310,7 @@ namespace Photooptimizer.classes
 				m_FolderListFillWorker.CancelAsync();
 			}
 			m_bMaxReached = false;
-			((IMainWindow)MainWindow.Instance).onStartFileListBoxProgressIndicator();
+			MainWindow.Instance.onStartFileListBoxProgressIndicator();
 			m_FolderListFillWorker = new Common.POBackgroundWorker(false);
 			m_FolderListFillWorker.DoWork += new DoWorkEventHandler(FolderFillFileListThread);
 			m_FolderListFillWorker.WorkerSupportsCancellation = true;
@@ -391,7 +389,7 @@ namespace Photooptimizer.classes
 				{
 					nFileCount = m_ListBox.Items.Count;
 				}
-				((IMainWindow)MainWindow.Instance).onFileListViewFillCompleted(nFileCount);
+				MainWindow.Instance.onFileListViewFillCompleted(nFileCount);
 				if (m_bMaxReached)
 				{
 					MaxPicturesReached();
@@ -428,7 +426,7 @@ namespace Photooptimizer.classes
             lock (m_ListLock)
             {
                 Peru.Uri deletedUri = Pathes.NativePathToUri(e.FullPath);
-                lock (_FileListLock)
+                lock (m_BatchSelectionLock)
 				{
 					// Files picked for the running batch are skipped here, since processing them
 					// raises delete events for files the list must keep.
@@ -482,7 +480,7 @@ namespace Photooptimizer.classes
             lock (m_ListLock)
             {
 				bool bIsSelectedFile = false;
-				lock (_FileListLock)
+				lock (m_BatchSelectionLock)
 				{
 					foreach (Peru.Uri u in m_SelectedUrisBeforeBatch)
 					{
@@ -666,9 +664,8 @@ namespace Photooptimizer.classes
 
 		private void onFileRenamed(object sender, RenamedEventArgs e)
 		{
-			String fullPath = e.FullPath;
 			Peru.Uri oldUri = Pathes.NativePathToUri(e.OldFullPath);
-			Peru.Uri newUri = Pathes.NativePathToUri(fullPath);
+			Peru.Uri newUri = Pathes.NativePathToUri(e.FullPath);
 			HandleFileRenamed(oldUri, newUri);
 		}
 
@@ -681,8 +678,7 @@ namespace Photooptimizer.classes
 					return;
 				}
 			}
-			Peru.Uri uri = Pathes.NativePathToUri(e.FullPath);
-			HandleFileChanged(uri);
+			HandleFileChanged(Pathes.NativePathToUri(e.FullPath));
 		}
 
 		public int GetItemIndex(Peru.Uri file)
@@ -821,7 +817,7 @@ namespace Photooptimizer.classes
 
 		public void PrepareBatchProcessing()
 		{
-			lock(_FileListLock)
+			lock(m_BatchSelectionLock)
 			{
 				// The selection is captured under its own lock because watcher threads read this
 				// list during the batch.
@@ -830,7 +826,7 @@ namespace Photooptimizer.classes
 		}
 		public void FinalizeBatchProcessing()
 		{
-			lock(_FileListLock)
+			lock(m_BatchSelectionLock)
 			{
 				m_SelectedUrisBeforeBatch.Clear();
 			}
@@ -922,9 +918,7 @@ namespace Photooptimizer.classes
 		{
 			BackgroundWorker worker = (BackgroundWorker)sender;
 			startParams param = (startParams)e.Argument;
-			string folderPath = param.folder;
-			bool allowedAddSubfolder = param.allowedAddSubfolder;
-			AddFilesFromFolder(worker, folderPath, allowedAddSubfolder);
+			AddFilesFromFolder(worker, param.folder, param.allowedAddSubfolder);
 		}
 
 		private void AddFilesFromFolder(BackgroundWorker w, string folderPath, bool allowedAddSubfolder)
@@ -1046,9 +1040,9 @@ namespace Photooptimizer.classes
 
 		private int getIndex(PreviewItem item)
 		{
-			// Sort direction 0 means insertion order, so every new item is appended and no
+			// Sort method 0 means insertion order, so every new item is appended and no
 			// comparisons are made.
-			if(m_nSortDirection == 0)
+			if(m_nSortMethod == 0)
 			{
 				// Regardless of the order put the new element to the end of the list
 				return listBoxItems.Count;
@@ -1131,7 +1125,7 @@ namespace Photooptimizer.classes
 			{
 				// No entry in the scanned range compares greater, so the item goes right after
 				// nMiddle; with the scan reaching the last index this appends at the end.
-				return nMiddle = nMiddle + 1;// To the end and above!
+				return nMiddle + 1;
 			}
 			else
 			{

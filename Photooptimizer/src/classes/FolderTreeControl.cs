@@ -68,13 +68,13 @@ namespace Photooptimizer.classes {
                 // the tree.
                 if (rootItems == null)
                 {
-                    InitInitial();
+                    InitRootItems();
                 }
                 return rootItems;
             }
         }
 		
-		protected void InitInitial()	{
+		protected void InitRootItems()	{
 			
             if (rootItems == null) {
                 rootItems = new ObservableCollection<TreeViewItemEx>();
@@ -88,14 +88,14 @@ namespace Photooptimizer.classes {
         private void TreeItemSelected(object sender, RoutedEventArgs e)
         {
 
-            TreeViewItem TreeViewItem = e.OriginalSource as TreeViewItem;  //get the tree view item.
-            if (TreeViewItem == null)  //not found? should not really happen.
+            TreeViewItem treeViewItem = e.OriginalSource as TreeViewItem;  //get the tree view item.
+            if (treeViewItem == null)  //not found? should not really happen.
                 return;
             // Selecting the loading placeholder must not reach the main window, because it carries
             // no uri.
-            if (TreeViewItem.Header is TreeViewItemLoading)  //is a fake item that is inserted for expandability?
+            if (treeViewItem.Header is TreeViewItemLoading)  //is a fake item that is inserted for expandability?
                 return;
-            TreeViewItemEx ItemEx = TreeViewItem.Header as TreeViewItemEx; //get the custom tree view item from the treeviewitem
+            TreeViewItemEx ItemEx = treeViewItem.Header as TreeViewItemEx; //get the custom tree view item from the treeviewitem
             if (ItemEx == null)  //not found? return
                 return;
 
@@ -184,7 +184,7 @@ namespace Photooptimizer.classes {
                 return true;
 
             if (m_TreeView.TreeView.Items.Count == 0)  //no items in treeview? init it!
-                InitInitial();
+                InitRootItems();
 
             // Lays out the tree first so item containers exist for the recursive search.
             m_TreeView.UpdateLayout(); 
@@ -229,7 +229,7 @@ namespace Photooptimizer.classes {
 		private void InitRootEntries()		{
 
             // A null enumeration leaves rootItems empty. rootItems must already exist, which
-            // InitInitial ensures.
+            // InitRootItems ensures.
             Peru.Enum roots = FileSystemManager.GetRootURIEnum();  //get the windows root folder contents
 
 			
@@ -240,10 +240,9 @@ namespace Photooptimizer.classes {
 					Uri RootUri = FileSystemManager.GetNextRootURI(roots);  //get uri of next entry
 					if ( RootUri != null )   //ok?
 					{
-                        String RootString = RootUri.ToString();
                         // Skips one third-party shell root, matched by this fixed id inside its
                         // uri.
-                        if (RootString.Contains("2e8002e86b3d0dfc9545a304e611f97089dc"))  {
+                        if (RootUri.ToString().Contains("2e8002e86b3d0dfc9545a304e611f97089dc"))  {
                             log.Info("nero scout detected in rootitems - ignoring");
                             continue;                            
                         }

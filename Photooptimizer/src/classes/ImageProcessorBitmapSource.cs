@@ -33,8 +33,8 @@ namespace Photooptimizer.classes
             else
             {
                 m_peruImage = image;
-                m_ImageWidth = (int)image.GetWidth();
-                m_ImageHeight = (int)image.GetHeight();
+                m_ImageWidth = image.GetWidth();
+                m_ImageHeight = image.GetHeight();
             }
 
             // Frozen right away so it can be shared across threads; the buffer must stay valid
@@ -87,13 +87,13 @@ namespace Photooptimizer.classes
         {
             // Reads a private framework field by reflection; if the name is absent nothing is
             // closed.
-            FieldInfo q = this.GetType().GetField("_wicSource", BindingFlags.Instance | BindingFlags.NonPublic);
-            if (q != null)
+            FieldInfo wicSourceField = this.GetType().GetField("_wicSource", BindingFlags.Instance | BindingFlags.NonPublic);
+            if (wicSourceField != null)
             {
-                System.Runtime.InteropServices.SafeHandle obj = (System.Runtime.InteropServices.SafeHandle)q.GetValue(this);
-                if (obj != null)
+                System.Runtime.InteropServices.SafeHandle wicSource = (System.Runtime.InteropServices.SafeHandle)wicSourceField.GetValue(this);
+                if (wicSource != null)
                 {
-                    obj.Close();
+                    wicSource.Close();
                 }
             }
         }

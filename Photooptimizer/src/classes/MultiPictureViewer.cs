@@ -132,8 +132,8 @@ namespace Photooptimizer.classes
             {
                 // Angle lies in [-max/2, max/2); for example a max of 30 gives -15 up to 14
                 // degrees.
-                int nAngle = m_Random.Next(Globals.PreviewRotationMaxAngle) - (int)(Globals.PreviewRotationMaxAngle / 2);
-                double nAngleRAD = ((double)nAngle / 180.0) * Math.PI;
+                int nAngle = m_Random.Next(Globals.PreviewRotationMaxAngle) - Globals.PreviewRotationMaxAngle / 2;
+                double nAngleRAD = (nAngle / 180.0) * Math.PI;
 
                 RotateTransform rotateTransform = new RotateTransform();
                 rotateTransform.CenterX = m_Images[i].Width / 2.0;
@@ -147,8 +147,8 @@ namespace Photooptimizer.classes
 
                 // Random origin within 90% of the width and 70% of the height, so most of each
                 // thumbnail stays inside the control.
-                double nX = (double)this.ActualWidth * m_Random.NextDouble() * 0.9;
-                double nY = (double)this.ActualHeight * m_Random.NextDouble() * 0.7;
+                double nX = this.ActualWidth * m_Random.NextDouble() * 0.9;
+                double nY = this.ActualHeight * m_Random.NextDouble() * 0.7;
 
                 // calculate offset
                 double nX2 = nX * Math.Cos(nAngleRAD) + nY * Math.Sin(nAngleRAD);

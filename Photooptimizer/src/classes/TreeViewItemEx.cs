@@ -27,13 +27,13 @@ namespace Photooptimizer.classes
         private int enumIndex;
         private bool bUpdated;
         static int globalId = 0;
-        int Actualid;
+        int id;
         public TreeViewItemEx(Uri _uri, Uri _iconUri, string _name)
         {
             // Each instance takes the next value of a static counter, so ids follow creation
             // order, also for nodes created on several workers at once. The Id setter can
             // overwrite it.
-            this.Actualid = Interlocked.Increment(ref TreeViewItemEx.globalId) - 1;
+            this.id = Interlocked.Increment(ref TreeViewItemEx.globalId) - 1;
             uri = _uri;
             iconUri = _iconUri;
             Header = _name;
@@ -91,9 +91,7 @@ namespace Photooptimizer.classes
         {
             if (common.uriHasScheme(uri, "shellid"))
             {
-                FileSystemWin32 fs = new FileSystemWin32();
-                Uri fileuri = fs.ToFileUri(uri);
-                return fileuri;
+                return new FileSystemWin32().ToFileUri(uri);
             }
 
             return uri;
@@ -285,11 +283,11 @@ namespace Photooptimizer.classes
             Uri newUri = Pathes.NativePathToUri(path);
 
             // Paths that yield no file object are ignored.
-            FileObject hdstore = FileSystemManager.GetFileObject(newUri);
+            FileObject fileObject = FileSystemManager.GetFileObject(newUri);
 
-            if (hdstore != null)
+            if (fileObject != null)
             {
-                Uri iconUri = hdstore.GetIconURI(false);
+                Uri iconUri = fileObject.GetIconURI(false);
                 string filename = e.FullPath.Substring(e.FullPath.LastIndexOf("\\") + 1);
 
                 Action del = new Action(() =>
@@ -328,13 +326,12 @@ namespace Photooptimizer.classes
                 return;
             }
 
-            List<TreeViewItemEx> temp = new List<TreeViewItemEx>();
+            List<TreeViewItemEx> childItems = new List<TreeViewItemEx>();
             try
             {
-                string test = this.uri.ToString();
                 // A location whose URI contains this marker is not listed. It is logged and left
                 // without children.
-                if (test.Contains("2e8002e86b3d0dfc9545a304e611f97089dc"))
+                if (this.uri.ToString().Contains("2e8002e86b3d0dfc9545a304e611f97089dc"))
                 {
                     // nero scout - wird nicht angezeigt
                     log.Warning("nero scout detected - but should not happen here...");
@@ -357,9 +354,8 @@ namespace Photooptimizer.classes
                             Uri subitemuri = cursor.GetURI();
                             if (subitemuri != null)
                             {
-                                string teststr = subitemuri.ToString();
                                 // Subfolders carrying the same marker are skipped.
-                                if (teststr.Contains("2e8002e86b3d0dfc9545a304e611f97089dc"))
+                                if (subitemuri.ToString().Contains("2e8002e86b3d0dfc9545a304e611f97089dc"))
                                 {
                                     // nero scout - wird nicht angezeigt
                                     log.Info("nero scout detected in subfolders - ignoring");
@@ -369,7 +365,7 @@ namespace Photooptimizer.classes
                             }
                             TreeViewItemEx tmpItem = new TreeViewItemEx(cursor.GetURI(), cursor.GetIconURI(false), cursor.GetName());
                             tmpItem.Parent = this;
-                            temp.Add(tmpItem);
+                            childItems.Add(tmpItem);
                         }
                     }
                 }
@@ -377,15 +373,15 @@ namespace Photooptimizer.classes
                 // Only file locations are sorted by name. Other locations keep the cursor's order,
                 // which matches SortByText.
                 if (common.uriHasScheme(this.uri, "file"))
-                    temp.Sort(compareByHeader);
+                    childItems.Sort(compareByHeader);
 
                 // The list is filled completely before it is published through Children, so
                 // observers never see a partly filled collection.
-                ObservableCollection<TreeViewItemEx> _children = new ObservableCollection<TreeViewItemEx>();
-                foreach (TreeViewItemEx t in temp)
-                    _children.Add(t);
+                ObservableCollection<TreeViewItemEx> loadedChildren = new ObservableCollection<TreeViewItemEx>();
+                foreach (TreeViewItemEx t in childItems)
+                    loadedChildren.Add(t);
 
-                this.Children = _children;
+                this.Children = loadedChildren;
 
             }
             catch (Exception ex)
@@ -480,12 +476,10 @@ namespace Photooptimizer.classes
                     // holding a loading placeholder. This keeps an expander visible.
                     if (this._children == null)
                     {
-                        ObservableCollection<TreeViewItemEx> returndummy = new ObservableCollection<TreeViewItemEx>
+                        return new ObservableCollection<TreeViewItemEx>
                         {
                             new TreeViewItemLoading()
                         };
-
-                        return returndummy;
                     }
                     else
                         return this._children;
@@ -589,11 +583,11 @@ namespace Photooptimizer.classes
         {
             get
             {
-                return this.Actualid;
+                return this.id;
             }
             set
             {
-                this.Actualid = value;
+                this.id = value;
             }
         }
 

@@ -24,7 +24,7 @@ namespace Photooptimizer.Tests.App
             // a one-click command runs directly and may stay on the toolbar with a panel open
             Assert.True(Has(MainCommands.sepia, Globals.directCommandprefix));
             Assert.True(Has(MainCommands.sepia, Globals.toolbarAllowedPrefix));
-            // resize is the literal MainWindow_Action passes: a toolbar tool with a panel, not direct
+            // resize, which the edit preview applies: a toolbar tool with a panel, not direct
             Assert.Equal(0x1000000000000810UL, (ulong)MainCommands.resize);
             Assert.False(Has(MainCommands.resize, Globals.directCommandprefix));
             // the toolbar editor tests the low 32 bits, MainWindow all 64: both agree on every command

@@ -37,7 +37,7 @@ namespace Photooptimizer.classes.utils
         /// The relative uri of an icon for the screen the visual is shown on: screens scaled above
         /// 125 % take the larger icons in Resources/HighDpi.
         /// </summary>
-        public static string getResourceUriDpiDepencent(string sFileName, Visual visual)
+        public static string getResourceUriDpiDependent(string sFileName, Visual visual)
         {
             if (VisualTreeHelper.GetDpi(visual).DpiScaleX > 1.25)
             {
