@@ -101,10 +101,10 @@ namespace Photooptimizer
    m_LiveCircleToolActionHandler = liveCircleToolActionHandler;
 
    // Update values on open
-   double nValue = System.Math.Max(Value1Slider.Minimum, System.Math.Min(Value1Slider.Maximum, Value1Slider.Value));
+   double dValue = System.Math.Max(Value1Slider.Minimum, System.Math.Min(Value1Slider.Maximum, Value1Slider.Value));
    // The first radius is sent at once instead of waiting for the timer. Example: Min 1, Max 50,
    // Value 60 sends 50.
-   m_LiveCircleToolActionHandler.UpdateRadius(nValue);
+   m_LiveCircleToolActionHandler.UpdateRadius(dValue);
 
    // update controls
    UpdateControls();
@@ -133,8 +133,8 @@ namespace Photooptimizer
    m_Timer.Stop();
 
    // Update values after change
-   double nValue = System.Math.Max(Value1Slider.Minimum, System.Math.Min(Value1Slider.Maximum, Value1Slider.Value));
-   m_LiveCircleToolActionHandler.UpdateRadius(nValue);
+   double dValue = System.Math.Max(Value1Slider.Minimum, System.Math.Min(Value1Slider.Maximum, Value1Slider.Value));
+   m_LiveCircleToolActionHandler.UpdateRadius(dValue);
   }
 
   /// <summary>

@@ -82,15 +82,15 @@ namespace Photooptimizer
    m_LiveCircleToolActionHandler = liveCircleToolActionHandler;
 
    // Update values on open
-   double nValue = System.Math.Max(Value1Slider.Minimum, System.Math.Min(Value1Slider.Maximum, Value1Slider.Value));
+   double dValue = System.Math.Max(Value1Slider.Minimum, System.Math.Min(Value1Slider.Maximum, Value1Slider.Value));
    // The stored radius replaces the value from InitParams. The clamped current value is the
    // default when nothing is stored.
-   nValue = MainWindow.Instance.LoadInt(Photooptimizer.classes.Globals.REG_CLONEAREA_RADIUS, (int)nValue);
-   Value1Slider.Value = nValue;
+   dValue = MainWindow.Instance.LoadInt(Photooptimizer.classes.Globals.REG_CLONEAREA_RADIUS, (int)dValue);
+   Value1Slider.Value = dValue;
    // Clamped again because the stored radius may lie outside the current range. Example: stored 80
    // with Max 50 sends 50.
-   nValue = System.Math.Max(Value1Slider.Minimum, System.Math.Min(Value1Slider.Maximum, Value1Slider.Value));
-   m_LiveCircleToolActionHandler.UpdateRadius(nValue);
+   dValue = System.Math.Max(Value1Slider.Minimum, System.Math.Min(Value1Slider.Maximum, Value1Slider.Value));
+   m_LiveCircleToolActionHandler.UpdateRadius(dValue);
 
    // Create new timer
    m_Timer = new System.Windows.Threading.DispatcherTimer();
@@ -113,8 +113,8 @@ namespace Photooptimizer
    m_Timer.Stop();
 
    // Update values after change
-   double nValue = System.Math.Max(Value1Slider.Minimum, System.Math.Min(Value1Slider.Maximum, Value1Slider.Value));
-   m_LiveCircleToolActionHandler.UpdateRadius(nValue);
+   double dValue = System.Math.Max(Value1Slider.Minimum, System.Math.Min(Value1Slider.Maximum, Value1Slider.Value));
+   m_LiveCircleToolActionHandler.UpdateRadius(dValue);
   }
 
   /// <summary>
@@ -134,8 +134,8 @@ namespace Photooptimizer
   {
    // The radius is stored only on OK, so Cancel keeps the previously stored radius. It is stored
    // before the end, which starts the tool again with the stored radius.
-   double nValue = System.Math.Max(Value1Slider.Minimum, System.Math.Min(Value1Slider.Maximum, Value1Slider.Value));
-   MainWindow.Instance.StoreInt(Photooptimizer.classes.Globals.REG_CLONEAREA_RADIUS, (int)nValue);
+   double dValue = System.Math.Max(Value1Slider.Minimum, System.Math.Min(Value1Slider.Maximum, Value1Slider.Value));
+   MainWindow.Instance.StoreInt(Photooptimizer.classes.Globals.REG_CLONEAREA_RADIUS, (int)dValue);
    m_bEndActionSent = true;
    MainWindow.Instance.onEndCloneAreaAction(false);
    Close();

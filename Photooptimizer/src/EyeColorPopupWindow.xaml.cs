@@ -72,14 +72,14 @@ namespace Photooptimizer
    int nColor = MainWindow.Instance.LoadInt(Photooptimizer.classes.Globals.REG_EYECOLOR_COLOR, 0);
    // Unpacks the ARGB int written by StoreValues. Example: 0xFF0080FF gives A 255, R 0, G 128, B
    // 255. The default 0 gives fully transparent black.
-   System.Windows.Media.Color colorAin = new System.Windows.Media.Color(){
+   System.Windows.Media.Color storedColor = new System.Windows.Media.Color(){
     A = (byte)((nColor >> 24) & 0xFF),
     R = (byte)((nColor >> 16) & 0xFF),
     G = (byte)((nColor >> 8) & 0xFF),
     B = (byte)((nColor >> 0) & 0xFF)
    };
    // Goes through the setter, so the picker is updated and the handler receives the colour.
-   SelectedPickerColor = colorAin;
+   SelectedPickerColor = storedColor;
 
    // call action
    m_LiveEyeColorActionHandler.UpdateEyeColor_ColorAction(m_Color);

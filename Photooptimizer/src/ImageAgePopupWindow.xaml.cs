@@ -281,7 +281,7 @@ namespace Photooptimizer
 
         private void startImageResolver(Peru.Uri pictureURI)
         {
-            ResolverThreadObject obj = new ResolverThreadObject();
+            ResolverThreadObject resolver = new ResolverThreadObject();
 
             // The thread walks its own collection, so a later Clear of the bound lists does not
             // disturb its loop. The items themselves stay shared.
@@ -297,16 +297,16 @@ namespace Photooptimizer
                 merge.Add(item);
             }
 
-            obj.m_aColorModeImages = m_aColorModeImages;
-            obj.m_aEffectImages = m_aEffectImages;
-            obj.m_aItems = merge;
-            obj.m_pictureURI = pictureURI;
-            obj.m_aButtonMinValues = m_aButtonMinValues;
-            obj.m_aButtonMaxValues = m_aButtonMaxValues;
+            resolver.m_aColorModeImages = m_aColorModeImages;
+            resolver.m_aEffectImages = m_aEffectImages;
+            resolver.m_aItems = merge;
+            resolver.m_pictureURI = pictureURI;
+            resolver.m_aButtonMinValues = m_aButtonMinValues;
+            resolver.m_aButtonMaxValues = m_aButtonMaxValues;
 
             // Rendering runs off the UI thread at lower priority, so the dialog stays responsive
             // while previews fill in.
-            Thread t = new Thread(obj.doWork);
+            Thread t = new Thread(resolver.doWork);
             t.Priority = ThreadPriority.BelowNormal;
             t.SetApartmentState(ApartmentState.MTA);
             t.Start();
@@ -327,25 +327,23 @@ namespace Photooptimizer
             /// </summary>
             public void doWork()
             {                          
-                using (PO_ImageProcessorObject obj = PoApp.Instance.POSAPP_LoadEditImagePreview(m_pictureURI, 160, true))
+                using (PO_ImageProcessorObject imageProcessor = PoApp.Instance.POSAPP_LoadEditImagePreview(m_pictureURI, 160, true))
                 {
                     for (int r = m_aButtonMinValues[0]; r <= m_aButtonMaxValues[0]; r++)
                     {    
-                        obj.DoCommand_5i((uint)Commands.Enum_ImageProcessor_UserDefined.PO_UD_PREVIEW_CHROMIUM_COLOR, 4, 0, 0, r, -1, 0);                     
-                        classes.ImageProcessorBitmapSource ipbs = new classes.ImageProcessorBitmapSource(obj, (int)Common.Enum_ImageView.PO_FILTERED_IMAGE, obj.GetWidth(), obj.GetHeight());
+                        imageProcessor.DoCommand_5i((uint)Commands.Enum_ImageProcessor_UserDefined.PO_UD_PREVIEW_CHROMIUM_COLOR, 4, 0, 0, r, -1, 0);                     
+                        classes.ImageProcessorBitmapSource ipbs = new classes.ImageProcessorBitmapSource(imageProcessor, (int)Common.Enum_ImageView.PO_FILTERED_IMAGE, imageProcessor.GetWidth(), imageProcessor.GetHeight());
                         lock (m_aColorModeImages)
                         {
                             m_aColorModeImages.Add(classes.utils.common.copyImage(ipbs));
                         }                        
                         // Restores the unfiltered image, so each color mode is rendered from the
                         // original and not on top of the previous one.
-                        obj.DoCommand((int)Commands.Enum_ImageProcessor_Commands.PO_UNFILTERED_IMAGE_GETWHOLE);
+                        imageProcessor.DoCommand((int)Commands.Enum_ImageProcessor_Commands.PO_UNFILTERED_IMAGE_GETWHOLE);
                     }                
                  
                     foreach (classes.ImageAgeListBoxItem item in m_aItems)
                     { 
-                        int nWidth = obj.GetWidth();
-                        int nHeight = obj.GetHeight();  
                         // Read once: the overlay selection changes the mode from the UI thread.
                         int nEffectMode;
               
@@ -363,7 +361,7 @@ namespace Photooptimizer
                         // with that mode.
                         if (nEffectMode >= 0 && m_aEffectImages[nEffectMode] == null)
                         {
-                            classes.ImageProcessorBitmapSource ipbs = new classes.ImageProcessorBitmapSource(obj, (int)Common.Enum_ImageView.PO_OVERLAY_IMAGE + nEffectMode, obj.GetWidth(), obj.GetHeight());
+                            classes.ImageProcessorBitmapSource ipbs = new classes.ImageProcessorBitmapSource(imageProcessor, (int)Common.Enum_ImageView.PO_OVERLAY_IMAGE + nEffectMode, imageProcessor.GetWidth(), imageProcessor.GetHeight());
                             BitmapSource bitmap = classes.utils.common.copyImage(ipbs); 
                             lock (m_aEffectImages)
                             {

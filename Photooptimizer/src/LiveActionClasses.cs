@@ -71,12 +71,12 @@ namespace Photooptimizer
 		/// </summary>
 		private void startImageResolver(Peru.Uri pictureURI)
 		{
-			ResolverThreadObject m_Resolver = new ResolverThreadObject();
-			m_Resolver.m_aItems = m_aItems;
-			m_Resolver.m_pictureURI = pictureURI;
-			m_Resolver.m_nButtonMinValue = m_nButtonMinValue;
-			m_Resolver.m_nButtonMaxValue = m_nButtonMaxValue;
-			Thread thread = new Thread(m_Resolver.doWork);
+			ResolverThreadObject resolver = new ResolverThreadObject();
+			resolver.m_aItems = m_aItems;
+			resolver.m_pictureURI = pictureURI;
+			resolver.m_nButtonMinValue = m_nButtonMinValue;
+			resolver.m_nButtonMaxValue = m_nButtonMaxValue;
+			Thread thread = new Thread(resolver.doWork);
 			// Below normal priority keeps the UI thread ahead of thumbnail rendering.
 			thread.Priority = ThreadPriority.BelowNormal;
 			// The image processor COM object is created, used and released on this MTA thread,
@@ -146,12 +146,12 @@ namespace Photooptimizer
 
 			// Add one element for each frame in the list before actually getting the real frames
 			// so the UI can load faster and the real frames can be loaded in background               
-			for (int pictureAge = m_nButtonMinValue; pictureAge <= m_nButtonMaxValue; pictureAge++)
+			for (int nFrameMode = m_nButtonMinValue; nFrameMode <= m_nButtonMaxValue; nFrameMode++)
 			{
 				// Modes run from min to max inclusive: with a maximum of 5 the list holds seven
 				// entries, -1 to 5.
 				classes.ImageAgeListBoxItem item = new classes.ImageAgeListBoxItem();
-				item.EffectMode = pictureAge;
+				item.EffectMode = nFrameMode;
 				m_aItems.Add(item);
 			}
 			
@@ -251,7 +251,7 @@ namespace Photooptimizer
                 using (PO_ImageProcessorObject imageProcessor = PoApp.Instance.POSAPP_LoadEditImagePreview(m_pictureURI, 160, true))
                 {
                     // Copy image, just to be safe
-                    BitmapSource resultImagePreview = classes.utils.common.copyImage(new classes.ImageProcessorBitmapSource(imageProcessor, 0, imageProcessor.GetWidth(), imageProcessor.GetHeight()));
+                    BitmapSource resultImagePreview = classes.utils.common.copyImage(new classes.ImageProcessorBitmapSource(imageProcessor, (int)PoRawImage.ImageType.imageScaled, imageProcessor.GetWidth(), imageProcessor.GetHeight()));
 
                     foreach (classes.ImageAgeListBoxItem item in m_aItems)
                     {
@@ -327,12 +327,12 @@ namespace Photooptimizer
 
 		private void startImageResolver(Peru.Uri pictureURI)
 		{
-			ResolverThreadObject m_Resolver = new ResolverThreadObject();
-			m_Resolver.m_aItems = m_aItems;
-			m_Resolver.m_pictureURI = pictureURI;
-			m_Resolver.m_nButtonMinValue = m_nButtonMinValue;
-			m_Resolver.m_nButtonMaxValue = m_nButtonMaxValue;
-			Thread thread = new Thread(m_Resolver.doWork);
+			ResolverThreadObject resolver = new ResolverThreadObject();
+			resolver.m_aItems = m_aItems;
+			resolver.m_pictureURI = pictureURI;
+			resolver.m_nButtonMinValue = m_nButtonMinValue;
+			resolver.m_nButtonMaxValue = m_nButtonMaxValue;
+			Thread thread = new Thread(resolver.doWork);
 			thread.Priority = ThreadPriority.BelowNormal;
 			thread.SetApartmentState(ApartmentState.MTA);
 			thread.Start();
@@ -394,10 +394,10 @@ namespace Photooptimizer
 
 			// Add one element for each frame in the list before actually getting the real frames
 			// so the UI can load faster and the real frames can be loaded in background               
-			for (int pictureAge = m_nButtonMinValue; pictureAge <= m_nButtonMaxValue; pictureAge++)
+			for (int nOverlayMode = m_nButtonMinValue; nOverlayMode <= m_nButtonMaxValue; nOverlayMode++)
 			{
 				classes.ImageAgeListBoxItem item = new classes.ImageAgeListBoxItem();
-				item.EffectMode = pictureAge;
+				item.EffectMode = nOverlayMode;
 				m_aItems.Add(item);
 			}
 
@@ -486,13 +486,13 @@ namespace Photooptimizer
                 using (PO_ImageProcessorObject imageProcessor = PoApp.Instance.POSAPP_LoadEditImagePreview(m_pictureURI, 160, true))
                 {
                     // Copy image, just to be safe
-                    BitmapSource resultImagePreview = classes.utils.common.copyImage(new classes.ImageProcessorBitmapSource(imageProcessor, 0, imageProcessor.GetWidth(), imageProcessor.GetHeight()));
+                    BitmapSource resultImagePreview = classes.utils.common.copyImage(new classes.ImageProcessorBitmapSource(imageProcessor, (int)PoRawImage.ImageType.imageScaled, imageProcessor.GetWidth(), imageProcessor.GetHeight()));
 
                     foreach (classes.ImageAgeListBoxItem item in m_aItems)
                     {
                         // Overlay entries use 1200 plus the mode, so mode 0 gives 1200 and mode 2
                         // gives 1202.
-                        classes.ImageProcessorBitmapSource effectImage = new classes.ImageProcessorBitmapSource(imageProcessor, 1200 + item.EffectMode, imageProcessor.GetWidth(), imageProcessor.GetHeight());
+                        classes.ImageProcessorBitmapSource effectImage = new classes.ImageProcessorBitmapSource(imageProcessor, (int)Common.Enum_ImageView.PO_OVERLAY_IMAGE + item.EffectMode, imageProcessor.GetWidth(), imageProcessor.GetHeight());
                         BitmapSource resultEffectImage = classes.utils.common.copyImage(effectImage);
                         item.PreviewImage = resultImagePreview;
                         item.EffectImage = resultEffectImage;
@@ -568,14 +568,14 @@ namespace Photooptimizer
 					// Minimum and Maximum are set before Value because the slider forces Value
 					// into its current range; the other order could clip it. Setting Value raises
 					// ValueChanged, but m_Timer is still null here, so nothing is sent yet.
-					Value1Slider.Minimum = (double)nMin;
-					Value1Slider.Maximum = (double)nMax;
+					Value1Slider.Minimum = nMin;
+					Value1Slider.Maximum = nMax;
 					Value1Slider.SmallChange = 1.0;
 					Value1Slider.LargeChange = 1.0;
 					Value1Slider.TickFrequency = 1.0;
 					// Snapping keeps the value whole, so the later int cast loses nothing.
 					Value1Slider.IsSnapToTickEnabled = true;
-					Value1Slider.Value = (double)nCurVal;
+					Value1Slider.Value = nCurVal;
 				}
 			}
 			catch (Exception e)
@@ -684,7 +684,7 @@ namespace Photooptimizer
 		{
 			// This goes through ValueChanged, so the reset value reaches the preview after the
 			// usual delay.
-			Value1Slider.Value = (double)m_nDefaultValue;
+			Value1Slider.Value = m_nDefaultValue;
 		}
 
 

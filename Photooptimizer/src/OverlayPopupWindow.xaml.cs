@@ -156,7 +156,7 @@ namespace Photooptimizer {
             // Unpacks the stored ARGB integer byte by byte: bits 24..31 alpha, 16..23 red, 8..15
             // green, 0..7 blue. For example 0x80FF0000 gives alpha 128, red 255, green 0, blue 0,
             // matching what Color.ToArgb stored on OK.
-            m_data.FontColor = System.Drawing.Color.FromArgb((int)(byte)((nColor >> 24) & 0xFF), (int)(byte)((nColor >> 16) & 0xFF), (int)(byte)((nColor >> 8) & 0xFF), (int)(byte)((nColor) & 0xFF));
+            m_data.FontColor = System.Drawing.Color.FromArgb((byte)((nColor >> 24) & 0xFF), (byte)((nColor >> 16) & 0xFF), (byte)((nColor >> 8) & 0xFF), (byte)((nColor) & 0xFF));
             m_data.Opacity = MainWindow.Instance.LoadInt(Globals.REG_WATERMARK_OPACITY, m_nOpacityDefaultValue);
             int nFontStyle = MainWindow.Instance.LoadInt(Globals.REG_WATERMARK_FONTSTYLE, 0x00);
             // Style bits: 0x01 bold, 0x02 italic, 0x04 underline, the same layout getFontStyle
@@ -200,7 +200,7 @@ namespace Photooptimizer {
                 m_data.UserText,
                 m_data.SelectedFontFamily.Source,
                 nflags,
-                (int)m_data.FontColor.ToArgb(),
+                m_data.FontColor.ToArgb(),
                 classes.utils.common.roundToInt(m_data.Opacity),
                 (radioButtonText.IsChecked == true ? true : (checkBoxAspectRatio.IsChecked == true ? true : false)),
                 bReloadImagePosition,
@@ -269,9 +269,9 @@ namespace Photooptimizer {
         private bool CheckValues() {
             if (m_nState == Interop.classes.watermarkMode.wm_image) {
                 if (m_data.UserUri == null) {
-                    string sImgPath = Ash_Lang2.Interop.Lang._("Photooptimizer.Mainwindow.WatermarkNoImage.Message", "Please select an image to continue.");
+                    string sMessage = Ash_Lang2.Interop.Lang._("Photooptimizer.Mainwindow.WatermarkNoImage.Message", "Please select an image to continue.");
                     string sCaption = Ash_Lang2.Interop.Lang._("Photooptimizer.Mainwindow.WatermarkNoImage.Caption", "Error");
-                    MessageBoxResult result = MessageBox.Show(sImgPath,
+                    MessageBox.Show(sMessage,
                         sCaption,
                         MessageBoxButton.OK,
                         MessageBoxImage.Error);
@@ -279,9 +279,9 @@ namespace Photooptimizer {
                 }
                 // Rechecked on OK because the file may have been removed after it was chosen.
                 if (!Interop.classes.PoApp.Instance.FileExists(m_data.UserUri)) {
-                    string sImgPath = Ash_Lang2.Interop.Lang._("Photooptimizer.Mainwindow.WatermarkInvalidImage.Message", "The selected image no longer exists.");
+                    string sMessage = Ash_Lang2.Interop.Lang._("Photooptimizer.Mainwindow.WatermarkInvalidImage.Message", "The selected image no longer exists.");
                     string sCaption = Ash_Lang2.Interop.Lang._("Photooptimizer.Mainwindow.WatermarkInvalidImage.Caption", "Error");
-                    MessageBoxResult result = MessageBox.Show(sImgPath,
+                    MessageBox.Show(sMessage,
                         sCaption,
                         MessageBoxButton.OK,
                         MessageBoxImage.Error);
@@ -293,7 +293,7 @@ namespace Photooptimizer {
                 if (m_data.UserText.Length == 0) {
                     string sText = Ash_Lang2.Interop.Lang._("Photooptimizer.Mainwindow.WatermarkTextMissing.Message", "Please Input a text.");
                     string sCaption = Ash_Lang2.Interop.Lang._("Photooptimizer.Mainwindow.WatermarkTextMissing.Caption", "Error");
-                    MessageBoxResult result = MessageBox.Show(sText,
+                    MessageBox.Show(sText,
                         sCaption,
                         MessageBoxButton.OK,
                         MessageBoxImage.Error);

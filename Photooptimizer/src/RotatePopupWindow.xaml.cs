@@ -28,7 +28,7 @@ namespace Photooptimizer
         /// True while the angle comes in from the image side, so Slider_ValueChanged does not send
         /// that same angle back to the handler.
         /// </summary>
-        bool m_bActionblocked;
+        bool m_bActionBlocked;
 
         #region Constructors and initialisation
         public RotatePopupWindow()
@@ -107,11 +107,11 @@ namespace Photooptimizer
             // The color is stored as a packed ARGB int, as written by ToArgb in StoreValues. The
             // mask keeps sign bits from a negative value out of each byte, e.g. 0xFF0000FF gives A
             // 255, R 0, G 0, B 255.
-            int i = MainWindow.Instance.LoadInt(Globals.REG_ROTATE_BGCOLOR, 0);
-            col.A = (byte)((i >> 24) & 0xff);
-            col.R = (byte)((i >> 16) & 0xff);
-            col.G = (byte)((i >> 8) & 0xff);
-            col.B = (byte)((i >> 0) & 0xff); 
+            int nColor = MainWindow.Instance.LoadInt(Globals.REG_ROTATE_BGCOLOR, 0);
+            col.A = (byte)((nColor >> 24) & 0xff);
+            col.R = (byte)((nColor >> 16) & 0xff);
+            col.G = (byte)((nColor >> 8) & 0xff);
+            col.B = (byte)((nColor >> 0) & 0xff); 
             SelectedPickerColor = col; //will also trigger an update in the image
             m_nMode = MainWindow.Instance.LoadInt(Globals.REG_ROTATE_MODE, 2);
 
@@ -120,7 +120,7 @@ namespace Photooptimizer
             Value1Slider.Value = 0;
 
             UpdateMode();
-            m_LiveRotationActionHandler.UpdateFreeRotation_ModeAction((int)m_nMode);
+            m_LiveRotationActionHandler.UpdateFreeRotation_ModeAction(m_nMode);
             m_LiveRotationActionHandler.UpdateFreeRotation_ColorAction(m_Color);
             m_LiveRotationActionHandler.UpdateFreeRotation_RotateAction(0.0);
             EnableButtons(true);
@@ -165,11 +165,11 @@ namespace Photooptimizer
 
             // Neither m_fAngleDegrees nor the handler is updated here; the blocked ValueChanged
             // event is skipped.
-            m_bActionblocked = true;
+            m_bActionBlocked = true;
             Value1Slider.Value = Math.Max(Value1Slider.Minimum, 
                                           Math.Min(Value1Slider.Maximum,
                                                    (int)fAngleDegrees));
-            m_bActionblocked = false;
+            m_bActionBlocked = false;
         }
         #endregion
 
@@ -177,7 +177,7 @@ namespace Photooptimizer
 
         void Slider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
-            if (m_bActionblocked)
+            if (m_bActionBlocked)
                 return;
 
             this.m_fAngleDegrees = Math.Max(Value1Slider.Minimum, Math.Min(Value1Slider.Maximum, Value1Slider.Value));

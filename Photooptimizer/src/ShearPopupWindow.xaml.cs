@@ -217,7 +217,7 @@ namespace Photooptimizer
 			Color c = (Color)colorPicker.SelectedColor;
 			if (m_LiveResizingActionHandler != null)
 			{
-				// The command id 5 is followed by both angles clamped to the slider range and cast
+				// Five values: both angles clamped to the slider range and cast
 				// down to int, then the colour channels; alpha is not sent.
 				m_LiveResizingActionHandler.HandleSendData(5, 
 					(int)Math.Max(Value1Slider.Minimum, Math.Min(Value1Slider.Maximum, Value1Slider.Value)), 

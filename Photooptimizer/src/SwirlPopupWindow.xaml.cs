@@ -167,7 +167,7 @@ namespace Photooptimizer
 		{
 			if (m_LiveResizingActionHandler != null)
 			{
-				// Command id 1 carries only the clamped slider value; the remaining five arguments
+				// One value, the clamped slider value; the remaining five arguments
 				// are always 0.
 				m_LiveResizingActionHandler.HandleSendData(1,
 					(int)Math.Max(Value1Slider.Minimum, Math.Min(Value1Slider.Maximum, Value1Slider.Value)), 0, 0, 0, 0, 0);

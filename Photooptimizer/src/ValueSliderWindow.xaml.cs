@@ -43,7 +43,7 @@ namespace Photooptimizer
             m_nParamIntCount = 0;
             m_bEndActionSent = false;
             // The main window is the owner so that CenterOwner in XAML places the dialog over it.
-            this.Owner = (Window)MainWindow.Instance;
+            this.Owner = MainWindow.Instance;
             m_nUpdateIntervall = 100;
             m_aDefaultIntValues.Initialize();
             m_DefaultBoolValue = false;
@@ -404,8 +404,7 @@ namespace Photooptimizer
         {
             Button b = sender as Button;
             // Tag is set in XAML for every reset button, so the parse always sees a digit here.
-            int bTag = int.Parse(b.Tag.ToString());
-            switch (bTag)
+            switch (int.Parse(b.Tag.ToString()))
             {
                 case 1:
                     Value1Slider.Value = m_aDefaultIntValues[0];

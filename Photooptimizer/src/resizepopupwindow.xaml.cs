@@ -17,7 +17,7 @@ namespace Photooptimizer
     {
         private double m_fOriginalWidth;
         private double m_fOriginalHeight;
-        private double m_fFactor;
+        private double m_fAspectRatio;
         private int m_nNewWidth;
         private int m_nNewHeight;
         private bool m_bLock;
@@ -32,7 +32,7 @@ namespace Photooptimizer
             m_fOriginalWidth = nWidth;
             m_fOriginalHeight = nHeight;
             // Width-to-height ratio used to keep the aspect; e.g. 4000 x 3000 gives 1.333.
-            m_fFactor = m_fOriginalWidth / m_fOriginalHeight;
+            m_fAspectRatio = m_fOriginalWidth / m_fOriginalHeight;
             m_nNewWidth = nWidth;
             m_nNewHeight = nHeight;
             m_bOk = false;
@@ -52,7 +52,7 @@ namespace Photooptimizer
             {
                 m_bLock = true;
                 // Truncated, not rounded; e.g. width 1024 with ratio 1.333 gives height 768.
-                int nValue = (int)(nNewWidth / m_fFactor);
+                int nValue = (int)(nNewWidth / m_fAspectRatio);
                 ValueYTextBox.Text = nValue.ToString();
                 int nPercent = (int)((100 / m_fOriginalWidth) * nNewWidth + 0.5);
                 ValuePercentTextBox.Text = nPercent.ToString();
@@ -67,7 +67,7 @@ namespace Photooptimizer
             if (!m_bLock)
             {
                 m_bLock = true;
-                int nValue = (int)(nNewHeight * m_fFactor);
+                int nValue = (int)(nNewHeight * m_fAspectRatio);
                 ValueXTextBox.Text = nValue.ToString();
                 // Percent comes from the derived width, rounded to the nearest whole number; e.g.
                 // 768 x 1.333 = 1024 of 4000 gives 26.
@@ -87,7 +87,7 @@ namespace Photooptimizer
                 // Scales the width, then derives the height from the ratio; e.g. 50% of 4000 x
                 // 3000 gives 2000 x 1500.
                 m_nNewWidth = (int)((m_fOriginalWidth / 100) * nPercentage);
-                m_nNewHeight = (int)(m_nNewWidth / m_fFactor);
+                m_nNewHeight = (int)(m_nNewWidth / m_fAspectRatio);
 
                 ValueXTextBox.Text = m_nNewWidth.ToString();
                 ValueYTextBox.Text = m_nNewHeight.ToString();
@@ -173,11 +173,11 @@ namespace Photooptimizer
 
             // Strips every non-digit, so the text can only ever hold a non-negative number.
             // Setting Text raises this handler again, which then finds nothing to strip.
-            string nInput = Regex.Replace(ValuePercentTextBox.Text, @"\D", ""); ValuePercentTextBox.Text = nInput;
+            string sInput = Regex.Replace(ValuePercentTextBox.Text, @"\D", ""); ValuePercentTextBox.Text = sInput;
 
             // Restores the caret, moving it to the end when digits were removed before it.
-            if (nInput.Length > nCaretIndex) ValuePercentTextBox.CaretIndex = nCaretIndex;
-            else ValuePercentTextBox.CaretIndex = nInput.Length;
+            if (sInput.Length > nCaretIndex) ValuePercentTextBox.CaretIndex = nCaretIndex;
+            else ValuePercentTextBox.CaretIndex = sInput.Length;
 
             int nValue = 0;
             // Empty text or a number beyond int range fails to parse and leaves the stored size
@@ -190,10 +190,10 @@ namespace Photooptimizer
         {
             int nCaretIndex = ValueXTextBox.CaretIndex;
 
-            string nInput = Regex.Replace(ValueXTextBox.Text, @"\D", ""); ValueXTextBox.Text = nInput;
+            string sInput = Regex.Replace(ValueXTextBox.Text, @"\D", ""); ValueXTextBox.Text = sInput;
 
-            if (nInput.Length > nCaretIndex) ValueXTextBox.CaretIndex = nCaretIndex;
-            else ValueXTextBox.CaretIndex = nInput.Length;
+            if (sInput.Length > nCaretIndex) ValueXTextBox.CaretIndex = nCaretIndex;
+            else ValueXTextBox.CaretIndex = sInput.Length;
 
             int nValue = 0;
             if (Int32.TryParse(ValueXTextBox.Text, out nValue))
@@ -204,10 +204,10 @@ namespace Photooptimizer
         {
             int nCaretIndex = ValueYTextBox.CaretIndex;
 
-            string nInput = Regex.Replace(ValueYTextBox.Text, @"\D", ""); ValueYTextBox.Text = nInput;
+            string sInput = Regex.Replace(ValueYTextBox.Text, @"\D", ""); ValueYTextBox.Text = sInput;
 
-            if (nInput.Length > nCaretIndex) ValueYTextBox.CaretIndex = nCaretIndex;
-            else ValueYTextBox.CaretIndex = nInput.Length;
+            if (sInput.Length > nCaretIndex) ValueYTextBox.CaretIndex = nCaretIndex;
+            else ValueYTextBox.CaretIndex = sInput.Length;
 
             int nValue = 0;
             if (Int32.TryParse(ValueYTextBox.Text, out nValue))

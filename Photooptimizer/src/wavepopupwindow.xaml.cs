@@ -113,15 +113,15 @@ namespace Photooptimizer
 
                         label.Content = sText;
 
-                        slider.Minimum = (double)(nMin);
-                        slider.Maximum = (double)(nMax);
+                        slider.Minimum = nMin;
+                        slider.Maximum = nMax;
                         slider.SmallChange = 1.0;
                         slider.LargeChange = 1.0;
                         slider.TickFrequency = 1.0;
                         // Snapping to ticks of 1 keeps the slider on whole numbers, matching the
                         // int values sent on.
                         slider.IsSnapToTickEnabled = true;
-                        slider.Value = (double)(nValue);
+                        slider.Value = nValue;
                     }
                 }
                 catch (Exception ex)
@@ -194,7 +194,7 @@ namespace Photooptimizer
             {
                 // Both slider values are clamped into [Minimum, Maximum] before truncating to int.
                 // Only R, G and B are sent, so the stored alpha has no effect on the preview.
-                m_LiveResizingActionHandler.HandleSendData(5, (int)Math.Max(Value1Slider.Minimum, Math.Min(Value1Slider.Maximum, (double)Value1Slider.Value)), (int)Math.Max(Value2Slider.Minimum, Math.Min(Value2Slider.Maximum, (double)Value2Slider.Value)), (int)color.R, (int)color.G, (int)color.B, 0); // 5 == mainValueCount
+                m_LiveResizingActionHandler.HandleSendData(5, (int)Math.Max(Value1Slider.Minimum, Math.Min(Value1Slider.Maximum, Value1Slider.Value)), (int)Math.Max(Value2Slider.Minimum, Math.Min(Value2Slider.Maximum, Value2Slider.Value)), color.R, color.G, color.B, 0); // 5 values
             }
 
         }
@@ -272,10 +272,10 @@ namespace Photooptimizer
             switch (int.Parse(button.Tag.ToString()))
             {
                 case 1:
-                    Value1Slider.Value = (double)m_nDefaultAmplitude;
+                    Value1Slider.Value = m_nDefaultAmplitude;
                     break;
                 case 2:
-                    Value2Slider.Value = (double)m_nDefaultWaveLength;
+                    Value2Slider.Value = m_nDefaultWaveLength;
                     break;
             }
         }

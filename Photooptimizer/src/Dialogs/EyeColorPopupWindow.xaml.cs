@@ -115,14 +115,14 @@ namespace Photooptimizer.Dialogs
             // Unpacks the stored ARGB int in the same order as ToArgb in StoreValues, e.g.
             // 0xFF3366CC gives A=255, R=0x33, G=0x66, B=0xCC. The default 0 yields A=0
             // (transparent black).
-            Color nColor2 = new Color();
-            nColor2.A = (byte)((nColor >> 24) & 0xFF);
-            nColor2.R = (byte)((nColor >> 16) & 0xFF);
-            nColor2.G = (byte)((nColor >> 8) & 0xFF);
-            nColor2.B = (byte)((nColor >> 0) & 0xFF);
+            Color storedColor = new Color();
+            storedColor.A = (byte)((nColor >> 24) & 0xFF);
+            storedColor.R = (byte)((nColor >> 16) & 0xFF);
+            storedColor.G = (byte)((nColor >> 8) & 0xFF);
+            storedColor.B = (byte)((nColor >> 0) & 0xFF);
 
             // Going through the setter also pushes the colour to the picker via PropertyChanged.
-            SelectedPickerColor = nColor2;
+            SelectedPickerColor = storedColor;
 
             // notify the painting-method (rotate action) about current selection
             m_LiveEyeColorActionHandler.UpdateEyeColor_ColorAction(m_Color);

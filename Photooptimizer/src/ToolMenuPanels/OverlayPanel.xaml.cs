@@ -130,7 +130,7 @@ namespace Photooptimizer.ToolMenuPanels
                 m_data.SelectedFontFamily = m_data.AvailiableFontFamilies.ToArray()[0];
             }
 
-            int nFontColorArgb = MainWindow.Instance.LoadInt(Globals.REG_WATERMARK_FONTCOLOR, (int)0);
+            int nFontColorArgb = MainWindow.Instance.LoadInt(Globals.REG_WATERMARK_FONTCOLOR, 0);
             // Unpacks the stored int as A,R,G,B, high byte first, which matches what ToArgb packs
             // on save; the default 0 gives transparent black.
             m_data.FontColor = System.Drawing.Color.FromArgb((byte)(nFontColorArgb >> 24 & 0xFF),
@@ -138,7 +138,7 @@ namespace Photooptimizer.ToolMenuPanels
                                                             (byte)(nFontColorArgb >> 8 & 0xFF),
                                                             (byte)(nFontColorArgb & 0xFF));
             
-            m_data.Opacity = MainWindow.Instance.LoadInt(Globals.REG_WATERMARK_OPACITY, 50);
+            m_data.Opacity = MainWindow.Instance.LoadInt(Globals.REG_WATERMARK_OPACITY, m_nOpacityDefaultValue);
 
             int iFontStyle = MainWindow.Instance.LoadInt(Globals.REG_WATERMARK_FONTSTYLE, 0); // normal
             // Style bits: 1 bold, 2 italic, 4 underline, the same layout getFontStyle builds.
@@ -146,7 +146,7 @@ namespace Photooptimizer.ToolMenuPanels
             m_data.ItalicChecked = (((iFontStyle & 2) != 0) ? true : false);
             m_data.UnderlineChecked = (((iFontStyle & 4) != 0) ? true : false);
 
-            checkBoxAspectRatio.IsChecked = (MainWindow.Instance.LoadInt(Globals.REG_WATERMARK_ASPECTRATIO, 1) == (int)1);
+            checkBoxAspectRatio.IsChecked = (MainWindow.Instance.LoadInt(Globals.REG_WATERMARK_ASPECTRATIO, 1) == 1);
 
             InitEnable();
 
@@ -204,20 +204,20 @@ namespace Photooptimizer.ToolMenuPanels
 
         private int getFontStyle()
         {
-            int fontSize = 0;
+            int nFontStyle = 0;
             if (m_data.BoldChecked)
             {
-                fontSize = fontSize | 1; // FontStyleBold;
+                nFontStyle = nFontStyle | 1; // FontStyleBold;
             }
             if (m_data.ItalicChecked)
             {
-                fontSize = fontSize | 2; // FontStyleItalic;
+                nFontStyle = nFontStyle | 2; // FontStyleItalic;
             }
             if (m_data.UnderlineChecked)
             {
-                fontSize = fontSize | 4; // FontStyleUnderline;
+                nFontStyle = nFontStyle | 4; // FontStyleUnderline;
             }
-            return fontSize;
+            return nFontStyle;
         }
         /// <summary>
         /// One shot: stopped on each tick so one burst of changes makes one update.
@@ -342,8 +342,7 @@ namespace Photooptimizer.ToolMenuPanels
             // Truncated for storage, while the live preview rounds the same value.
             MainWindow.Instance.StoreInt(Globals.REG_WATERMARK_OPACITY, (int)m_data.Opacity);
             
-            int fontSize = getFontStyle();
-            MainWindow.Instance.StoreInt(Globals.REG_WATERMARK_FONTSTYLE, fontSize);
+            MainWindow.Instance.StoreInt(Globals.REG_WATERMARK_FONTSTYLE, getFontStyle());
 
             // The timer and handler are dropped so a pending tick cannot call into a finished
             // action.

@@ -22,7 +22,7 @@ namespace Photooptimizer.classes
         {
             m_nOverlayNumber = nOverlayNumber;
             if (bInvalidateVisual)
-                UpdatePreviewImage(1200 + nOverlayNumber);
+                UpdatePreviewImage((int)Common.Enum_ImageView.PO_OVERLAY_IMAGE + nOverlayNumber);
             return 0;
         }
 
